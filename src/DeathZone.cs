@@ -1,0 +1,408 @@
+using System;
+using System.Collections.Generic;
+using UnityEngine;
+
+public class DeathZone : BoxObject, ICollisionCondition<Player>
+{
+	/// <summary>
+	/// Flags select which surface kinds kill; zero means the whole box kills on any contact.
+	/// </summary>
+	[Flags]
+	public enum DeathZoneKind
+	{
+		Ground = 0x1,
+		Right = 0x2,
+		Left = 0x4,
+		Ceiling = 0x8
+	}
+
+	protected struct DeathLine
+	{
+		public Vector3 start;
+
+		public Vector3 end;
+
+		public Vector vector;
+	}
+
+	private static GameObject deathAsset;
+
+	private static Material deathMaterial;
+
+	private readonly bool GENERATE_ASSETS = true;
+
+	[EnumFlags]
+	public DeathZoneKind kind;
+
+	public bool paintSpray;
+
+	[NonSerialized]
+	protected List<DeathLine> lines;
+
+	private const float width = 16f;
+
+	private static Material DeathMaterial
+	{
+		get
+		{
+			if (deathMaterial == null)
+			{
+				foreach (Layer layer in LayerManager.Manager.Layers)
+				{
+					if (layer.name == "Death")
+					{
+						deathMaterial = layer.Material;
+						break;
+					}
+				}
+				// The material is cloned so render queue and name changes leave the shared layer
+				// material alone; if no layer is named Death there is nothing to clone.
+				deathMaterial = UnityEngine.Object.Instantiate(deathMaterial);
+				deathMaterial.name += "_DeathAsset";
+				deathMaterial.renderQueue = 3000;
+			}
+			return deathMaterial;
+		}
+	}
+
+	public override void Collide<T>(T other)
+	{
+		PlayObject.Collide<T, DeathZone>(other, this);
+	}
+
+	protected override Color BoxColor
+	{
+		get
+		{
+			// Orange marks a zone restricted to surfaces, red a zone that kills everywhere.
+			if (kind != 0)
+			{
+				return new Color(1f, 0.5f, 0f);
+			}
+			return new Color(1f, 0f, 0f);
+		}
+	}
+
+	protected override void OnDrawGizmos()
+	{
+		if (kind != 0 && Application.isPlaying)
+		{
+			if (lines != null)
+			{
+				DrawLines();
+			}
+			else
+			{
+				FillLines();
+			}
+			return;
+		}
+		base.OnDrawGizmos();
+		if (kind != 0 && paintSpray)
+		{
+			Gizmos.DrawWireSphere((Vector2)GridHitbox.Center, width);
+		}
+	}
+
+	private void OnDrawGizmosSelected()
+	{
+		if (kind != 0)
+		{
+			if (lines == null)
+			{
+				FillLines();
+			}
+			DrawLines();
+		}
+		else
+		{
+			ClearLines();
+		}
+	}
+
+	private void DrawLines()
+	{
+		if (lines != null && lines.Count > 0)
+		{
+			GizmoColor = new Color(10f, 0f, 0f);
+			Matrix4x4 matrix = Gizmos.matrix;
+			foreach (DeathLine line in lines)
+			{
+				GameEditor.DrawRotatedRectangle(line.start, line.end, width, false);
+			}
+			Gizmos.matrix = matrix;
+		}
+	}
+
+	/// <summary>
+	/// The cloned material is static and shared, so destroying one zone drops it for all and the
+	/// next access clones again.
+	/// </summary>
+	protected override void OnDestroyExtra()
+	{
+		if (Application.isPlaying && deathMaterial != null)
+		{
+			UnityEngine.Object.Destroy(deathMaterial);
+		}
+	}
+
+	protected override void OnStart()
+	{
+		base.OnStart();
+		if (GENERATE_ASSETS && kind != 0)
+		{
+			GenerateAssets();
+			if (base.transform.childCount > 0)
+			{
+				// Only direct children of the first child get the death material, which assumes
+				// AntiTransform is child 0.
+				foreach (SpriteRenderer spriteRenderer in Utils.GetComponentsInImmediateChildren<SpriteRenderer>(base.transform.GetChild(0)))
+				{
+					spriteRenderer.sharedMaterial = DeathMaterial;
+				}
+			}
+		}
+	}
+
+	private void ClearAssets()
+	{
+		List<GameObject> list = new List<GameObject>();
+		// Children are gathered first so the transform list is not changed while being walked.
+		foreach (Transform item in base.transform)
+		{
+			list.Add(item.gameObject);
+		}
+		foreach (GameObject item2 in list)
+		{
+			UnityEngine.Object.Destroy(item2);
+		}
+	}
+
+	protected void GenerateAssets(bool delete = true)
+	{
+		FillLines();
+		if (delete)
+		{
+			ClearAssets();
+		}
+		foreach (DeathLine line in lines)
+		{
+			AddAsset(line);
+		}
+	}
+
+	private void AddAsset(DeathLine line)
+	{
+		Vector2 vector = line.start;
+		Vector2 vector2 = line.end;
+		Transform transform = base.transform.Find("AntiTransform");
+		if (transform == null)
+		{
+			transform = new GameObject("AntiTransform").transform;
+			transform.SetParent(base.transform);
+		}
+		if (deathAsset == null)
+		{
+			deathAsset = Resources.Load<GameObject>("DeathAssets/DeathAsset");
+		}
+		SpriteRenderer component = UnityEngine.Object.Instantiate(deathAsset).GetComponent<SpriteRenderer>();
+		// Subtracting -2 stretches the sprite two units past the segment, and it is shifted one
+		// unit back so the extra reaches both ends.
+		component.size = new Vector2((vector - vector2).magnitude - -2f, component.size.y);
+		Quaternion quaternion = Quaternion.Euler(0f, 0f, (float)(double)new Angle((Coord)(vector2 - vector)));
+		component.transform.position = (Vector3)vector + quaternion * Vector3.right * -1f;
+		component.transform.rotation = quaternion;
+		component.transform.SetParent(transform);
+		component.GetComponent<VectorAssetKey>().Set(line.vector);
+	}
+
+	public void FillLines()
+	{
+		lines = new List<DeathLine>();
+		MasterController.GetCollisionVectors().DoForAll(AddVector);
+	}
+
+	public void ClearLines()
+	{
+		if (lines != null)
+		{
+			lines.Clear();
+			lines = null;
+		}
+	}
+
+	/// <summary>
+	/// A corner point is valid only if it is off the box by 64 units along its normal and both
+	/// neighbouring edges are valid too.
+	/// </summary>
+	public virtual bool CheckVector(Vector v)
+	{
+		if (!v.IsPoint)
+		{
+			if (!PotentialCollide(v))
+			{
+				return false;
+			}
+			double lower = LowerRange(v, RawHitbox);
+			return lower < HigherRange(v, RawHitbox);
+		}
+		if (Calc.Sweep(v.Start, v.Normalized.TurnRight * 64.0, GridHitbox) > 0.0)
+		{
+			return false;
+		}
+		return CheckVector(v.Head.IsPoint ? v.Head.Head : v.Head) && CheckVector(v.Tail.IsPoint ? v.Tail.Tail : v.Tail);
+	}
+
+	private void AddVector(Vector v)
+	{
+		if (!CheckVector(v) || v.IsPoint)
+		{
+			return;
+		}
+		double lower = LowerRange(v, GridHitbox);
+		if (!(lower >= HigherRange(v, GridHitbox)))
+		{
+			DeathLine item = default(DeathLine);
+			// Lines sit 7 units out along the surface's right-hand normal, so they are drawn just
+			// off the surface.
+			Coord coord = v.Normalized.TurnRight * 7.0;
+			// At a real corner the start is joined by intersecting this offset line with the
+			// previous edge's, so adjacent strips meet without gap or overlap; parallel or
+			// reversed edges are skipped.
+			if (lower <= 0.0 && v.Prev.Exists && v.Prev.Angle - v.Angle != (Angle)0.0 && (v.Prev.Angle - v.Angle).Flip != (Angle)0.0)
+			{
+				Coord point = v.Start + coord;
+				Coord point2 = v.End + coord;
+				Coord coord2 = v.Prev.Normalized.TurnRight * 7.0;
+				Calc.PointOfIntersection(point, point2, v.Prev.Start + coord2, v.Prev.End + coord2, out Coord point3);
+				// Pushed 0.1 toward the camera so the strip draws in front of the surface.
+				item.start = point3.V3 - Vector3.forward * 0.1f;
+			}
+			else
+			{
+				item.start = (v.Position(LowerRange(v, GridHitbox)) + coord).V3 - Vector3.forward * 0.1f;
+			}
+			if (HigherRange(v, GridHitbox) >= 1.0 && v.Next.Exists && v.Next.Angle - v.Angle != (Angle)0.0 && (v.Next.Angle - v.Angle).Flip != (Angle)0.0)
+			{
+				Coord point4 = v.Start + coord;
+				Coord point5 = v.End + coord;
+				Coord coord3 = v.Next.Normalized.TurnRight * 7.0;
+				Calc.PointOfIntersection(point4, point5, v.Next.Start + coord3, v.Next.End + coord3, out Coord point6);
+				item.end = point6.V3 - Vector3.forward * 0.1f;
+			}
+			else
+			{
+				item.end = (v.Position(HigherRange(v, GridHitbox)) + coord).V3 - Vector3.forward * 0.1f;
+			}
+			item.vector = v;
+			lines.Add(item);
+		}
+	}
+
+	private double LowerRange(Vector v, Rectangle hitbox)
+	{
+		return Calc.Sweep(v.Start, v.Delta, hitbox);
+	}
+
+	private double HigherRange(Vector v, Rectangle hitbox)
+	{
+		// Sweep from the far end backwards, so the range is the fraction [lower, higher] of the
+		// edge inside the hitbox; empty when lower reaches higher.
+		return 1.0 - Calc.Sweep(v.End, -v.Delta, hitbox);
+	}
+
+	public override bool PhysicsCollisionCondition(PhysicsObject other)
+	{
+		// Contact with a valid corner kills before the base condition or kinds are checked.
+		if (other.MultiContact.Count > 0)
+		{
+			foreach (Vector item in other.MultiContact)
+			{
+				if (item.IsPoint && CheckVector(item))
+				{
+					return true;
+				}
+			}
+		}
+		else if (other.Contact.Exists && other.Contact.IsPoint && CheckVector(other.Contact))
+		{
+			return true;
+		}
+		if (!base.PhysicsCollisionCondition(other))
+		{
+			return false;
+		}
+		if (kind == 0)
+		{
+			return true;
+		}
+		if (other.MultiContact.Count > 0)
+		{
+			foreach (Vector item2 in other.MultiContact)
+			{
+				if (CheckOneVector(item2, other.Hitbox.Bounds))
+				{
+					return true;
+				}
+			}
+			return false;
+		}
+		return CheckOneVector(other.Contact, other.Hitbox.Bounds);
+	}
+
+	private bool CheckOneVector(Vector contact, Rectangle hitbox)
+	{
+		if (!contact.Exists)
+		{
+			return false;
+		}
+		if (!PotentialCollide(contact))
+		{
+			return false;
+		}
+		if (LowerRange(contact, RawHitbox) >= HigherRange(contact, RawHitbox))
+		{
+			return false;
+		}
+		Rectangle gridHitbox = GridHitbox;
+		// Each hitbox corner is projected onto the contact and clamped to the segment, then the
+		// side or corner facing the surface per quadrant is tested against the zone.
+		Coord x1y1 = contact.Position(Calc.Clamp(Calc.PointProject(new Coord(hitbox.X1, hitbox.Y1), contact.Start, contact.End), 0.0, 1.0));
+		Coord x2y1 = contact.Position(Calc.Clamp(Calc.PointProject(new Coord(hitbox.X2, hitbox.Y1), contact.Start, contact.End), 0.0, 1.0));
+		Coord x1y2 = contact.Position(Calc.Clamp(Calc.PointProject(new Coord(hitbox.X1, hitbox.Y2), contact.Start, contact.End), 0.0, 1.0));
+		Coord x2y2 = contact.Position(Calc.Clamp(Calc.PointProject(new Coord(hitbox.X2, hitbox.Y2), contact.Start, contact.End), 0.0, 1.0));
+		switch (contact.Angle.Quadrant)
+		{
+		case Angle.Q.Right:
+			return Calc.SegBox(x1y1, x2y1, gridHitbox.A, gridHitbox.B);
+		case Angle.Q.UpRight:
+			return Calc.PointBox(x2y1, gridHitbox.A, gridHitbox.B, true);
+		case Angle.Q.Up:
+			return Calc.SegBox(x2y1, x2y2, gridHitbox.A, gridHitbox.B);
+		case Angle.Q.UpLeft:
+			return Calc.PointBox(x2y2, gridHitbox.A, gridHitbox.B, true);
+		case Angle.Q.Left:
+			return Calc.SegBox(x2y2, x1y2, gridHitbox.A, gridHitbox.B);
+		case Angle.Q.DownLeft:
+			return Calc.PointBox(x1y2, gridHitbox.A, gridHitbox.B, true);
+		case Angle.Q.Down:
+			return Calc.SegBox(x1y2, x2y1, gridHitbox.A, gridHitbox.B);
+		case Angle.Q.DownRight:
+			return Calc.PointBox(x1y1, gridHitbox.A, gridHitbox.B, true);
+		default:
+			return false;
+		}
+	}
+
+	public override bool CollisionCondition(Player other)
+	{
+		return PhysicsCollisionCondition(other);
+	}
+
+	public bool PotentialCollide(Vector v)
+	{
+		// With paintSpray the surface must also face the zone centre, judged by the sign of the
+		// point-to-surface test.
+		return Calc.Split(v.GetKind, (kind & DeathZoneKind.Ground) == DeathZoneKind.Ground, (kind & DeathZoneKind.Right) == DeathZoneKind.Right, (kind & DeathZoneKind.Left) == DeathZoneKind.Left, (kind & DeathZoneKind.Ceiling) == DeathZoneKind.Ceiling, string.Empty) && (!paintSpray || Calc.PointSurface(GridHitbox.Center, v.Start, v.End) >= 0.0);
+	}
+}

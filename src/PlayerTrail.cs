@@ -1,0 +1,7 @@
+using UnityEngine;
+
+/// <summary>
+/// No members; it has no behaviour.
+/// </summary>
+public class PlayerTrail : MonoBehaviour {
+}

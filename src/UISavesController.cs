@@ -1,0 +1,8 @@
+using UnityEngine;
+
+/// <summary>
+/// Holds the prefab that the save list uses for its entries.
+/// </summary>
+public class UISavesController : MonoBehaviour {
+	public GameObject savePrefab;
+}
