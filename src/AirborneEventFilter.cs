@@ -38,7 +38,7 @@ public class AirborneEventFilter : EventFilter<float, Utils.FloatEvent> {
         } else {
             // Builds only while moving in the air or against a surface and not in a flight
             // animation; flight is handled by the cloak filter.
-            if ((!p.Grounded || p.Contact.GetKind != Surface.Kind.None || p.Velocity.Length >= 8.0) && average.Length >= 1.0 && !p.Velocity.IsZero && p.Modules.anim.CurrentAnim != PlayerAnimator.Anims.Fly && p.Modules.anim.CurrentAnim != PlayerAnimator.Anims.FlySlow) {
+            if ((!p.Grounded || p.Contact.GetKind != Vector.Kind.Ground || p.Velocity.Length >= 8.0) && average.Length >= 1.0 && !p.Velocity.IsZero && p.Modules.anim.CurrentAnim != PlayerAnimator.Anims.Fly && p.Modules.anim.CurrentAnim != PlayerAnimator.Anims.FlySlow) {
                 AddAmount();
             } else {
                 LessAmount();

@@ -142,8 +142,8 @@ public class ArrowStrike : DeadlyParticle, ICollidesWith<DeathZone>, ICollisionC
 
 	public bool CollisionCondition(DeathZone other)
 	{
-		// The arrow is removed once its path segment no longer overlaps a main death zone.
-		return other.kind == DeathZone.DeathKind.Main && timer <= 0 && 
+		// The arrow is removed once its path segment no longer overlaps a whole-box death zone (kind 0).
+		return other.kind == 0 && timer <= 0 && 
 		!Calc.SegBox(transform.position, transform.position + (target - startPosition).OfLength(speed), other.GridHitbox.A, other.GridHitbox.B);
 	}
 

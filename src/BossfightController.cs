@@ -340,7 +340,7 @@ public class BossfightController : PhysicsObject, ICollidesWith<DeadlyParticle> 
 		// During the ending the player is nearly weightless: gravity is mostly cancelled and falls
 		// are damped.
 		player.facingRight = Position.x - player.Position.x > 0;
-		if (!player.Grounded || player.Contact.GetKind != Vector.Type.surface) {
+		if (!player.Grounded || player.Contact.GetKind != Vector.Kind.Ground) {
 			player.Velocity = player.Velocity * new Coord(0.99, 1) + player.Gravity * -0.9;
 			if (player.Velocity.y < -1) {
 				player.Velocity *= new Coord(1, 0.9);

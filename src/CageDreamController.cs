@@ -128,7 +128,7 @@ public class CageDreamController : DreamController
                 ApplyCageBehavior(player);
             }
         }
-        else if (player.Contact.GetKind != GeoKind.Zero)
+        else if (player.Contact.GetKind != Vector.Kind.Ground)
         {
             ApplyVerticalClamp(player);
             ApplyHorizontalClamp(player);

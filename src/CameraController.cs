@@ -10,11 +10,8 @@ using UnityStandardAssets.CinematicEffects;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
 
-using ValviRio.KingsBird.AI;
-using ValviRio.KingsBird.Input;
 using ValviRio.KingsBird.UI;
 
-using DM = DustForce.DM;
 using Debug = UnityEngine.Debug;
 using Input = UnityEngine.Input;
 

@@ -1,4 +1,3 @@
-using DustForce;
 using UnityEngine;
 
 /// <summary>

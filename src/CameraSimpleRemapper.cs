@@ -1,5 +1,4 @@
 using System;
-using DustForce;
 using UnityEngine;
 
 /// <summary>

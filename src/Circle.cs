@@ -38,6 +38,15 @@ public struct Circle : IShape {
 		center = c;
 	}
 
+	// Nothing creates a Circle (hitboxes are Rectangles), so it has no collision tests.
+	public bool VectorCollide(Vector v, double epsilon = 0d) {
+		throw new System.NotSupportedException();
+	}
+
+	public double VectorSweep(Vector v, Coord delta, bool segment = true, double epsilon = 0d) {
+		throw new System.NotSupportedException();
+	}
+
 	/// <summary>
 	/// For a point-like edge, the point is widened along Nonzero into a short segment, and the
 	/// radius is subtracted. For a real segment, the raw centre distance is returned.

@@ -27,7 +27,7 @@ public class CloakEventFilter : EventFilter<float, Utils.FloatEvent> {
         } else {
             // It starts only above speed 14, but once past 0.4 it keeps building at any speed, so
             // it does not flicker near the threshold.
-            if ((!p.Grounded || p.Contact.GetKind != Surface.Kind.None) && (p.Modules.anim.CurrentAnim == PlayerAnimator.Anims.Fly || p.Modules.anim.CurrentAnim == PlayerAnimator.Anims.FlySlow) && (amount > 0.4f || p.Velocity.Length > 14.0)) {
+            if ((!p.Grounded || p.Contact.GetKind != Vector.Kind.Ground) && (p.Modules.anim.CurrentAnim == PlayerAnimator.Anims.Fly || p.Modules.anim.CurrentAnim == PlayerAnimator.Anims.FlySlow) && (amount > 0.4f || p.Velocity.Length > 14.0)) {
                     AddAmount();
             } else {
                 LessAmount();

@@ -40,7 +40,7 @@ public class CloakPositioner : MonoBehaviour
 				return Vector2.zero;
 			// The cloak point is shifted by the offset and scaled by size before it is moved into
 			// world space.
-			return transform.TransformPoint((anim.cloakPoint[frame] - offset) * size);
+			return transform.TransformPoint((anim.cloakPoint[frame] - (Vector3)offset) * size);
 		}
 	}
 

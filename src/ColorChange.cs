@@ -1,5 +1,4 @@
 using UnityEngine;
-using DustForce;
 using System.Collections.Generic;
 
 /// <summary>

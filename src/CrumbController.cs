@@ -1,9 +1,7 @@
 using System;
 
-using Util;
 using UnityEngine;
 
-using Spline = Util.Spline<float, float>;
 using Random = UnityEngine.Random;
 
 /// <summary>

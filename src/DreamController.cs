@@ -60,6 +60,12 @@ public abstract class DreamController : BoxObject, ICollisionCondition<Player>
         }
     }
 
+    protected void ApplyVerticalClamp(PhysicsObject other) { ApplyVerticalClamp((Appliable)other); }
+
+    protected void ApplyHorizontalClamp(PhysicsObject other) { ApplyHorizontalClamp((Appliable)other); }
+
+    protected void ApplyAirborneBehavior(PhysicsObject other, double multiplier = 1, Coord? gravity = null) { ApplyAirborneBehavior((Appliable)other, multiplier, gravity); }
+
     public override bool CollisionCondition(Player other)
     {
         return true;

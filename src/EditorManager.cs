@@ -1,5 +1,5 @@
 using UnityEngine;
-using Vector;
+using static Vector;
 using UnityEngine.UI;
 
 public class EditorManager : MonoBehaviour

@@ -1,8 +1,5 @@
 using System;
 
-using DitzelGames.FastIK;
-
-using Util;
 using UnityEngine;
 
 using Object = UnityEngine.Object;

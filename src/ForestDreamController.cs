@@ -227,7 +227,7 @@ public class ForestDreamController : DreamController
 		{
 			InstantiateQuills ();
 		}
-		float hd = GridHitbox.Dimensions.x;
+		float hd = (float)GridHitbox.Dimensions.x;
 		var original = player.Modules.anim.Renderer;
 		var originalTrail = player.Modules.fx.cloakTrail.GetComponentInChildren<LineRenderer> ();
 		// The buffer is resized only when the trail's point count changes.

@@ -18,6 +18,7 @@ public abstract class GameEditor : MonoBehaviour {
 			this.details = details;
 			modifiers = EventModifiers.None;
 		}
+		public EditorEvent(EventType type, KeyCode key) : this(type, (int)key) { }
 		public EditorEvent(EventType type, int details, EventModifiers? modifiers) {
 			this.type = type;
 			this.details = details;

@@ -1,4 +1,4 @@
-using Vector;
+using static Vector;
 using System.Collections.Generic;
 using UnityEngine;
 using System.Collections;

@@ -1,5 +1,5 @@
 using System;
-using Vector;
+using static Vector;
 
 public static class MasterController
 {

@@ -61,7 +61,7 @@ public class PlayerAnimController : AnimPlayer
         if (p.Contact.Exists)
         {
             angle = (float)(double)p.Contact.Angle;
-            if (p.Contact.GetKind == Vector.Kind.Up)
+            if (p.Contact.GetKind == Vector.Kind.Ground)
             {
                 t = 5;
             }

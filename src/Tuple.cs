@@ -10,6 +10,8 @@ public struct Tuple<T1,T2> {
     /// </summary>
     public T1 a;
     public T2 b;
+    public T1 Item1 { get { return a; } set { a = value; } }
+    public T2 Item2 { get { return b; } set { b = value; } }
 
     public Tuple(T1 a, T2 b) {
         this.a = a;

@@ -40,7 +40,7 @@ public static class Utils
         }
     }
 
-	public static IEnumerable<T> GetComponentsInChildrenAlternate<T>(this Component obj) where T : Component
+	public static T[] GetComponentsInChildrenAlternate<T>(this Component obj) where T : Component
 	{
 		return obj.GetComponentsInChildren<T>();
     }
@@ -60,7 +60,7 @@ public static class Utils
 		return SceneManager.GetActiveScene().GetRootGameObjects().Select(x => x.GetComponentInChildren<T>(true)).FirstOrDefault(x => !ReferenceEquals(x, null));
 	}
 
-	public static bool IsSceneInHierarchy(Scene s)
+	public static bool IsSceneInHierarchy(this Scene s)
 	{
 		for (var i = 0; i < SceneManager.sceneCount; i++)
 			if (SceneManager.GetSceneAt(i) == s)

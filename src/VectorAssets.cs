@@ -86,7 +86,7 @@ public class VectorAssets : MonoBehaviour
 		{
 			GameObject currentva = null;
 
-			float hyp = Mathf.Sqrt ((vector.X2 - vector.X1) * (vector.X2 - vector.X1) + (vector.Y2 - vector.Y1) * (vector.Y2 - vector.Y1));
+			float hyp = Mathf.Sqrt ((float)((vector.X2 - vector.X1) * (vector.X2 - vector.X1) + (vector.Y2 - vector.Y1) * (vector.Y2 - vector.Y1)));
 
 			// Length is split greedily into 128, 64 and 16 pieces, e.g. hyp 300 gives 2 large, 0
 			// medium, 2 small (288).
@@ -147,7 +147,7 @@ public class VectorAssets : MonoBehaviour
 					currentva.GetComponent<SpriteRenderer> ().color = LayerManager.CurrentLayer.GetColor (0);
 					currentva.GetComponent<VectorAssetKey> ().Set (vector);
 
-					currentva.transform.position = new Vector3 (vector.X1 + currentLength, vector.Y1 + currentHeight, 0);
+					currentva.transform.position = new Vector3 ((float)(vector.X1 + currentLength), (float)(vector.Y1 + currentHeight), 0);
 					currentva.transform.rotation = Quaternion.Euler (0, 0, (float)vector.Angle);
 					currentva.transform.localScale = new Vector3 (div, 1, 1);
 					currentva.transform.SetParent (polygon.transform, false);

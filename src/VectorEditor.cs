@@ -1,8 +1,7 @@
 using System;
 using System.Collections.Generic;
 using UnityEngine;
-using Vector;
-using UnityToolbag;
+using static Vector;
 
 public class VectorEditor : GameEditor {
 	public const double GRID_SIZE = 16;
@@ -123,7 +122,7 @@ public class VectorEditor : GameEditor {
 			// at (37, 10) rounds to (32, 16), so diff shrinks by (5, -6).
 			anchor = new Coord(anchor + diff);
 			Coord rounded = anchor.Round(editorGridSize);
-			Vector2 extracDiff = new Vector2(anchor.x - rounded.x, anchor.y - rounded.y);
+			Vector2 extracDiff = new Vector2((float)(anchor.x - rounded.x), (float)(anchor.y - rounded.y));
 			diff -= extracDiff;
 
 			// double snap

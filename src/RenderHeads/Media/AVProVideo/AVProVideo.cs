@@ -9,13 +9,6 @@ namespace RenderHeads.Media.AVProVideo
         LeftRight,
     }
 
-    public enum ErrorCode
-    {
-        None = 0,
-        LoadFailed = 100,
-        DecodeFailed = 200,
-    }
-
     public static class Android
     {
         /// <summary>

@@ -21,7 +21,7 @@ namespace ValviRio.KingsBird.Save
         }
         //Maps a name for this sub-layer to the file system layer
         //This system just requires its name and returns a string for the file system layer
-        public static string FileInSaveDir(string name)
+        public static string FileInSaveDir(this string name)
         {
             return Path.Combine(RootFolder, name);
         }

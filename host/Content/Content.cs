@@ -1,0 +1,63 @@
+using System.Collections.Generic;
+using System.Reflection;
+using UnityEngine;
+
+namespace Host
+{
+    /// <summary>
+    /// The scenes and Resources assets that the game's scripts load, built in code with only the
+    /// objects, components and field values the scripts look up or read. One builder per scene or
+    /// asset group, each in its own file.
+    /// </summary>
+    public static class Content
+    {
+        /// <summary>The level scenes the host builds; each gets a SceneNode in the management scene.</summary>
+        public static readonly List<string> Levels = new List<string>();
+
+        public static void Register()
+        {
+            Levels.Clear();
+            TestLevel.Register();
+            LevelAssets.Register();
+            Persistent.Register();
+            Management.Register();
+        }
+
+        /// <summary>
+        /// The object at a slash-separated path below a parent, made where missing.
+        /// </summary>
+        public static GameObject Child(GameObject parent, string path)
+        {
+            foreach (string name in path.Split('/'))
+            {
+                Transform found = parent.transform.Find(name);
+                if (found == null)
+                {
+                    GameObject made = new GameObject(name);
+                    made.transform.SetParent(parent.transform, false);
+                    parent = made;
+                }
+                else
+                    parent = found.gameObject;
+            }
+            return parent;
+        }
+
+        /// <summary>
+        /// A SceneReference as a scene file stores it: its name and path fields are private and
+        /// filled by deserialisation, so they are set the same way here.
+        /// </summary>
+        public static SceneReference SceneRef(string name)
+        {
+            object reference = new SceneReference();
+            typeof(SceneReference).GetField("name", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(reference, name);
+            typeof(SceneReference).GetField("path", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(reference, ScenePath(name));
+            return (SceneReference)reference;
+        }
+
+        public static string ScenePath(string name)
+        {
+            return "Assets/Scenes/" + name + ".unity";
+        }
+    }
+}

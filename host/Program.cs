@@ -1,0 +1,157 @@
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using System.IO;
+using System.Linq;
+using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityEngine.SceneManagement;
+using UnityEngine.UI;
+
+namespace Host
+{
+    /// <summary>
+    /// dotnet run --project host -- &lt;scene&gt; [keys-file] [--trace N] [--data DIR] [--frames N]
+    /// Registers the content, loads the scene, runs frames with the keys of the script held, and prints
+    /// the log and, with --trace N, a trace line every N frames.
+    /// </summary>
+    public static class Program
+    {
+        const string Usage = "usage: host <scene> [keys-file] [--trace N] [--data DIR] [--frames N]";
+
+        public static int Main(string[] args)
+        {
+            string scene = null, keysFile = null, data = "data";
+            int trace = 0;
+            int? frames = null;
+            KeysScript script;
+            try
+            {
+                for (int i = 0; i < args.Length; i++)
+                {
+                    switch (args[i])
+                    {
+                        case "--trace": trace = int.Parse(args[++i]); break;
+                        case "--data": data = args[++i]; break;
+                        case "--frames": frames = int.Parse(args[++i]); break;
+                        default:
+                            if (scene == null) scene = args[i];
+                            else if (keysFile == null) keysFile = args[i];
+                            else throw new FormatException("unexpected argument " + args[i]);
+                            break;
+                    }
+                }
+                if (scene == null)
+                    throw new FormatException("no scene given");
+                script = keysFile != null ? KeysScript.Load(keysFile) : new KeysScript();
+            }
+            catch (Exception e) when (e is FormatException || e is IndexOutOfRangeException || e is IOException)
+            {
+                Console.Error.WriteLine(e.Message);
+                Console.Error.WriteLine(Usage);
+                return 2;
+            }
+            int total = frames ?? (keysFile != null ? script.TotalFrames : 600);
+
+            data = Path.GetFullPath(data);
+            Directory.CreateDirectory(data);
+            EngineHost.PersistentDataPath = data;
+            EngineHost.DataPath = data;
+            EngineHost.Version = "1.0";
+            EngineHost.LogSink = (kind, message) => Console.WriteLine(kind + ": " + message);
+
+            // Input is sampled before the gameplay objects read it within each step.
+            EngineHost.SetExecutionOrder(typeof(InputGameplayUpdater), -100);
+            EngineHost.SetExecutionOrder(typeof(MenuInputManager), -100);
+
+            Content.Register();
+
+            SceneManager.sceneLoaded += MakePersistentObjects;
+            SceneManager.LoadScene(scene, LoadSceneMode.Single);
+
+            // The keys held in each frame; past the end of the script none are held.
+            var held = new List<KeyCode[]>();
+            foreach (KeysScript.Stretch s in script.stretches)
+                held.AddRange(Enumerable.Repeat(s.keys, s.frames));
+            KeyCode[] none = new KeyCode[0], current = null;
+
+            for (int frame = 0; frame < total && !EngineHost.QuitRequested; frame++)
+            {
+                KeyCode[] keys = frame < held.Count ? held[frame] : none;
+                if (keys != current)
+                    EngineHost.SetHeldKeys(current = keys);
+                EngineHost.Frame();
+                if (trace > 0 && EngineHost.FrameCount % trace == 0)
+                    Console.WriteLine(TraceLine());
+            }
+            return 0;
+        }
+
+        /// <summary>
+        /// The title scene, which comes first in the game, makes the persistent objects in its
+        /// DemoInput.Start; for a scene started directly the host makes them once it has loaded.
+        /// </summary>
+        static void MakePersistentObjects(Scene scene, LoadSceneMode mode)
+        {
+            SceneManager.sceneLoaded -= MakePersistentObjects;
+            DDObjectChecker.CheckDDOL();
+        }
+
+        /// <summary>
+        /// trace frame=&lt;n&gt; scene=&lt;name&gt; pos=(x,y) vel=(x,y) grounded=&lt;b&gt; killed=&lt;b&gt; paused=&lt;b&gt; sel=&lt;name&gt; hud=&lt;texts&gt;;
+        /// "-" for what does not exist (yet).
+        /// </summary>
+        static string TraceLine()
+        {
+            Player player = MasterController.GetPlayer();
+            GameObject selected = EventSystem.current != null ? EventSystem.current.currentSelectedGameObject : null;
+            return "trace frame=" + EngineHost.FrameCount +
+                " scene=" + SceneManager.GetActiveScene().name +
+                " pos=" + Show(() => Pair(player.Position)) +
+                " vel=" + Show(() => Pair(player.Velocity)) +
+                " grounded=" + Show(() => player.Grounded) +
+                " killed=" + Show(() => player.Killed) +
+                " paused=" + GameplayObject.paused +
+                " sel=" + (selected != null ? selected.name : "-") +
+                " hud=" + Hud();
+        }
+
+        /// <summary>
+        /// The player's fields, or "-" when there is no player or the member's behaviour has not
+        /// been written yet.
+        /// </summary>
+        static string Show(Func<object> field)
+        {
+            if (MasterController.GetPlayer() == null)
+                return "-";
+            try
+            {
+                return field().ToString();
+            }
+            catch (NotImplementedException)
+            {
+                return "-";
+            }
+        }
+
+        static string Pair(Coord c)
+        {
+            return "(" + Number(c.x) + "," + Number(c.y) + ")";
+        }
+
+        static string Number(double d)
+        {
+            return d == 0 ? "0" : d.ToString("0.###", CultureInfo.InvariantCulture);
+        }
+
+        /// <summary>The texts of the HUD's active Text components, joined by "|".</summary>
+        static string Hud()
+        {
+            GameObject hud = GameObject.Find("DDCanvas/PauseMenu/HUD");
+            if (hud == null)
+                return "-";
+            string[] texts = hud.GetComponentsInChildren<Text>().Select(t => t.text).Where(t => !string.IsNullOrEmpty(t)).ToArray();
+            return texts.Length > 0 ? string.Join("|", texts) : "-";
+        }
+    }
+}

@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public class CageZone : MonoBehaviour
+{
+    public static Color CageGizmoColor;
+}

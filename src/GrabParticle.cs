@@ -1,0 +1,10 @@
+using System;
+using UnityEngine;
+
+public class GrabParticle : MonoBehaviour
+{
+    public void Set(Coord center, Transform follow, double radius, Angle angle)
+    {
+        throw new NotImplementedException("Boss fight");
+    }
+}

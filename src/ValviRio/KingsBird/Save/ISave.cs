@@ -1,0 +1,9 @@
+namespace ValviRio.KingsBird.Save
+{
+    /// <summary>
+    /// A record saved with BinaryFormatter under the save folder.
+    /// </summary>
+    public interface ISave
+    {
+    }
+}

@@ -1,0 +1,101 @@
+using System;
+using System.Collections.Generic;
+using System.Diagnostics;
+using System.Globalization;
+using System.IO;
+using System.Linq;
+using System.Text.RegularExpressions;
+
+/// <summary>
+/// Runs the built host program as a subprocess, each run with a fresh data folder, and reads its
+/// output: the log lines and the trace lines.
+/// </summary>
+public static class HostRunner
+{
+    public class Trace
+    {
+        public int frame;
+        public string scene;
+        public double x, y, vx, vy;
+        public bool hasPlayer;
+        public string grounded, killed, paused, sel, hud;
+    }
+
+    static readonly Regex TraceLine = new Regex(
+        @"^trace frame=(\d+) scene=(\S*) pos=(\S+) vel=(\S+) grounded=(\S+) killed=(\S+) paused=(\S+) sel=(.*) hud=(.*)$");
+
+    /// <summary>The output lines of `host args... --data &lt;fresh temp folder&gt;`; throws if it fails.</summary>
+    public static List<string> Run(params string[] args)
+    {
+        string data = Path.Combine(Path.GetTempPath(), "host-data-" + Guid.NewGuid().ToString("N"));
+        var start = new ProcessStartInfo("dotnet") {
+            RedirectStandardOutput = true,
+            RedirectStandardError = true,
+            UseShellExecute = false
+        };
+        start.ArgumentList.Add("exec");
+        start.ArgumentList.Add(typeof(Host.Program).Assembly.Location);
+        foreach (string a in args)
+            start.ArgumentList.Add(a);
+        start.ArgumentList.Add("--data");
+        start.ArgumentList.Add(data);
+        try
+        {
+            using (Process process = Process.Start(start))
+            {
+                var lines = new List<string>();
+                process.OutputDataReceived += (s, e) => { if (e.Data != null) lock (lines) lines.Add(e.Data); };
+                process.BeginOutputReadLine();
+                string errors = process.StandardError.ReadToEnd();
+                if (!process.WaitForExit(300000))
+                {
+                    process.Kill(true);
+                    throw new TimeoutException("host did not finish: " + string.Join(" ", args));
+                }
+                process.WaitForExit();
+                if (process.ExitCode != 0)
+                    throw new Exception($"host exited with {process.ExitCode}:\n{errors}\n{string.Join("\n", lines.TakeLast(20))}");
+                return lines;
+            }
+        }
+        finally
+        {
+            if (Directory.Exists(data))
+                Directory.Delete(data, true);
+        }
+    }
+
+    public static List<Trace> Traces(IEnumerable<string> lines)
+    {
+        var traces = new List<Trace>();
+        foreach (string line in lines)
+        {
+            Match m = TraceLine.Match(line);
+            if (!m.Success)
+                continue;
+            var t = new Trace {
+                frame = int.Parse(m.Groups[1].Value),
+                scene = m.Groups[2].Value,
+                grounded = m.Groups[5].Value,
+                killed = m.Groups[6].Value,
+                paused = m.Groups[7].Value,
+                sel = m.Groups[8].Value,
+                hud = m.Groups[9].Value
+            };
+            t.hasPlayer = Pair(m.Groups[3].Value, out t.x, out t.y) & Pair(m.Groups[4].Value, out t.vx, out t.vy);
+            traces.Add(t);
+        }
+        return traces;
+    }
+
+    static bool Pair(string text, out double a, out double b)
+    {
+        a = b = double.NaN;
+        if (text == "-")
+            return false;
+        string[] parts = text.Trim('(', ')').Split(',');
+        a = double.Parse(parts[0], CultureInfo.InvariantCulture);
+        b = double.Parse(parts[1], CultureInfo.InvariantCulture);
+        return true;
+    }
+}
