@@ -162,4 +162,3 @@ namespace UnityEngine {
 namespace UnityEngine.Audio { public class AudioMixer : Object { public bool SetFloat(string n, float v) => true; } }
 namespace UnityEngine.Rendering { public enum ShadowCastingMode { Off, On, TwoSided, ShadowsOnly } public enum LightProbeUsage { Off = 0, BlendProbes = 1 } public enum ReflectionProbeUsage { Off, BlendProbes, BlendProbesAndSkybox, Simple } }
 // Named by a using line in src; a type must exist for the namespace to exist.
-namespace UnityEngine.Animations { class Placeholder {} }
