@@ -68,6 +68,8 @@ namespace Host
 
             SceneManager.sceneLoaded += MakePersistentObjects;
             SceneManager.LoadScene(scene, LoadSceneMode.Single);
+            // As the editor opens a level with the management scene beside it (a no-op for that scene itself).
+            LevelManager.LoadManagement();
 
             // The keys held in each frame; past the end of the script none are held.
             var held = new List<KeyCode[]>();
@@ -98,12 +100,15 @@ namespace Host
         }
 
         /// <summary>
-        /// trace frame=&lt;n&gt; scene=&lt;name&gt; pos=(x,y) vel=(x,y) grounded=&lt;b&gt; killed=&lt;b&gt; paused=&lt;b&gt; sel=&lt;name&gt; hud=&lt;texts&gt;;
+        /// trace frame=&lt;n&gt; scene=&lt;name&gt; pos=(x,y) vel=(x,y) grounded=&lt;b&gt; killed=&lt;b&gt; paused=&lt;b&gt; sel=&lt;name&gt; hud=&lt;texts&gt;
+        /// anim=&lt;animation&gt; surface=&lt;kind&gt; cloaking=&lt;b&gt; checkpoint=&lt;name&gt; cam=(x,y)
+        /// fade=&lt;alpha of the fade image&gt; panel=&lt;texts of the doors' info panel&gt;;
         /// "-" for what does not exist (yet).
         /// </summary>
         static string TraceLine()
         {
             Player player = MasterController.GetPlayer();
+            CameraController camera = UnityEngine.Object.FindObjectOfType<CameraController>();
             GameObject selected = EventSystem.current != null ? EventSystem.current.currentSelectedGameObject : null;
             return "trace frame=" + EngineHost.FrameCount +
                 " scene=" + SceneManager.GetActiveScene().name +
@@ -113,7 +118,14 @@ namespace Host
                 " killed=" + Show(() => player.Killed) +
                 " paused=" + GameplayObject.paused +
                 " sel=" + (selected != null ? selected.name : "-") +
-                " hud=" + Hud();
+                " hud=" + Hud() +
+                " anim=" + Show(() => player.Modules.anim != null ? (object)player.Modules.anim.CurrentAnim : "-") +
+                " surface=" + Show(() => player.Grounded ? (object)player.Contact.GetKind : "-") +
+                " cloaking=" + Show(() => player.Cloaking) +
+                " checkpoint=" + Show(() => player.Checkpoint != null ? player.Checkpoint.name : "-") +
+                " cam=" + Show(() => camera != null ? Pair((Coord)camera.transform.position) : "-") +
+                " fade=" + (FadeLoader.fl != null && FadeLoader.fl.fader != null ? Number(FadeLoader.fl.fader.color.a) : "-") +
+                " panel=" + Panel();
         }
 
         /// <summary>
@@ -142,6 +154,16 @@ namespace Host
         static string Number(double d)
         {
             return d == 0 ? "0" : d.ToString("0.###", CultureInfo.InvariantCulture);
+        }
+
+        /// <summary>The texts of the doors' info panel while it shows, joined by "|".</summary>
+        static string Panel()
+        {
+            LevelInfoPanel panel = LevelInfoPanel.Singleton;
+            if (panel == null || !panel.gameObject.activeInHierarchy)
+                return "-";
+            string[] texts = panel.GetComponentsInChildren<Text>().Select(t => t.text).Where(t => !string.IsNullOrEmpty(t)).ToArray();
+            return texts.Length > 0 ? string.Join("|", texts) : "-";
         }
 
         /// <summary>The texts of the HUD's active Text components, joined by "|".</summary>

@@ -1,64 +1,115 @@
-using System;
 using System.Collections.Generic;
 using UnityEngine;
 
 /// <summary>
-/// Shared sound sources: one for one-shots and one per named loop channel, on a persistent object.
-/// For now they only keep their volume; fades finish at once.
+/// Shared sound sources on one persistent object: a ring of sources for one-shots and one source
+/// per named loop channel. Volume fades run in unscaled time, so pauses and slow motion do not
+/// stretch them.
 /// </summary>
 public static class AudioPool
 {
+    private const int OneShotSources = 8;
+
     public static bool muteOneShots;
 
     private static GameObject root;
 
-    private static AudioSource oneShot;
+    private static readonly List<SFX> oneShots = new List<SFX>();
 
-    private static readonly Dictionary<string, AudioSource> channels = new Dictionary<string, AudioSource>();
+    private static int nextOneShot;
 
-    private static AudioSource NewSource()
+    private static readonly Dictionary<string, SFX> channels = new Dictionary<string, SFX>();
+
+    private class Fader : MonoBehaviour
+    {
+        void Update()
+        {
+            foreach (SFX sfx in All())
+            {
+                sfx.Step(Time.unscaledDeltaTime);
+            }
+        }
+    }
+
+    private static IEnumerable<SFX> All()
+    {
+        foreach (SFX sfx in oneShots)
+        {
+            yield return sfx;
+        }
+        foreach (SFX sfx in channels.Values)
+        {
+            yield return sfx;
+        }
+    }
+
+    private static SFX NewSource()
     {
         if (!root)
         {
-            root = new GameObject("AudioPool");
-            UnityEngine.Object.DontDestroyOnLoad(root);
-            oneShot = null;
+            root = new GameObject("AudioPool", typeof(Fader));
+            Object.DontDestroyOnLoad(root);
+            oneShots.Clear();
             channels.Clear();
         }
-        return root.AddComponent<AudioSource>();
+        return new SFX(root.AddComponent<AudioSource>());
     }
 
+    /// <summary>
+    /// Plays the clip once on the next source of the ring; muted one-shots are not played.
+    /// </summary>
     public static AudioSource PlayOneShot(AudioClip clip, float volume = 1, float pitch = 1)
     {
-        if (!oneShot)
+        if (!root || oneShots.Count < OneShotSources)
         {
-            oneShot = NewSource();
+            oneShots.Add(NewSource());
         }
-        oneShot.volume = muteOneShots ? 0 : volume;
-        return oneShot;
+        SFX sfx = oneShots[nextOneShot % oneShots.Count];
+        nextOneShot++;
+        sfx.source.clip = clip;
+        sfx.source.pitch = pitch;
+        sfx.source.loop = false;
+        sfx.Fade(volume, volume, 0, false);
+        if (!muteOneShots)
+        {
+            sfx.source.Play();
+        }
+        return sfx.source;
     }
 
-    public static void PlayLoop(AudioClip clip, string channel, float startVolume, float endVolume, float fadeDuration = 0, bool loop = true)
+    /// <summary>
+    /// Plays the clip on the channel, starting it again only when it is not already playing there,
+    /// and fades the channel's volume from startVolume to endVolume over fadeDuration seconds. A
+    /// null clip keeps what plays and stops it at the end of the fade.
+    /// </summary>
+    public static void PlayLoop(AudioClip clip, string channel, float startVolume, float endVolume, float fadeDuration = 1, bool loop = true)
     {
-        AudioSource source;
-        if (!channels.TryGetValue(channel, out source) || !source)
+        SFX sfx;
+        if (!root || !channels.TryGetValue(channel, out sfx))
         {
-            source = NewSource();
-            channels[channel] = source;
+            sfx = NewSource();
+            channels[channel] = sfx;
         }
-        // A null clip fades the channel out.
-        source.volume = clip == null ? 0 : endVolume;
+        if (clip != null && (sfx.source.clip != clip || !sfx.source.isPlaying))
+        {
+            sfx.source.clip = clip;
+            sfx.source.loop = loop;
+            sfx.source.Play();
+        }
+        sfx.Fade(startVolume, endVolume, fadeDuration, clip == null);
     }
 
-    public static void StopAllSounds(float fade = 0, Action onStopped = null)
+    /// <summary>
+    /// Fades every source but the exception out over fade seconds and stops it.
+    /// </summary>
+    public static void StopAllSounds(float fade = 0, AudioSource exception = null)
     {
-        foreach (AudioSource source in channels.Values)
+        foreach (SFX sfx in All())
         {
-            if (source)
+            if (sfx.source != exception)
             {
-                source.volume = 0;
+                sfx.Fade(sfx.source.volume, 0, fade, true);
             }
         }
-        onStopped?.Invoke();
     }
 }

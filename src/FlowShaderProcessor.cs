@@ -21,8 +21,11 @@ public class FlowShaderProcessor : MonoBehaviour
         }
     }
 
+    /// <summary>
+    /// Wipes what the flow layers have drawn (on respawn). Their images live on the GPU, which the
+    /// engine stand-in does not simulate, so no state is left here to clear.
+    /// </summary>
     public static void ClearAllFlowLayers()
     {
-        throw new NotImplementedException("Pause menu and settings");
     }
 }

@@ -1,7 +1,9 @@
-using System;
 using UnityEngine;
 
-public class Totem : BoxObject
+/// <summary>
+/// A totem the player collects by touching it; the HUD counts the collected ones of the level.
+/// </summary>
+public class Totem : BoxObject, ICollidesWith<Player>
 {
     public bool collected;
 
@@ -10,8 +12,24 @@ public class Totem : BoxObject
         PlayObject.Collide<T, Totem>(other, this);
     }
 
+    public void CollisionAction(Player other)
+    {
+        if (!collected)
+        {
+            Collect();
+        }
+    }
+
+    /// <summary>
+    /// Marks the totem collected and hides it; it stays registered so the level's count holds.
+    /// </summary>
     public void Collect()
     {
-        throw new NotImplementedException("Level flow and save slots");
+        collected = true;
+        foreach (SpriteRenderer sprite in GetComponentsInChildren<SpriteRenderer>())
+        {
+            sprite.enabled = false;
+        }
+        Debug.Log("Totem collected: " + name);
     }
 }

@@ -19,10 +19,14 @@ public static class HostRunner
         public double x, y, vx, vy;
         public bool hasPlayer;
         public string grounded, killed, paused, sel, hud;
+        // The fields after hud, by name (anim, surface, cloaking, checkpoint, cam, ...).
+        public Dictionary<string, string> fields = new Dictionary<string, string>();
     }
 
     static readonly Regex TraceLine = new Regex(
-        @"^trace frame=(\d+) scene=(\S*) pos=(\S+) vel=(\S+) grounded=(\S+) killed=(\S+) paused=(\S+) sel=(.*) hud=(.*)$");
+        @"^trace frame=(\d+) scene=(\S*) pos=(\S+) vel=(\S+) grounded=(\S+) killed=(\S+) paused=(\S+) sel=(.*?) hud=(.*?)((?: [a-z]+=.*)?)$");
+    // A field's value runs to the next " name=" (texts may hold spaces).
+    static readonly Regex Field = new Regex(@" ([a-z]+)=(.*?)(?= [a-z]+=|$)");
 
     /// <summary>The output lines of `host args... --data &lt;fresh temp folder&gt;`; throws if it fails.</summary>
     public static List<string> Run(params string[] args)
@@ -83,6 +87,8 @@ public static class HostRunner
                 hud = m.Groups[9].Value
             };
             t.hasPlayer = Pair(m.Groups[3].Value, out t.x, out t.y) & Pair(m.Groups[4].Value, out t.vx, out t.vy);
+            foreach (Match f in Field.Matches(m.Groups[10].Value))
+                t.fields[f.Groups[1].Value] = f.Groups[2].Value;
             traces.Add(t);
         }
         return traces;

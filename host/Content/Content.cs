@@ -18,7 +18,11 @@ namespace Host
         {
             Levels.Clear();
             TestLevel.Register();
+            MovementLevel.Register();
+            PlayerRig.Register();
             LevelAssets.Register();
+            Hub.Register();
+            FlowLevels.Register();
             Persistent.Register();
             Management.Register();
         }

@@ -1,3 +1,6 @@
+using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
@@ -8,9 +11,13 @@ namespace Host
     /// <summary>
     /// Resources/DontDestroyOnLoadObjects: the persistent objects that DDObjectChecker.CheckDDOL
     /// clones once. GameManagementLoader (read off the template itself) names the management scene;
-    /// MenuInputManager sits on the root, the EventSystem with MenuInputModuleUpdater and DDCanvas
-    /// below it. DDCanvas holds PauseMenuSettings and the option controls that UserSettings finds by
-    /// path under DDCanvas/PauseMenu/Menu/Options.
+    /// MenuInputManager and SoundEffects (the named sounds) sit on the root, the EventSystem with
+    /// MenuInputModuleUpdater and DDCanvas below it. DDCanvas/PauseMenu holds PauseMenu and PauseMenuSettings, the HUD, the level info of
+    /// the pause menu, and the menu: the main page (its Options button), the options with the save
+    /// slots first (rows cloned from the SaveSlot prefab, the last row starts a new game) and the
+    /// option controls that UserSettings finds by path, and the yes/no dialog.
+    /// DDCanvas_LevelInfoPanel holds the doors' info panel (LevelInfoPanel) and the Leaderboard that
+    /// the panel updates.
     /// </summary>
     static class Persistent
     {
@@ -24,6 +31,10 @@ namespace Host
             GameObject root = new GameObject("DontDestroyOnLoadObjects");
             root.AddComponent<GameManagementLoader>().gameManagement = Content.SceneRef(Management.Name);
             root.AddComponent<MenuInputManager>();
+            // The sounds the game plays by name, as placeholder clips.
+            SoundEffects sounds = root.AddComponent<SoundEffects>();
+            sounds.soundsName = new List<string> { "LevelEnter", "FootStep1", "FootStep2" };
+            sounds.sounds = sounds.soundsName.Select(name => new AudioClip { name = name }).ToList();
 
             GameObject events = Content.Child(root, "EventSystem");
             events.AddComponent<EventSystem>();
@@ -33,8 +44,29 @@ namespace Host
             Content.Child(canvas, "Overlay");
             GameObject pause = Content.Child(canvas, "PauseMenu");
             pause.AddComponent<PauseMenuSettings>();
+            PauseMenu menu = pause.AddComponent<PauseMenu>();
 
-            GameObject options = Content.Child(pause, "Menu/Options");
+            foreach (string text in new[] { "Time", "Score", "Totems" })
+                Content.Child(pause, "HUD/HUDInfoDisplay/" + text).AddComponent<Text>();
+            GameObject info = Content.Child(pause, "LevelInfoContainer");
+            menu.levelInfoContainer = info.transform;
+            foreach (string text in new[] { "InfoDisplay/Time", "InfoDisplay/Score", "LevelName", "Totems" })
+                Content.Child(info, text).AddComponent<Text>();
+            menu.totemCounter = Content.Child(info, "Totems");
+            menu.overlay = Content.Child(pause, "Overlay");
+
+            GameObject pages = Content.Child(pause, "Menu");
+            menu.selectionController = pages.AddComponent<UIMenu>();
+            menu.mainMenu = Content.Child(pages, "Main");
+            menu.mainMenu.AddComponent<FlagCategorizer>();
+            Item<Button>(menu.mainMenu, "Options", 0, 0).onClick.AddPersistentListener(menu, "SwitchToOptions");
+
+            GameObject options = Content.Child(pages, "Options");
+            menu.optionsMenu = options;
+            GameObject saves = Content.Child(options, "SavesGroup/Options");
+            saves.AddComponent<UISavesController>().savePrefab = SaveSlot();
+            Item<Button>(saves, "NewGame", 0, -300).onClick.AddPersistentListener(menu, "ResetSave");
+
             Control<Toggle>(options, "VideoGroup/Options/Bloom");
             Control<Toggle>(options, "VideoGroup/Options/FullScreen");
             // Its values are the screen resolutions, filled in by PauseMenuSettings.Awake.
@@ -54,12 +86,85 @@ namespace Host
                 Control<Toggle>(options, "AssistModeGroup/Options/Assists/" + assist);
             Control<UISelectorInt>(options, "AssistModeGroup/Options/Assists/ExtraHits");
             Control<Slider>(options, "AssistModeGroup/Options/Assists/GameSpeed");
+
+            GameObject dialog = Content.Child(pages, "Confirm");
+            ConfirmationMenu confirm = menu.confirm = dialog.AddComponent<ConfirmationMenu>();
+            SetPrivate(confirm, "HeaderText", Content.Child(dialog, "Header").AddComponent<Text>());
+            SetPrivate(confirm, "QuestionText", Content.Child(dialog, "Question").AddComponent<Text>());
+            confirm.YesBtn = Item<Button>(dialog, "Yes", 0, 0);
+            confirm.NoBtn = Item<Button>(dialog, "No", 200, 0);
+            ((Button)confirm.YesBtn).onClick.AddPersistentListener(confirm, "Confirm", true);
+            ((Button)confirm.NoBtn).onClick.AddPersistentListener(confirm, "Confirm", false);
+
+            BuildLevelInfoPanel(Content.Child(root, "DDCanvas_LevelInfoPanel"));
             return root;
+        }
+
+        /// <summary>
+        /// The doors' info panel (inactive until a door shows it) with its texts and the button hints
+        /// of each peripheral, and the Leaderboard beside it, hidden under a CanvasGroup.
+        /// </summary>
+        static void BuildLevelInfoPanel(GameObject canvas)
+        {
+            canvas.AddComponent<CanvasGroup>();
+            GameObject panel = Content.Child(canvas, "LevelInfoPanel");
+            foreach (string text in new[] { "InfoDisplay/Time", "InfoDisplay/Score", "InfoDisplay/Requirements", "LevelName" })
+                Content.Child(panel, "LevelInfoContainer/" + text).AddComponent<Text>();
+            LevelInfoPanel info = panel.AddComponent<LevelInfoPanel>();
+            info.panelImage = Content.Child(panel, "Background").AddComponent<Image>();
+            info.highscorePanels = new GameObject[0];
+            info.keyboardButtons = Buttons(panel, "Keyboard");
+            info.xboxButtons = Buttons(panel, "XBox");
+            info.ps4Buttons = Buttons(panel, "PS4");
+
+            GameObject board = Content.Child(canvas, "Leaderboard");
+            board.AddComponent<RectTransform>();
+            LeaderBoard leaderboard = board.AddComponent<LeaderBoard>();
+            leaderboard.levelName = Content.Child(board, "LevelName").AddComponent<Text>();
+            leaderboard.loadingTop10 = Content.Child(board, "LoadingTop10");
+            leaderboard.loadingClose5 = Content.Child(board, "LoadingClose5");
+        }
+
+        static GameObject Buttons(GameObject panel, string peripheral)
+        {
+            GameObject buttons = Content.Child(panel, peripheral);
+            Content.Child(buttons, "Enter/text");
+            Content.Child(buttons, "Enter/replay");
+            Content.Child(buttons, "Leaderboard/Panel").AddComponent<RectTransform>();
+            return buttons;
+        }
+
+        /// <summary>
+        /// The prefab of a save-slot row (UISaveFileElement: Name, Load, Delete), an asset apart
+        /// from the persistent objects.
+        /// </summary>
+        static GameObject SaveSlot()
+        {
+            GameObject slot = new GameObject("SaveSlot");
+            slot.AddComponent<RectTransform>();
+            slot.AddComponent<UISaveFileElement>();
+            Content.Child(slot, "Name").AddComponent<Text>();
+            Item<Button>(slot, "Load", 0, 0);
+            Item<Button>(slot, "Delete", 200, 0);
+            return slot;
+        }
+
+        /// <summary>A menu item with its rectangle at a local position (navigation goes by positions).</summary>
+        static T Item<T>(GameObject parent, string name, float x, float y) where T : Component
+        {
+            GameObject go = Content.Child(parent, name);
+            go.AddComponent<RectTransform>().localPosition = new Vector3(x, y, 0);
+            return go.AddComponent<T>();
         }
 
         static T Control<T>(GameObject options, string path) where T : Component
         {
             return Content.Child(options, path).AddComponent<T>();
+        }
+
+        static void SetPrivate(object target, string field, object value)
+        {
+            target.GetType().GetField(field, BindingFlags.NonPublic | BindingFlags.Instance).SetValue(target, value);
         }
     }
 }

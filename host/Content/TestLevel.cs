@@ -50,7 +50,49 @@ namespace Host
             AddPolygon(polygons, layer, "Ground", Ground);
             AddPolygon(polygons, layer, "Ceiling", Ceiling);
 
-            new GameObject("Player").AddComponent<Player>();
+            new GameObject("Player").AddComponent<GeometryBody>();
+        }
+
+        /// <summary>
+        /// The body of the geometry job: a Player without its movement, modules or level start, moved
+        /// by PhysicsObject's arrow-key test movement (16 units a step; up or down overrides sideways)
+        /// and meeting surfaces with PhysicsObject's default hooks.
+        /// </summary>
+        class GeometryBody : Player
+        {
+            protected override void OnStart()
+            {
+                hitbox = new Rectangle(Position, 16, 64);
+            }
+
+            protected override void BehaviorUpdate()
+            {
+                if (UnityEngine.Input.GetKey(KeyCode.LeftArrow))
+                    Velocity = new Coord(-16, 0);
+                else if (UnityEngine.Input.GetKey(KeyCode.RightArrow))
+                    Velocity = new Coord(16, 0);
+                if (UnityEngine.Input.GetKey(KeyCode.UpArrow))
+                    Velocity = new Coord(0, 16);
+                else if (UnityEngine.Input.GetKey(KeyCode.DownArrow))
+                    Velocity = new Coord(0, -16);
+            }
+
+            protected override void PostPhysicsUpdate()
+            {
+            }
+
+            // PhysicsObject's defaults, in place of the bird's.
+            protected override bool ConserveMomentum(Vector previous, Vector current) => true;
+
+            protected override bool OnOffEdge(double t, double frame) => false;
+
+            protected override void OnLand(Vector previous, Vector current, Coord originalVelocity)
+            {
+            }
+
+            protected override void PickContact(List<Vector> multi, ref Vector def)
+            {
+            }
         }
 
         /// <summary>

@@ -79,8 +79,14 @@ namespace UnityEngine {
       return o;
     }
 
+    // A serialised array or list is never null after deserialisation: a null one comes out empty.
     static void CopyFields(object src, object dst, Type type, Dictionary<object, object> map, int depth) {
-      foreach (var f in Fields(type)) if (TryCopy(f.GetValue(src), map, depth, out var v)) f.SetValue(dst, v);
+      foreach (var f in Fields(type)) {
+        var value = f.GetValue(src);
+        if (value == null && f.FieldType.IsArray) value = Array.CreateInstance(f.FieldType.GetElementType(), 0);
+        else if (value == null && f.FieldType.IsGenericType && f.FieldType.GetGenericTypeDefinition() == typeof(List<>)) value = Activator.CreateInstance(f.FieldType);
+        if (TryCopy(value, map, depth, out var v)) f.SetValue(dst, v);
+      }
     }
 
     static FieldInfo[] Fields(Type type) {

@@ -170,8 +170,10 @@ namespace UnityEngine {
       foreach (var k in tr.kids) { k.go.Collect(list, inactive, one); if (one && list.Count > 0) return; }
     }
     public T GetComponentInChildren<T>() => GetComponentInChildren<T>(false);
+    // The object it is called on is always searched; includeInactive decides which children are.
     public T GetComponentInChildren<T>(bool includeInactive) {
       var l = new List<T>(1);
+      foreach (var c in comps) if (c is T t) return t;
       if (includeInactive || activeInHierarchy) Collect(l, includeInactive, true);
       return l.Count > 0 ? l[0] : default;
     }
@@ -187,7 +189,8 @@ namespace UnityEngine {
       return default;
     }
 
-    // An active object by name, or by path "A/B/C" that may begin below a root ("/A/B" begins at a root).
+    // An active object by name, or by path "A/B/C" that may begin below a root ("/A/B" begins at a root);
+    // below the path's first object, which must be active, the path goes on through inactive children too.
     public static GameObject Find(string name) {
       bool fromRoot = name.StartsWith("/");
       var parts = name.Trim('/').Split('/');
@@ -204,7 +207,7 @@ namespace UnityEngine {
     static GameObject Descend(GameObject g, string[] parts, int i) {
       if (i == parts.Length) return g;
       foreach (var k in g.tr.kids)
-        if (k.go.active && k.go.name == parts[i]) { var r = Descend(k.go, parts, i + 1); if (r != null) return r; }
+        if (k.go.name == parts[i]) { var r = Descend(k.go, parts, i + 1); if (r != null) return r; }
       return null;
     }
 

@@ -100,7 +100,12 @@ namespace UnityEngine {
   }
 
   public class AudioListener : Behaviour { }
-  public class AudioSource : Behaviour { public float volume { get; set; } = 1; public int timeSamples { get; set; } }
+  public class AudioSource : Behaviour {
+    public float volume { get; set; } = 1; public int timeSamples { get; set; }
+    public AudioClip clip { get; set; } public float pitch { get; set; } = 1; public bool loop { get; set; }
+    public bool isPlaying { get; private set; }
+    public void Play() { isPlaying = true; } public void Stop() { isPlaying = false; }
+  }
   public class ParticleSystem : Component { public bool IsAlive() => false; }
   public class Collider2D : Behaviour { }
   public class PolygonCollider2D : Collider2D { public Vector2[] points { get; set; } = new Vector2[0]; public Vector2[] GetPath(int i) => points; }

@@ -1,0 +1,201 @@
+using System;
+using System.Collections.Generic;
+using System.Diagnostics;
+using System.Globalization;
+using System.IO;
+using System.Linq;
+using System.Text.RegularExpressions;
+using ValviRio.KingsBird.Save;
+using Xunit;
+
+/// <summary>
+/// The level flow through the host, started from the management scene as the README shows:
+/// host/keys/flow.keys leaves the hub Forest_0_Grove through the door of Forest_1_Canopy, collects
+/// three of its four spirit birds and its totem, finishes it, comes back to the hub at that door and
+/// goes on into the hub Forest_3_Summit; host/keys/flow-saves.keys then starts again with the same
+/// data folder and uses the save slots of the pause menu.
+/// </summary>
+public class LevelFlowJobTests : IClassFixture<LevelFlowJobTests.FlowRun>
+{
+    public class Trace
+    {
+        public int frame;
+        public string scene, hud, panel;
+        public double x, y, fade;
+    }
+
+    /// <summary>The flow run, once for the class, with its data folder (and the save test's copy).</summary>
+    public class FlowRun : IDisposable
+    {
+        public readonly string Data = Path.Combine(Path.GetTempPath(), "flow-" + Guid.NewGuid().ToString("N"));
+        public readonly List<string> Lines;
+
+        public FlowRun()
+        {
+            Lines = Run(Data, Host.Management.Name, KeysFile("flow.keys"), "--trace", "1");
+        }
+
+        public void Dispose()
+        {
+            foreach (string dir in new[] { Data, Data + "-saves" })
+                if (Directory.Exists(dir))
+                    Directory.Delete(dir, true);
+        }
+    }
+
+    static readonly Regex TraceLine = new Regex(@"^trace frame=(\d+) scene=(\S*) pos=(\S+) .* hud=(\S*) .* fade=(\S+) panel=(\S*)$");
+
+    readonly FlowRun flow;
+
+    public LevelFlowJobTests(FlowRun flow)
+    {
+        this.flow = flow;
+    }
+
+    static string KeysFile(string name)
+    {
+        string dir = AppContext.BaseDirectory;
+        while (!Directory.Exists(Path.Combine(dir, "host", "keys")))
+            dir = Path.GetDirectoryName(dir);
+        return Path.Combine(dir, "host", "keys", name);
+    }
+
+    /// <summary>The output lines of the host run with the given data folder, which is kept.</summary>
+    static List<string> Run(string data, params string[] args)
+    {
+        var start = new ProcessStartInfo("dotnet") { RedirectStandardOutput = true, UseShellExecute = false };
+        start.ArgumentList.Add("exec");
+        start.ArgumentList.Add(typeof(Host.Program).Assembly.Location);
+        foreach (string a in args.Concat(new[] { "--data", data }))
+            start.ArgumentList.Add(a);
+        using (Process process = Process.Start(start))
+        {
+            List<string> lines = process.StandardOutput.ReadToEnd().Split('\n').Select(l => l.TrimEnd('\r')).ToList();
+            process.WaitForExit();
+            Assert.Equal(0, process.ExitCode);
+            return lines;
+        }
+    }
+
+    static List<Trace> Traces(IEnumerable<string> lines)
+    {
+        var traces = new List<Trace>();
+        foreach (string line in lines)
+        {
+            Match m = TraceLine.Match(line);
+            if (!m.Success || m.Groups[3].Value == "-")
+                continue;
+            string[] pos = m.Groups[3].Value.Trim('(', ')').Split(',');
+            traces.Add(new Trace {
+                frame = int.Parse(m.Groups[1].Value),
+                scene = m.Groups[2].Value,
+                x = double.Parse(pos[0], CultureInfo.InvariantCulture),
+                y = double.Parse(pos[1], CultureInfo.InvariantCulture),
+                hud = m.Groups[4].Value,
+                fade = m.Groups[5].Value == "-" ? double.NaN : double.Parse(m.Groups[5].Value, CultureInfo.InvariantCulture),
+                panel = m.Groups[6].Value
+            });
+        }
+        return traces;
+    }
+
+    /// <summary>The stretches of traces in one scene, in order.</summary>
+    static List<List<Trace>> Visits(List<Trace> traces)
+    {
+        var visits = new List<List<Trace>>();
+        foreach (Trace t in traces)
+        {
+            if (visits.Count == 0 || visits.Last()[0].scene != t.scene)
+                visits.Add(new List<Trace>());
+            visits.Last().Add(t);
+        }
+        return visits;
+    }
+
+    static PlayerPip.PlayerDat ReadSave(string data, string name)
+    {
+        Assert.True(ISaveExtentions.LoadWithBinaryFormatterAbsolute(Path.Combine(data, name + ".sav"), out PlayerPip.PlayerDat save));
+        return save;
+    }
+
+    static PlayerPip.LevelData Level(PlayerPip.PlayerDat save, string scene)
+    {
+        return save.PlayerData.perLevelData[Host.Content.SceneRef(scene)];
+    }
+
+    [Fact]
+    public void BirdLeavesTheHubThroughADoorFinishesTheLevelAndComesBackToThatDoorWithTheFade()
+    {
+        List<List<Trace>> visits = Visits(Traces(flow.Lines));
+
+        Assert.Equal(new[] { Host.Hub.Grove, Host.FlowLevels.Canopy, Host.Hub.Grove, Host.Hub.Summit }, visits.Select(v => v[0].scene));
+        // Each scene fades in from black; the bird appears at the start point, then at the doors it
+        // came through.
+        foreach (List<Trace> visit in visits)
+        {
+            Assert.True(visit[0].fade > 0.5, visit[0].scene + " starts dark");
+            Assert.Contains(visit, t => t.fade == 0);
+        }
+        Assert.Equal(-512, visits[0][0].x);
+        Assert.Equal(-512, visits[1][0].x);
+        Assert.Equal(-128, visits[2][0].x);
+        Assert.Equal(0, visits[3][0].x);
+        Assert.Contains(visits[2], t => t.x == -128 && t.y == 32);
+        // Each way out fades to black before the next scene comes.
+        foreach (List<Trace> visit in visits.Take(3))
+            Assert.True(visit.Last().fade >= 0.9, visit[0].scene + " fades out");
+
+        Assert.Contains("Log: Leave Grove through ToCanopy for Forest_1_Canopy", flow.Lines);
+        Assert.Contains("Log: Leave Canopy through ToGrove for Forest_0_Grove", flow.Lines);
+        Assert.Contains("Log: Leave Grove through ToSummit for Forest_3_Summit", flow.Lines);
+        // The level's exit stops for its results until Confirm.
+        List<Trace> results = visits[1].Where(t => t.panel.EndsWith("|Canopy")).ToList();
+        Assert.True(results.Count > 60);
+    }
+
+    [Fact]
+    public void CollectedBirdsAndTheTotemCountOnTheHudAndTheBestBirdCountIsSaved()
+    {
+        List<List<Trace>> visits = Visits(Traces(flow.Lines));
+        List<string> huds = visits[1].Select(t => t.hud).Where(h => h != "-").Select(h => h.Substring(h.IndexOf('|'))).Distinct().ToList();
+
+        Assert.Equal(new[] { "|0/4|0/1", "|1/4|0/1", "|2/4|0/1", "|3/4|0/1", "|3/4|1/1" }, huds);
+        Assert.Equal(3, flow.Lines.Count(l => l.StartsWith("Log: Spirit bird collected")));
+        Assert.Contains("Log: Totem collected: Totem", flow.Lines);
+        // The results (time and birds), then the same on the hub door's panel as the level's saved
+        // best, where the first visit showed none.
+        string results = visits[1].Select(t => t.panel).Last(p => p != "-");
+        Assert.Matches(@"^\d\d:\d\d:\d\d\d\|3/4\|Canopy$", results);
+        Assert.Contains(visits[0], t => t.panel == "--:--.---|0/4|Canopy");
+        Assert.Contains(visits[2], t => t.panel == results);
+
+        PlayerPip.LevelData canopy = Level(ReadSave(flow.Data, "Save_0"), Host.FlowLevels.Canopy);
+        Assert.True(canopy.completed);
+        Assert.Equal(3, canopy.collectibirds);
+        Assert.True(canopy.completionTime > 0);
+    }
+
+    [Fact]
+    public void ProgressIsReadBackOnTheNextStartAndSlotsAreMadeLoadedAndDeleted()
+    {
+        PlayerPip.PlayerDat saved = ReadSave(flow.Data, "Save_0");
+        Assert.Equal(Host.Hub.Summit, saved.PlayerData.savedResume.Item1.Name);
+
+        string data = flow.Data + "-saves";
+        Directory.CreateDirectory(data);
+        foreach (string file in Directory.GetFiles(flow.Data))
+            File.Copy(file, Path.Combine(data, Path.GetFileName(file)));
+        List<string> lines = Run(data, Host.Management.Name, KeysFile("flow-saves.keys"), "--trace", "1");
+        List<List<Trace>> visits = Visits(Traces(lines));
+
+        // The saved hub; the new game's first hub, where the Summit door is locked again; the loaded
+        // slot's hub.
+        Assert.Equal(new[] { Host.Hub.Summit, Host.Hub.Grove, Host.Hub.Summit }, visits.Select(v => v[0].scene));
+        Assert.Equal(1, lines.Count(l => l == "Log: Door locked: SummitDoor (SubHub to Summit)"));
+        Assert.Contains(visits[1], t => t.panel == "-LOCKED-");
+        // The new game's slot was deleted at the end; the first one kept its progress.
+        Assert.False(File.Exists(Path.Combine(data, "Save_1.sav")));
+        Assert.True(Level(ReadSave(data, "Save_0"), Host.FlowLevels.Canopy).completed);
+        Assert.Contains(lines, l => l.Contains("sel=Delete"));
+    }
+}

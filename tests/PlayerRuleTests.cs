@@ -1,0 +1,133 @@
+using System;
+using System.IO;
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+/// <summary>
+/// The rules the death and respawn job rests on, in the host's movement level run in this process
+/// (the host's own start, then frame by frame): which checkpoint the bird keeps, the Reset key, and
+/// ClearOnLoadCheckpoint objects going on a reload or restart. Checkpoint A (priority 0) spawns
+/// the bird at (-128, 32), B (priority 1) at (768, 32); the start point drops it at (-512, 64).
+/// </summary>
+[Collection("Engine")]
+public class PlayerRuleTests : IClassFixture<PlayerRuleTests.Level>
+{
+    /// <summary>The level, loaded once and played 60 frames so the bird stands at its start.</summary>
+    public class Level : IDisposable
+    {
+        readonly string data = Path.Combine(Path.GetTempPath(), "player-rules-" + Guid.NewGuid().ToString("N"));
+
+        public Level()
+        {
+            Assert.Equal(0, Host.Program.Main(new[] { Host.MovementLevel.Name, "--frames", "60", "--data", data }));
+        }
+
+        public void Dispose()
+        {
+            Directory.Delete(data, true);
+        }
+    }
+
+    static readonly Coord SpawnA = new Coord(-128, 32), SpawnB = new Coord(768, 32);
+
+    static Player Bird => MasterController.GetPlayer();
+
+    static void Frames(int count)
+    {
+        for (int i = 0; i < count; i++)
+            EngineHost.Frame();
+    }
+
+    /// <summary>Every checkpoint open and unlit, the bird at the start with none.</summary>
+    static void Restart()
+    {
+        Checkpoint.FullResetCheckpoints(Bird);
+        Frames(3);
+    }
+
+    static void Touch(string checkpoint)
+    {
+        Bird.Teleport(checkpoint == "A" ? SpawnA : SpawnB, Coord.Zero);
+        Frames(3);
+    }
+
+    static void AssertAt(Coord expected)
+    {
+        Assert.Equal(expected.x, Bird.Position.x, 3);
+        Assert.Equal(expected.y, Bird.Position.y, 3);
+    }
+
+    [Theory]
+    [InlineData("A", null, "A")]
+    [InlineData("A", "B", "B")]     // a higher priority replaces a lower one
+    [InlineData("B", "A", "B")]     // and closes it: touching it again changes nothing
+    public void BirdKeepsTheCheckpointOfHighestPriorityLitAndComesBackThere(string first, string second, string kept)
+    {
+        Restart();
+        Touch(first);
+        if (second != null)
+            Touch(second);
+        Assert.Equal(kept, Bird.Checkpoint.name);
+
+        Bird.Teleport(new Coord(448, -100));    // in the pit
+        Frames(3);
+        Assert.True(Bird.Killed);
+        Frames(100);
+        Assert.False(Bird.Killed);
+        AssertAt(kept == "A" ? SpawnA : SpawnB);
+    }
+
+    [Theory]
+    [InlineData("B", true, 768)]        // back at the checkpoint at once
+    [InlineData("B", false, 1000)]      // not while the checkpoint reset is taken away
+    [InlineData(null, true, -512)]      // without a checkpoint the level starts again, at its start
+    public void ResetKeyReloadsTheCheckpointOrRestartsTheLevel(string checkpoint, bool available, double x)
+    {
+        Restart();
+        if (checkpoint != null)
+            Touch(checkpoint);
+        Bird.Teleport(new Coord(1000, 32), Coord.Zero);
+        Frames(30);
+        Bird.CheckpointResetAvailable = available;
+        int frames = Bird.framesInLevel;
+
+        // The pause menu's "restart from checkpoint" forces the key down.
+        MasterController.GetInput().SetForcible(InputManager.Key.Reset, true);
+        Frames(6);
+
+        Assert.Equal(x, Bird.Position.x, 3);
+        Assert.False(MasterController.GetInput().IsPressed(InputManager.Key.Reset));
+        Assert.Equal(checkpoint, Bird.Checkpoint != null ? Bird.Checkpoint.name : null);
+        if (checkpoint == null)
+            Assert.True(Bird.framesInLevel < frames);
+    }
+
+    [Theory]
+    [InlineData("load", true)]
+    [InlineData("restart", true)]
+    [InlineData("save", false)]
+    public void ClearOnLoadCheckpointObjectsGoWhenACheckpointIsLoadedOrTheLevelRestarts(string what, bool cleared)
+    {
+        Restart();
+        ClearOnLoadCheckpoint debris = new GameObject("Debris").AddComponent<ClearOnLoadCheckpoint>();
+        Assert.Contains(debris, MasterController.GetObjects().GetObjects<ClearOnLoadCheckpoint>());
+
+        switch (what)
+        {
+            case "load":
+                Checkpoint.LoadCheckpoints(Bird);
+                break;
+            case "restart":
+                Checkpoint.FullResetCheckpoints(Bird);
+                break;
+            case "save":
+                Touch("A");
+                break;
+        }
+        Frames(1);
+
+        Assert.Equal(cleared, debris == null);
+        Assert.Equal(!cleared, MasterController.GetObjects().GetObjects<ClearOnLoadCheckpoint>().Contains(debris));
+    }
+}
