@@ -66,9 +66,11 @@ namespace Host
 
             Content.Register();
 
-            SceneManager.sceneLoaded += MakePersistentObjects;
+            // The title scene's DemoInput.Start makes the persistent objects and loads the management
+            // scene; a run that starts at another scene does the same first (for the management
+            // scene itself the second load is a no-op).
+            DDObjectChecker.CheckDDOL();
             SceneManager.LoadScene(scene, LoadSceneMode.Single);
-            // As the editor opens a level with the management scene beside it (a no-op for that scene itself).
             LevelManager.LoadManagement();
 
             // The keys held in each frame; past the end of the script none are held.
@@ -87,16 +89,6 @@ namespace Host
                     Console.WriteLine(TraceLine());
             }
             return 0;
-        }
-
-        /// <summary>
-        /// The title scene, which comes first in the game, makes the persistent objects in its
-        /// DemoInput.Start; for a scene started directly the host makes them once it has loaded.
-        /// </summary>
-        static void MakePersistentObjects(Scene scene, LoadSceneMode mode)
-        {
-            SceneManager.sceneLoaded -= MakePersistentObjects;
-            DDObjectChecker.CheckDDOL();
         }
 
         /// <summary>
@@ -128,22 +120,10 @@ namespace Host
                 " panel=" + Panel();
         }
 
-        /// <summary>
-        /// The player's fields, or "-" when there is no player or the member's behaviour has not
-        /// been written yet.
-        /// </summary>
+        /// <summary>A field of the player, or "-" when there is no player.</summary>
         static string Show(Func<object> field)
         {
-            if (MasterController.GetPlayer() == null)
-                return "-";
-            try
-            {
-                return field().ToString();
-            }
-            catch (NotImplementedException)
-            {
-                return "-";
-            }
+            return MasterController.GetPlayer() != null ? field().ToString() : "-";
         }
 
         static string Pair(Coord c)

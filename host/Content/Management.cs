@@ -24,9 +24,6 @@ namespace Host
 
         static void Build()
         {
-            // The title makes the persistent objects before it loads this scene.
-            DDObjectChecker.CheckDDOL();
-
             GameObject levels = new GameObject("LevelManager");
             levels.AddComponent<LevelManager>();
 

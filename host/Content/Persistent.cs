@@ -33,7 +33,7 @@ namespace Host
             root.AddComponent<MenuInputManager>();
             // The sounds the game plays by name, as placeholder clips.
             SoundEffects sounds = root.AddComponent<SoundEffects>();
-            sounds.soundsName = new List<string> { "LevelEnter", "FootStep1", "FootStep2" };
+            sounds.soundsName = new List<string> { "LevelEnter", "FootStep1", "FootStep2", "FootSlide" };
             sounds.sounds = sounds.soundsName.Select(name => new AudioClip { name = name }).ToList();
 
             GameObject events = Content.Child(root, "EventSystem");

@@ -89,8 +89,8 @@ namespace UnityEngine {
 
     internal static void PlaceRoot(GameObject g) {
       if (g.template) return;
-      var s = Building ?? SceneManager.active;
-      if (s != null) { s.roots.Add(g); g.home = s; }
+      var s = Building ?? SceneManager.active ?? SceneManager.Untitled();
+      s.roots.Add(g); g.home = s;
     }
 
     static void Wake(Component c) {

@@ -127,6 +127,13 @@ namespace UnityEngine.SceneManagement {
       try { sceneUnloaded?.Invoke(new Scene(s)); } catch (Exception e) { Engine.LogException(e); }
     }
 
+    // The empty scene the engine holds before any scene is loaded; a Single load unloads it.
+    internal static SceneData Untitled() {
+      active = new SceneData { name = "", path = "", buildIndex = -1, loaded = true, valid = true };
+      scenes.Add(active);
+      return active;
+    }
+
     // DontDestroyOnLoad: a root object moves to the scene of that name, which is never unloaded.
     internal static void DontDestroy(Object o) {
       var g = o as GameObject ?? (o as Component)?.go;
