@@ -1,13 +1,28 @@
 using System;
+using UnityEngine;
 
 /// <summary>
 /// Entry point of the leaderboard back end.
 /// </summary>
 public static class ScoreManager
 {
+    // Separates the fields of a score's extra data (player name, replay, version); the replay text
+    // uses newlines, ':', ',' and '|', so none of those can.
+    private const string Delimiter = "~";
+
+    private static readonly ILeaderboardController controller = new GameJoltController();
+
+    /// <summary>
+    /// A stable id for this install: the guest name its scores are kept under.
+    /// </summary>
     public static string GetLeaderboardID()
     {
-        throw new NotImplementedException("Leaderboards and replays");
+        if (!PlayerPrefs.HasKey("LeaderboardID"))
+        {
+            PlayerPrefs.SetString("LeaderboardID", Guid.NewGuid().ToString("N"));
+            PlayerPrefs.Save();
+        }
+        return PlayerPrefs.GetString("LeaderboardID");
     }
 
     public static string GetPlayerName(string extraData)
@@ -45,8 +60,16 @@ public static class ScoreManager
         throw new NotImplementedException("Leaderboards and replays");
     }
 
+    /// <summary>
+    /// Submits the finished run to the table: its frames and time text, with the player's name, the
+    /// run's input (its replay) and the leaderboard version in the extra data.
+    /// </summary>
     public static void SaveScore(int tableId, bool hundredPercent, SceneNode node)
     {
-        throw new NotImplementedException("Leaderboards and replays");
+        Player player = MasterController.GetPlayer();
+        ReplayData replay = new ReplayData();
+        MasterController.GetInput().SetBuffers(ref replay.buttonBuffers, ref replay.axisBuffers);
+        string extraData = Environment.UserName + Delimiter + replay.BuffersToString() + Delimiter + VersionNumberDisplay.VersionLeaderboard;
+        controller.SaveRecord(tableId, GetLeaderboardID(), player.framesInLevel, Utils.FormatFrameTime(player.framesInLevel), extraData);
     }
 }

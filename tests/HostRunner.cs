@@ -28,10 +28,36 @@ public static class HostRunner
     // A field's value runs to the next " name=" (texts may hold spaces).
     static readonly Regex Field = new Regex(@" ([a-z]+)=(.*?)(?= [a-z]+=|$)");
 
+    /// <summary>A keys script of host/keys, found above the test's folder.</summary>
+    public static string Keys(string name)
+    {
+        for (var dir = new DirectoryInfo(AppContext.BaseDirectory); dir != null; dir = dir.Parent)
+        {
+            string path = Path.Combine(dir.FullName, "host", "keys", name);
+            if (File.Exists(path))
+                return path;
+        }
+        throw new FileNotFoundException(name);
+    }
+
     /// <summary>The output lines of `host args... --data &lt;fresh temp folder&gt;`; throws if it fails.</summary>
     public static List<string> Run(params string[] args)
     {
         string data = Path.Combine(Path.GetTempPath(), "host-data-" + Guid.NewGuid().ToString("N"));
+        try
+        {
+            return RunIn(data, args);
+        }
+        finally
+        {
+            if (Directory.Exists(data))
+                Directory.Delete(data, true);
+        }
+    }
+
+    /// <summary>The output lines of `host args... --data data`, a folder that is kept; throws if it fails.</summary>
+    public static List<string> RunIn(string data, params string[] args)
+    {
         var start = new ProcessStartInfo("dotnet") {
             RedirectStandardOutput = true,
             RedirectStandardError = true,
@@ -43,29 +69,21 @@ public static class HostRunner
             start.ArgumentList.Add(a);
         start.ArgumentList.Add("--data");
         start.ArgumentList.Add(data);
-        try
+        using (Process process = Process.Start(start))
         {
-            using (Process process = Process.Start(start))
+            var lines = new List<string>();
+            process.OutputDataReceived += (s, e) => { if (e.Data != null) lock (lines) lines.Add(e.Data); };
+            process.BeginOutputReadLine();
+            string errors = process.StandardError.ReadToEnd();
+            if (!process.WaitForExit(300000))
             {
-                var lines = new List<string>();
-                process.OutputDataReceived += (s, e) => { if (e.Data != null) lock (lines) lines.Add(e.Data); };
-                process.BeginOutputReadLine();
-                string errors = process.StandardError.ReadToEnd();
-                if (!process.WaitForExit(300000))
-                {
-                    process.Kill(true);
-                    throw new TimeoutException("host did not finish: " + string.Join(" ", args));
-                }
-                process.WaitForExit();
-                if (process.ExitCode != 0)
-                    throw new Exception($"host exited with {process.ExitCode}:\n{errors}\n{string.Join("\n", lines.TakeLast(20))}");
-                return lines;
+                process.Kill(true);
+                throw new TimeoutException("host did not finish: " + string.Join(" ", args));
             }
-        }
-        finally
-        {
-            if (Directory.Exists(data))
-                Directory.Delete(data, true);
+            process.WaitForExit();
+            if (process.ExitCode != 0)
+                throw new Exception($"host exited with {process.ExitCode}:\n{errors}\n{string.Join("\n", lines.TakeLast(20))}");
+            return lines;
         }
     }
 

@@ -1,10 +1,8 @@
 using System;
 using System.Collections.Generic;
-using System.Diagnostics;
 using System.Globalization;
 using System.IO;
 using System.Linq;
-using System.Text.RegularExpressions;
 using ValviRio.KingsBird.Save;
 using Xunit;
 
@@ -17,13 +15,6 @@ using Xunit;
 /// </summary>
 public class LevelFlowJobTests : IClassFixture<LevelFlowJobTests.FlowRun>
 {
-    public class Trace
-    {
-        public int frame;
-        public string scene, hud, panel;
-        public double x, y, fade;
-    }
-
     /// <summary>The flow run, once for the class, with its data folder (and the save test's copy).</summary>
     public class FlowRun : IDisposable
     {
@@ -32,7 +23,7 @@ public class LevelFlowJobTests : IClassFixture<LevelFlowJobTests.FlowRun>
 
         public FlowRun()
         {
-            Lines = Run(Data, Host.Management.Name, KeysFile("flow.keys"), "--trace", "1");
+            Lines = HostRunner.RunIn(Data, Host.Management.Name, HostRunner.Keys("flow.keys"), "--trace", "1");
         }
 
         public void Dispose()
@@ -43,8 +34,6 @@ public class LevelFlowJobTests : IClassFixture<LevelFlowJobTests.FlowRun>
         }
     }
 
-    static readonly Regex TraceLine = new Regex(@"^trace frame=(\d+) scene=(\S*) pos=(\S+) .* hud=(\S*) .* fade=(\S+) panel=(\S*)$");
-
     readonly FlowRun flow;
 
     public LevelFlowJobTests(FlowRun flow)
@@ -52,61 +41,30 @@ public class LevelFlowJobTests : IClassFixture<LevelFlowJobTests.FlowRun>
         this.flow = flow;
     }
 
-    static string KeysFile(string name)
+    /// <summary>The traces with the bird.</summary>
+    static List<HostRunner.Trace> Traces(IEnumerable<string> lines)
     {
-        string dir = AppContext.BaseDirectory;
-        while (!Directory.Exists(Path.Combine(dir, "host", "keys")))
-            dir = Path.GetDirectoryName(dir);
-        return Path.Combine(dir, "host", "keys", name);
+        return HostRunner.Traces(lines).Where(t => t.hasPlayer).ToList();
     }
 
-    /// <summary>The output lines of the host run with the given data folder, which is kept.</summary>
-    static List<string> Run(string data, params string[] args)
+    static double Fade(HostRunner.Trace t)
     {
-        var start = new ProcessStartInfo("dotnet") { RedirectStandardOutput = true, UseShellExecute = false };
-        start.ArgumentList.Add("exec");
-        start.ArgumentList.Add(typeof(Host.Program).Assembly.Location);
-        foreach (string a in args.Concat(new[] { "--data", data }))
-            start.ArgumentList.Add(a);
-        using (Process process = Process.Start(start))
-        {
-            List<string> lines = process.StandardOutput.ReadToEnd().Split('\n').Select(l => l.TrimEnd('\r')).ToList();
-            process.WaitForExit();
-            Assert.Equal(0, process.ExitCode);
-            return lines;
-        }
+        return t.fields["fade"] == "-" ? double.NaN : double.Parse(t.fields["fade"], CultureInfo.InvariantCulture);
     }
 
-    static List<Trace> Traces(IEnumerable<string> lines)
+    static string Panel(HostRunner.Trace t)
     {
-        var traces = new List<Trace>();
-        foreach (string line in lines)
-        {
-            Match m = TraceLine.Match(line);
-            if (!m.Success || m.Groups[3].Value == "-")
-                continue;
-            string[] pos = m.Groups[3].Value.Trim('(', ')').Split(',');
-            traces.Add(new Trace {
-                frame = int.Parse(m.Groups[1].Value),
-                scene = m.Groups[2].Value,
-                x = double.Parse(pos[0], CultureInfo.InvariantCulture),
-                y = double.Parse(pos[1], CultureInfo.InvariantCulture),
-                hud = m.Groups[4].Value,
-                fade = m.Groups[5].Value == "-" ? double.NaN : double.Parse(m.Groups[5].Value, CultureInfo.InvariantCulture),
-                panel = m.Groups[6].Value
-            });
-        }
-        return traces;
+        return t.fields["panel"];
     }
 
     /// <summary>The stretches of traces in one scene, in order.</summary>
-    static List<List<Trace>> Visits(List<Trace> traces)
+    static List<List<HostRunner.Trace>> Visits(List<HostRunner.Trace> traces)
     {
-        var visits = new List<List<Trace>>();
-        foreach (Trace t in traces)
+        var visits = new List<List<HostRunner.Trace>>();
+        foreach (HostRunner.Trace t in traces)
         {
             if (visits.Count == 0 || visits.Last()[0].scene != t.scene)
-                visits.Add(new List<Trace>());
+                visits.Add(new List<HostRunner.Trace>());
             visits.Last().Add(t);
         }
         return visits;
@@ -126,15 +84,15 @@ public class LevelFlowJobTests : IClassFixture<LevelFlowJobTests.FlowRun>
     [Fact]
     public void BirdLeavesTheHubThroughADoorFinishesTheLevelAndComesBackToThatDoorWithTheFade()
     {
-        List<List<Trace>> visits = Visits(Traces(flow.Lines));
+        List<List<HostRunner.Trace>> visits = Visits(Traces(flow.Lines));
 
         Assert.Equal(new[] { Host.Hub.Grove, Host.FlowLevels.Canopy, Host.Hub.Grove, Host.Hub.Summit }, visits.Select(v => v[0].scene));
         // Each scene fades in from black; the bird appears at the start point, then at the doors it
         // came through.
-        foreach (List<Trace> visit in visits)
+        foreach (List<HostRunner.Trace> visit in visits)
         {
-            Assert.True(visit[0].fade > 0.5, visit[0].scene + " starts dark");
-            Assert.Contains(visit, t => t.fade == 0);
+            Assert.True(Fade(visit[0]) > 0.5, visit[0].scene + " starts dark");
+            Assert.Contains(visit, t => Fade(t) == 0);
         }
         Assert.Equal(-512, visits[0][0].x);
         Assert.Equal(-512, visits[1][0].x);
@@ -142,21 +100,22 @@ public class LevelFlowJobTests : IClassFixture<LevelFlowJobTests.FlowRun>
         Assert.Equal(0, visits[3][0].x);
         Assert.Contains(visits[2], t => t.x == -128 && t.y == 32);
         // Each way out fades to black before the next scene comes.
-        foreach (List<Trace> visit in visits.Take(3))
-            Assert.True(visit.Last().fade >= 0.9, visit[0].scene + " fades out");
+        foreach (List<HostRunner.Trace> visit in visits.Take(3))
+            Assert.True(Fade(visit.Last()) >= 0.9, visit[0].scene + " fades out");
 
         Assert.Contains("Log: Leave Grove through ToCanopy for Forest_1_Canopy", flow.Lines);
         Assert.Contains("Log: Leave Canopy through ToGrove for Forest_0_Grove", flow.Lines);
         Assert.Contains("Log: Leave Grove through ToSummit for Forest_3_Summit", flow.Lines);
+        Assert.DoesNotContain(flow.Lines, l => l.StartsWith("Error: NotImplementedException"));
         // The level's exit stops for its results until Confirm.
-        List<Trace> results = visits[1].Where(t => t.panel.EndsWith("|Canopy")).ToList();
+        List<HostRunner.Trace> results = visits[1].Where(t => Panel(t).EndsWith("|Canopy")).ToList();
         Assert.True(results.Count > 60);
     }
 
     [Fact]
     public void CollectedBirdsAndTheTotemCountOnTheHudAndTheBestBirdCountIsSaved()
     {
-        List<List<Trace>> visits = Visits(Traces(flow.Lines));
+        List<List<HostRunner.Trace>> visits = Visits(Traces(flow.Lines));
         List<string> huds = visits[1].Select(t => t.hud).Where(h => h != "-").Select(h => h.Substring(h.IndexOf('|'))).Distinct().ToList();
 
         Assert.Equal(new[] { "|0/4|0/1", "|1/4|0/1", "|2/4|0/1", "|3/4|0/1", "|3/4|1/1" }, huds);
@@ -164,10 +123,10 @@ public class LevelFlowJobTests : IClassFixture<LevelFlowJobTests.FlowRun>
         Assert.Contains("Log: Totem collected: Totem", flow.Lines);
         // The results (time and birds), then the same on the hub door's panel as the level's saved
         // best, where the first visit showed none.
-        string results = visits[1].Select(t => t.panel).Last(p => p != "-");
+        string results = visits[1].Select(Panel).Last(p => p != "-");
         Assert.Matches(@"^\d\d:\d\d:\d\d\d\|3/4\|Canopy$", results);
-        Assert.Contains(visits[0], t => t.panel == "--:--.---|0/4|Canopy");
-        Assert.Contains(visits[2], t => t.panel == results);
+        Assert.Contains(visits[0], t => Panel(t) == "--:--.---|0/4|Canopy");
+        Assert.Contains(visits[2], t => Panel(t) == results);
 
         PlayerPip.LevelData canopy = Level(ReadSave(flow.Data, "Save_0"), Host.FlowLevels.Canopy);
         Assert.True(canopy.completed);
@@ -185,14 +144,14 @@ public class LevelFlowJobTests : IClassFixture<LevelFlowJobTests.FlowRun>
         Directory.CreateDirectory(data);
         foreach (string file in Directory.GetFiles(flow.Data))
             File.Copy(file, Path.Combine(data, Path.GetFileName(file)));
-        List<string> lines = Run(data, Host.Management.Name, KeysFile("flow-saves.keys"), "--trace", "1");
-        List<List<Trace>> visits = Visits(Traces(lines));
+        List<string> lines = HostRunner.RunIn(data, Host.Management.Name, HostRunner.Keys("flow-saves.keys"), "--trace", "1");
+        List<List<HostRunner.Trace>> visits = Visits(Traces(lines));
 
         // The saved hub; the new game's first hub, where the Summit door is locked again; the loaded
         // slot's hub.
         Assert.Equal(new[] { Host.Hub.Summit, Host.Hub.Grove, Host.Hub.Summit }, visits.Select(v => v[0].scene));
         Assert.Equal(1, lines.Count(l => l == "Log: Door locked: SummitDoor (SubHub to Summit)"));
-        Assert.Contains(visits[1], t => t.panel == "-LOCKED-");
+        Assert.Contains(visits[1], t => Panel(t) == "-LOCKED-");
         // The new game's slot was deleted at the end; the first one kept its progress.
         Assert.False(File.Exists(Path.Combine(data, "Save_1.sav")));
         Assert.True(Level(ReadSave(data, "Save_0"), Host.FlowLevels.Canopy).completed);

@@ -1,68 +1,41 @@
 using System;
-using System.IO;
 using System.Linq;
 using Xunit;
 
 /// <summary>
-/// The geometry job through the host's level: the arrow keys move the body (PhysicsObject's default
-/// movement) and the collision code stops it against the ground, the walls and the ceiling of the
-/// room, and carries it up the slope, never through a surface.
+/// The geometry job through the host's level and host/keys/geometry.keys: the bird comes to rest
+/// on the ground, under the ceiling and against the walls of the room, runs along the slope, and
+/// never passes through a surface. The bird (16 x 64) stands on the ground at y = -64.
 /// </summary>
 public class LevelGeometryJobTests
 {
     const double Eps = 1e-3;
 
-    // Each stretch of frames: the keys held and where the body rests at its end (null: not checked).
-    static readonly (int frames, string keys, double? x, double? y)[] Moves = {
-        (10, "", null, null),
-        (20, "DownArrow", 0, -64),        // onto the ground
-        (60, "RightArrow", 312, null),    // along the ground, up the slope, against the wall
-        (40, "UpArrow", 312, 128),        // up the wall, against the ceiling
-        (80, "LeftArrow", -312, 128),     // along the ceiling, against the left wall
-        (40, "DownArrow", -312, -64),     // down the left wall onto the ground
-        (9, "RightArrow", null, null),
-        (30, "UpArrow", null, 128),       // against the ceiling in the open
-    };
-
-    // The lowest centre height the body can have at x: on the ground, or with its lower right
+    // The lowest centre height the bird can have at x: on the ground, or with its lower right
     // corner on the slope from (128,-96) up to the wall at (320,0).
     static double Floor(double x) => Math.Max(-64, -64 + (x - 120) / 2);
 
-    [Fact]
-    public void BodyRestsAgainstGroundWallsAndCeilingAndNeverPassesThrough()
-    {
-        string script = Path.GetTempFileName();
-        File.WriteAllLines(script, Moves.Select(m => m.frames + " " + m.keys));
-        var traces = HostRunner.Traces(HostRunner.Run(Host.TestLevel.Name, script, "--trace", "1"));
-        File.Delete(script);
+    static bool Resting(HostRunner.Trace t, string surface) =>
+        t.grounded == "True" && t.fields["surface"] == surface && t.vx == 0 && t.vy == 0;
 
-        var played = traces.Where(t => t.hasPlayer).ToList();
-        Assert.NotEmpty(played);
-        foreach (var t in played)
+    [Fact]
+    public void BirdRestsAgainstGroundWallsAndCeilingAndRunsAlongTheSlope()
+    {
+        var lines = HostRunner.Run(Host.TestLevel.Name, HostRunner.Keys("geometry.keys"), "--trace", "1");
+        // Only the level's first frame logs an error (LevelInfoDisplay.Awake, the game's own path).
+        Assert.True(lines.Count(l => l.StartsWith("Error:")) <= 1, string.Join("\n", lines.Where(l => l.StartsWith("Error:"))));
+        var traces = HostRunner.Traces(lines).Where(t => t.hasPlayer).ToList();
+        Assert.NotEmpty(traces);
+        foreach (var t in traces)
         {
             Assert.InRange(t.x, -312 - Eps, 312 + Eps);
-            Assert.InRange(t.y, Floor(t.x) - Eps, 128 + Eps);
+            Assert.InRange(t.y, Floor(t.x) - Eps, 64 + Eps);
         }
 
-        int end = 0;
-        foreach (var move in Moves)
-        {
-            end += move.frames;
-            var t = traces.Single(r => r.frame == end);
-            if (move.x.HasValue || move.y.HasValue)
-            {
-                Assert.True(t.vx == 0 && t.vy == 0, $"frame {end}: still moving ({t.vx},{t.vy}) at ({t.x},{t.y})");
-                Assert.Equal("True", t.grounded);
-            }
-            if (move.x.HasValue)
-                Assert.Equal(move.x.Value, t.x, Eps);
-            if (move.y.HasValue)
-                Assert.Equal(move.y.Value, t.y, Eps);
-        }
-        // The last move stopped in the open, away from both walls.
-        Assert.InRange(traces.Single(r => r.frame == end).x, -300, 300);
-
-        // On the way right the body climbs the slope, resting on it and moving along it.
-        Assert.Contains(played, t => t.x > 130 && t.x < 300 && Math.Abs(t.y - Floor(t.x)) < Eps && t.vx > 0 && t.vy > 0);
+        Assert.Contains(traces, t => Resting(t, "Ground") && Math.Abs(t.y + 64) < Eps);
+        Assert.Contains(traces, t => Resting(t, "Ceiling") && Math.Abs(t.y - 64) < Eps);
+        Assert.Contains(traces, t => Resting(t, "Right") && Math.Abs(t.x - 312) < Eps);
+        Assert.Contains(traces, t => Resting(t, "Left") && Math.Abs(t.x + 312) < Eps);
+        Assert.Contains(traces, t => t.grounded == "True" && t.x > 130 && t.x < 300 && Math.Abs(t.y - Floor(t.x)) < Eps && t.vx > 0 && t.vy > 0);
     }
 }

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Globalization;
-using System.IO;
 using System.Linq;
 using Xunit;
 
@@ -15,21 +14,9 @@ public class PlayerJobTests
 {
     const double Eps = 1e-3;
 
-    /// <summary>A keys script of host/keys, found above the test's folder.</summary>
-    static string Keys(string name)
-    {
-        for (var dir = new DirectoryInfo(AppContext.BaseDirectory); dir != null; dir = dir.Parent)
-        {
-            string path = Path.Combine(dir.FullName, "host", "keys", name);
-            if (File.Exists(path))
-                return path;
-        }
-        throw new FileNotFoundException(name);
-    }
-
     static List<HostRunner.Trace> Run(string keys)
     {
-        var traces = HostRunner.Traces(HostRunner.Run(Host.MovementLevel.Name, Keys(keys), "--trace", "1"));
+        var traces = HostRunner.Traces(HostRunner.Run(Host.MovementLevel.Name, HostRunner.Keys(keys), "--trace", "1"));
         Assert.NotEmpty(traces);
         return traces.Where(t => t.hasPlayer).ToList();
     }

@@ -4,9 +4,10 @@ using UnityEngine;
 namespace Host
 {
     /// <summary>
-    /// A level for the geometry job: a closed room around the player's start at the origin, with
-    /// flat ground, a slope rising into the right wall, a wall on each side and a ceiling. Inside it
-    /// the player's 16 x 64 body can reach x from -312 to 312 and y from -64 to 128.
+    /// A level for the geometry job: a closed room around the start at the origin, with flat
+    /// ground, a slope rising into the right wall, a wall on each side and a ceiling low enough for
+    /// the bird's jump. Inside it the bird (16 x 64) can reach x from -312 to 312 and y from -64
+    /// to 64. The exit, which a level needs and which goes on touch, sits inside the left wall.
     /// </summary>
     public static class TestLevel
     {
@@ -20,7 +21,7 @@ namespace Host
             new Vector2(320, 256), new Vector2(384, 256), new Vector2(384, -192)       // right wall
         };
         static readonly Vector2[] Ceiling = {
-            new Vector2(-352, 160), new Vector2(-352, 224), new Vector2(352, 224), new Vector2(352, 160)
+            new Vector2(-352, 96), new Vector2(-352, 160), new Vector2(352, 160), new Vector2(352, 96)
         };
 
         public static void Register()
@@ -33,12 +34,6 @@ namespace Host
         {
             new GameObject("Controller").AddComponent<EditorManager>();
 
-            // The main camera carries the FadeLoader that EditorManager.CheckRequiredObjects hands the fade image to.
-            GameObject camera = new GameObject("Main Camera");
-            camera.tag = "MainCamera";
-            camera.AddComponent<Camera>();
-            Content.Child(camera, "FadeLoader").AddComponent<FadeLoader>();
-
             GameObject layers = new GameObject("LayerManager");
             layers.AddComponent<LayerManager>();
             GameObject playerLayer = Content.Child(layers, Layer.PLAYER_LAYER);
@@ -50,49 +45,15 @@ namespace Host
             AddPolygon(polygons, layer, "Ground", Ground);
             AddPolygon(polygons, layer, "Ceiling", Ceiling);
 
-            new GameObject("Player").AddComponent<GeometryBody>();
-        }
+            PlayerRig.Build(new Vector2(0, -32));
+            new GameObject("Start").AddComponent<StartPoint>().transform.position = new Vector2(0, -96);
 
-        /// <summary>
-        /// The body of the geometry job: a Player without its movement, modules or level start, moved
-        /// by PhysicsObject's arrow-key test movement (16 units a step; up or down overrides sideways)
-        /// and meeting surfaces with PhysicsObject's default hooks.
-        /// </summary>
-        class GeometryBody : Player
-        {
-            protected override void OnStart()
-            {
-                hitbox = new Rectangle(Position, 16, 64);
-            }
-
-            protected override void BehaviorUpdate()
-            {
-                if (UnityEngine.Input.GetKey(KeyCode.LeftArrow))
-                    Velocity = new Coord(-16, 0);
-                else if (UnityEngine.Input.GetKey(KeyCode.RightArrow))
-                    Velocity = new Coord(16, 0);
-                if (UnityEngine.Input.GetKey(KeyCode.UpArrow))
-                    Velocity = new Coord(0, 16);
-                else if (UnityEngine.Input.GetKey(KeyCode.DownArrow))
-                    Velocity = new Coord(0, -16);
-            }
-
-            protected override void PostPhysicsUpdate()
-            {
-            }
-
-            // PhysicsObject's defaults, in place of the bird's.
-            protected override bool ConserveMomentum(Vector previous, Vector current) => true;
-
-            protected override bool OnOffEdge(double t, double frame) => false;
-
-            protected override void OnLand(Vector previous, Vector current, Coord originalVelocity)
-            {
-            }
-
-            protected override void PickContact(List<Vector> multi, ref Vector def)
-            {
-            }
+            GameObject door = new GameObject("Exit");
+            door.AddComponent<EndDoor>();
+            GameObject point = Content.Child(door, "ExitPoint");
+            point.transform.position = new Vector2(-352, -64);
+            point.transform.localScale = new Vector3(32, 64, 1);
+            point.AddComponent<EndPoint>().nextLevel = Content.SceneRef(MovementLevel.Name);
         }
 
         /// <summary>

@@ -1,13 +1,22 @@
-// Stand-in for the GameJolt client API: the score calls that src/GameJoltController.cs makes.
+// Stand-in for the GameJolt client API: the score calls that src/GameJoltController.cs makes, over
+// score tables kept in memory.
 using System;
+using System.Collections.Generic;
 
 namespace GameJolt.API
 {
     public static class Scores
     {
+        static readonly Dictionary<int, List<Objects.Score>> tables = new Dictionary<int, List<Objects.Score>>();
+
         public static void Add(int value, string text, string guestName, int table, string extra, Action<bool> callback)
         {
-            throw new NotImplementedException("Leaderboards and replays");
+            if (!tables.ContainsKey(table))
+            {
+                tables[table] = new List<Objects.Score>();
+            }
+            tables[table].Add(new Objects.Score { Value = value, Text = text, Extra = extra, Guest = guestName });
+            callback(true);
         }
 
         public static void Get(Action<Objects.Score[]> callback, int table, int limit, bool currentUserOnly)
@@ -46,5 +55,7 @@ namespace GameJolt.API.Objects
         public string Text { get; set; }
 
         public string Extra { get; set; }
+
+        internal string Guest { get; set; }
     }
 }

@@ -1,12 +1,15 @@
-using System;
-
 namespace ValviRio.KingsBird.Achievements
 {
     public static class Achievements
     {
+        private static readonly IAchievementHandler handler = new LocalAchievementHandler();
+
+        /// <summary>
+        /// True when the platform took the achievement and holds it as set.
+        /// </summary>
         public static bool Trigger(EAchievement achievement)
         {
-            throw new NotImplementedException("Cutscenes, ending, credits");
+            return handler.IsReady && handler.Trigger(achievement) && handler.IsSet(achievement);
         }
     }
 }
