@@ -48,6 +48,42 @@ namespace Host
         }
 
         /// <summary>
+        /// What every level holds: the root Controller (EditorManager) and a LayerManager whose
+        /// PlayerLayer has the given solid outlines (clockwise, y up, on the 16-unit grid that
+        /// SaveManager.CheckVectorAlign asks for) as polygons. A level file also holds the layer's
+        /// collision vectors, made from the outlines by the level editor; SaveManager.LoadPolygonVectors,
+        /// the editor's conversion, makes them here.
+        /// </summary>
+        public static void Geometry(params (string name, Vector2[] outline)[] outlines)
+        {
+            new GameObject("Controller").AddComponent<EditorManager>();
+
+            GameObject layers = new GameObject("LayerManager");
+            layers.AddComponent<LayerManager>();
+            GameObject playerLayer = Child(layers, Layer.PLAYER_LAYER);
+            Child(playerLayer, "Art");
+            Layer layer = playerLayer.AddComponent<Layer>();
+            layer.parallaxDepth = Layer.PLAYER_DEPTH;
+            layer.vectors = new Vector.VectorManager();
+            foreach (var (name, outline) in outlines)
+            {
+                GameObject go = Child(playerLayer, "Polygons/" + name);
+                go.tag = Polygon.TAG;
+                go.AddComponent<Polygon>().vectors = new List<Vector>();
+                go.AddComponent<PolygonCollider2D>().points = outline;
+                SaveManager.LoadPolygonVectors(go.transform, layer);
+            }
+        }
+
+        /// <summary>A box object: its box is the transform's position and scale.</summary>
+        public static T Box<T>(GameObject go, float x, float y, float width, float height) where T : Component
+        {
+            go.transform.position = new Vector2(x, y);
+            go.transform.localScale = new Vector3(width, height, 1);
+            return go.AddComponent<T>();
+        }
+
+        /// <summary>
         /// A SceneReference as a scene file stores it: its name and path fields are private and
         /// filled by deserialisation, so they are set the same way here.
         /// </summary>

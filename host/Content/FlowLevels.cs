@@ -1,4 +1,3 @@
-using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
 
@@ -43,7 +42,7 @@ namespace Host
             Bird(birds, "Bird2", 0, 48);
             Bird(birds, "Bird3", 256, 48);
             Bird(birds, "Bird4", 768, 448);
-            WithSprite(Box<Totem>(new GameObject("Totem"), 512, 32, 32, 64).gameObject);
+            WithSprite(Content.Box<Totem>(new GameObject("Totem"), 512, 32, 32, 64).gameObject);
             Door("Exit", "ToGrove", Exit.x, Hub.Grove);
         }
 
@@ -60,20 +59,7 @@ namespace Host
         /// </summary>
         public static void Room()
         {
-            new GameObject("Controller").AddComponent<EditorManager>();
-
-            GameObject layers = new GameObject("LayerManager");
-            layers.AddComponent<LayerManager>();
-            GameObject playerLayer = Content.Child(layers, Layer.PLAYER_LAYER);
-            Content.Child(playerLayer, "Art");
-            Layer layer = playerLayer.AddComponent<Layer>();
-            layer.parallaxDepth = Layer.PLAYER_DEPTH;
-            layer.vectors = new Vector.VectorManager();
-            GameObject ground = Content.Child(playerLayer, "Polygons/Ground");
-            ground.tag = Polygon.TAG;
-            ground.AddComponent<Polygon>().vectors = new List<Vector>();
-            ground.AddComponent<PolygonCollider2D>().points = Ground;
-            SaveManager.LoadPolygonVectors(ground.transform, layer);
+            Content.Geometry(("Ground", Ground));
 
             PlayerRig.Build(Start + new Vector2(0, 64));
             GameObject canvas = new GameObject("Canvas");
@@ -90,25 +76,17 @@ namespace Host
             GameObject go = new GameObject(door);
             go.transform.position = new Vector2(x, 0);
             go.AddComponent<EndDoor>();
-            EndPoint end = Box<EndPoint>(Content.Child(go, point), x, 64, 64, 128);
+            EndPoint end = Content.Box<EndPoint>(Content.Child(go, point), x, 64, 64, 128);
             end.nextLevel = Content.SceneRef(scene);
             return end;
         }
 
         static void Bird(GameObject parent, string name, float x, float y)
         {
-            Box<Collectibird>(Content.Child(parent, name), x, y, 32, 32);
+            Content.Box<Collectibird>(Content.Child(parent, name), x, y, 32, 32);
             GameObject sprite = Content.Child(parent, name + "/Sprite");
             sprite.AddComponent<SpriteRenderer>().sharedMaterial = new Material((Shader)null) { name = "SpiritBird" };
             sprite.AddComponent<SpiritBirdAnimator>();
-        }
-
-        /// <summary>A box object: its box is the transform's position and scale.</summary>
-        static T Box<T>(GameObject go, float x, float y, float width, float height) where T : Component
-        {
-            go.transform.position = new Vector2(x, y);
-            go.transform.localScale = new Vector3(width, height, 1);
-            return go.AddComponent<T>();
         }
 
         static GameObject WithSprite(GameObject go)

@@ -1,4 +1,3 @@
-using System.Collections.Generic;
 using UnityEngine;
 
 namespace Host
@@ -14,7 +13,7 @@ namespace Host
     {
         public const string Name = "Kingdom_Test_Movement";
 
-        // Solid outlines, clockwise (y up), on the 16-unit grid.
+        // Solid outlines (Content.Geometry).
         static readonly Vector2[] Ground = {
             new Vector2(-768, -576), new Vector2(-768, 768), new Vector2(-704, 768),   // left wall
             new Vector2(-704, 0), new Vector2(320, 0),                                 // ground to the pit
@@ -46,18 +45,7 @@ namespace Host
 
         static void Build()
         {
-            new GameObject("Controller").AddComponent<EditorManager>();
-
-            GameObject layers = new GameObject("LayerManager");
-            layers.AddComponent<LayerManager>();
-            GameObject playerLayer = Content.Child(layers, Layer.PLAYER_LAYER);
-            Content.Child(playerLayer, "Art");
-            Layer layer = playerLayer.AddComponent<Layer>();
-            layer.parallaxDepth = Layer.PLAYER_DEPTH;
-            layer.vectors = new Vector.VectorManager();
-            GameObject polygons = Content.Child(playerLayer, "Polygons");
-            AddPolygon(polygons, layer, "Ground", Ground);
-            AddPolygon(polygons, layer, "Ceiling", Ceiling);
+            Content.Geometry(("Ground", Ground), ("Ceiling", Ceiling));
 
             PlayerRig.Build(new Vector2(-512, 64));
             new GameObject("Start").AddComponent<StartPoint>().transform.position = new Vector2(-512, 0);
@@ -66,10 +54,10 @@ namespace Host
             AddCheckpoint(checkpoints, "A", -128, 0);
             AddCheckpoint(checkpoints, "B", 768, 1);
 
-            Box<DeathZone>(new GameObject("Pit"), 448, -256, 256, 384);
+            Content.Box<DeathZone>(new GameObject("Pit"), 448, -256, 256, 384);
 
             GameObject zones = new GameObject("CameraZones");
-            CameraZone top = Box<CameraZone>(Content.Child(zones, "Top"), 1328, 960, 544, 640);
+            CameraZone top = Content.Box<CameraZone>(Content.Child(zones, "Top"), 1328, 960, 544, 640);
             // Every point of the zone maps onto its centre: the camera holds still there.
             top.multiplier = Coord.Zero;
             top.warmupTime = 30;
@@ -77,37 +65,16 @@ namespace Host
 
             GameObject door = new GameObject("Exit");
             door.AddComponent<EndDoor>();
-            EndPoint exit = Box<EndPoint>(Content.Child(door, "ExitPoint"), 1536, 672, 32, 64);
+            EndPoint exit = Content.Box<EndPoint>(Content.Child(door, "ExitPoint"), 1536, 672, 32, 64);
             exit.nextLevel = Content.SceneRef(TestLevel.Name);
         }
 
         /// <summary>A checkpoint box 64 x 128 standing on the ground, spawning the bird on it.</summary>
         static void AddCheckpoint(GameObject parent, string name, float x, float priority)
         {
-            Checkpoint checkpoint = Box<Checkpoint>(Content.Child(parent, name), x, 64, 64, 128);
+            Checkpoint checkpoint = Content.Box<Checkpoint>(Content.Child(parent, name), x, 64, 64, 128);
             checkpoint.priority = priority;
             checkpoint.spawnPosition = new Coord(0, -32);
-        }
-
-        /// <summary>A box object: its box is the transform's position and scale.</summary>
-        static T Box<T>(GameObject go, float x, float y, float width, float height) where T : Component
-        {
-            go.transform.position = new Vector2(x, y);
-            go.transform.localScale = new Vector3(width, height, 1);
-            return go.AddComponent<T>();
-        }
-
-        /// <summary>
-        /// A polygon with its collider outline, and the layer's collision vectors made from it as
-        /// the level editor makes them (SaveManager.LoadPolygonVectors).
-        /// </summary>
-        static void AddPolygon(GameObject parent, Layer layer, string name, Vector2[] outline)
-        {
-            GameObject go = Content.Child(parent, name);
-            go.tag = Polygon.TAG;
-            go.AddComponent<Polygon>().vectors = new List<Vector>();
-            go.AddComponent<PolygonCollider2D>().points = outline;
-            SaveManager.LoadPolygonVectors(go.transform, layer);
         }
     }
 }

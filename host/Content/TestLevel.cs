@@ -1,4 +1,3 @@
-using System.Collections.Generic;
 using UnityEngine;
 
 namespace Host
@@ -13,7 +12,7 @@ namespace Host
     {
         public const string Name = "Kingdom_Test_Geometry";
 
-        // Solid outlines, clockwise (y up), on the 16-unit grid that SaveManager.CheckVectorAlign asks for.
+        // Solid outlines (Content.Geometry).
         static readonly Vector2[] Ground = {
             new Vector2(-384, -192), new Vector2(-384, 256), new Vector2(-320, 256),   // left wall
             new Vector2(-320, -96), new Vector2(128, -96),                             // ground
@@ -32,42 +31,15 @@ namespace Host
 
         static void Build()
         {
-            new GameObject("Controller").AddComponent<EditorManager>();
-
-            GameObject layers = new GameObject("LayerManager");
-            layers.AddComponent<LayerManager>();
-            GameObject playerLayer = Content.Child(layers, Layer.PLAYER_LAYER);
-            Content.Child(playerLayer, "Art");
-            Layer layer = playerLayer.AddComponent<Layer>();
-            layer.parallaxDepth = Layer.PLAYER_DEPTH;
-            layer.vectors = new Vector.VectorManager();
-            GameObject polygons = Content.Child(playerLayer, "Polygons");
-            AddPolygon(polygons, layer, "Ground", Ground);
-            AddPolygon(polygons, layer, "Ceiling", Ceiling);
+            Content.Geometry(("Ground", Ground), ("Ceiling", Ceiling));
 
             PlayerRig.Build(new Vector2(0, -32));
             new GameObject("Start").AddComponent<StartPoint>().transform.position = new Vector2(0, -96);
 
             GameObject door = new GameObject("Exit");
             door.AddComponent<EndDoor>();
-            GameObject point = Content.Child(door, "ExitPoint");
-            point.transform.position = new Vector2(-352, -64);
-            point.transform.localScale = new Vector3(32, 64, 1);
-            point.AddComponent<EndPoint>().nextLevel = Content.SceneRef(MovementLevel.Name);
-        }
-
-        /// <summary>
-        /// A polygon with its collider outline. A level file also holds the layer's collision
-        /// vectors, made from the outlines by the level editor; SaveManager.LoadPolygonVectors, the
-        /// editor's conversion, makes them here.
-        /// </summary>
-        static void AddPolygon(GameObject parent, Layer layer, string name, Vector2[] outline)
-        {
-            GameObject go = Content.Child(parent, name);
-            go.tag = Polygon.TAG;
-            go.AddComponent<Polygon>().vectors = new List<Vector>();
-            go.AddComponent<PolygonCollider2D>().points = outline;
-            SaveManager.LoadPolygonVectors(go.transform, layer);
+            EndPoint exit = Content.Box<EndPoint>(Content.Child(door, "ExitPoint"), -352, -64, 32, 64);
+            exit.nextLevel = Content.SceneRef(MovementLevel.Name);
         }
     }
 }
