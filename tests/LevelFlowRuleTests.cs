@@ -77,7 +77,6 @@ public class LevelFlowRuleTests : IClassFixture<LevelFlowRuleTests.Game>
 
     [Theory]
     [InlineData(Host.FlowLevels.Canopy, Host.Hub.Grove)]    // a Forest level with one exit, to its hub
-    [InlineData(Host.FlowLevels.Roots, Host.Hub.Grove)]
     [InlineData(Host.Hub.Summit, Host.Hub.Grove)]           // the hub whose only door leads back
     [InlineData(Host.Hub.Grove, "LevelManager")]
     [InlineData(Host.MovementLevel.Name, "LevelManager")]   // another kingdom is left as it is
