@@ -355,9 +355,10 @@ public class Player : PhysicsObject, ICollidesWith<DeathZone>, ICollidesWith<Dea
         }
         Velocity = up * speed;
 
-        Coord top = Contact.Start.y > Contact.End.y ? Contact.Start : Contact.End;
-        Vector over = Contact.Start.y > Contact.End.y ? Contact.Head : Contact.Tail;
-        double overAngle = Contact.Start.y > Contact.End.y ? (double)Contact.HeadAngle : (double)Contact.TailAngle;
+        bool startOnTop = Contact.Start.y > Contact.End.y;
+        Coord top = startOnTop ? Contact.Start : Contact.End;
+        Vector over = startOnTop ? Contact.Head : Contact.Tail;
+        double overAngle = startOnTop ? (double)Contact.HeadAngle : (double)Contact.TailAngle;
         bool climbing = speed > 0 && speed <= VaultSpeed && over.Exists && overAngle < 0 && Position.y + Dimensions.y * 0.5 > top.y;
         if (climbing && !IsLedgeClimbing)
         {

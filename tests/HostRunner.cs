@@ -104,7 +104,9 @@ public static class HostRunner
                 sel = m.Groups[8].Value,
                 hud = m.Groups[9].Value
             };
-            t.hasPlayer = Pair(m.Groups[3].Value, out t.x, out t.y) & Pair(m.Groups[4].Value, out t.vx, out t.vy);
+            (t.x, t.y) = Pair(m.Groups[3].Value);
+            (t.vx, t.vy) = Pair(m.Groups[4].Value);
+            t.hasPlayer = m.Groups[3].Value != "-" && m.Groups[4].Value != "-";
             foreach (Match f in Field.Matches(m.Groups[10].Value))
                 t.fields[f.Groups[1].Value] = f.Groups[2].Value;
             traces.Add(t);
@@ -112,14 +114,19 @@ public static class HostRunner
         return traces;
     }
 
-    static bool Pair(string text, out double a, out double b)
+    /// <summary>A traced "(x,y)" as numbers; NaN for "-".</summary>
+    public static (double x, double y) Pair(string text)
     {
-        a = b = double.NaN;
         if (text == "-")
-            return false;
+            return (double.NaN, double.NaN);
         string[] parts = text.Trim('(', ')').Split(',');
-        a = double.Parse(parts[0], CultureInfo.InvariantCulture);
-        b = double.Parse(parts[1], CultureInfo.InvariantCulture);
-        return true;
+        return (double.Parse(parts[0], CultureInfo.InvariantCulture), double.Parse(parts[1], CultureInfo.InvariantCulture));
+    }
+
+    /// <summary>Runs frames of the engine in this process (the in-process rule tests).</summary>
+    public static void Frames(int count)
+    {
+        for (int i = 0; i < count; i++)
+            UnityEngine.EngineHost.Frame();
     }
 }

@@ -35,12 +35,6 @@ public class LevelFlowRuleTests : IClassFixture<LevelFlowRuleTests.Game>
         this.game = game;
     }
 
-    static void Frames(int count)
-    {
-        for (int i = 0; i < count; i++)
-            EngineHost.Frame();
-    }
-
     static EndDoor Door(string name)
     {
         return GameObject.Find(name).GetComponent<EndDoor>();
@@ -64,11 +58,11 @@ public class LevelFlowRuleTests : IClassFixture<LevelFlowRuleTests.Game>
         {
             // Interact at the locked door shows it locked and leaves the bird in the hub.
             MasterController.GetPlayer().Teleport(new Coord(Host.Hub.Doors[2], 32), Coord.Zero);
-            Frames(5);
+            HostRunner.Frames(5);
             EngineHost.SetHeldKeys(new[] { KeyCode.C });
-            Frames(2);
+            HostRunner.Frames(2);
             EngineHost.SetHeldKeys(new KeyCode[0]);
-            Frames(60);
+            HostRunner.Frames(60);
             Assert.Equal(Host.Hub.Grove, SceneManager.GetActiveScene().name);
             Assert.Null(EndPoint.endOfLevelEndPoint);
             Assert.Equal("-LOCKED-", LevelInfoPanel.Singleton.transform.Find("LevelInfoContainer/LevelName").GetComponent<UnityEngine.UI.Text>().text);
@@ -107,7 +101,7 @@ public class LevelFlowRuleTests : IClassFixture<LevelFlowRuleTests.Game>
         // The save menu is rebuilt on every save; rows that go leave at the end of the frame, so the
         // new-game row settles at the next save.
         PlayerPip.Instance.Save();
-        Frames(1);
+        HostRunner.Frames(1);
         PlayerPip.Instance.Save();
         Transform menu = GameObject.Find("DDCanvas/PauseMenu/Menu/Options/SavesGroup/Options").transform;
         Assert.Equal(rows, menu.GetComponentsInChildren<UISaveFileElement>(true).Length);

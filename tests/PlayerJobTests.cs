@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.Globalization;
 using System.Linq;
 using Xunit;
 
@@ -19,12 +18,6 @@ public class PlayerJobTests
         var traces = HostRunner.Traces(HostRunner.Run(Host.MovementLevel.Name, HostRunner.Keys(keys), "--trace", "1"));
         Assert.NotEmpty(traces);
         return traces.Where(t => t.hasPlayer).ToList();
-    }
-
-    static (double x, double y) Pair(string text)
-    {
-        string[] parts = text.Trim('(', ')').Split(',');
-        return (double.Parse(parts[0], CultureInfo.InvariantCulture), double.Parse(parts[1], CultureInfo.InvariantCulture));
     }
 
     static bool On(HostRunner.Trace t, string surface) => t.grounded == "True" && t.fields["surface"] == surface;
@@ -89,7 +82,7 @@ public class PlayerJobTests
         Assert.Equal((-128.0, 32.0), (respawns[0].x, respawns[0].y));
         Assert.Equal("B", respawns[1].fields["checkpoint"]);
         Assert.Equal((768.0, 32.0), (respawns[1].x, respawns[1].y));
-        Assert.All(respawns, t => Assert.Equal((t.x, t.y), Pair(t.fields["cam"])));
+        Assert.All(respawns, t => Assert.Equal((t.x, t.y), HostRunner.Pair(t.fields["cam"])));
 
         // Between the deaths it went back through checkpoint A, which B had closed.
         int second = traces.IndexOf(respawns[0]);
@@ -104,11 +97,11 @@ public class PlayerJobTests
         // Running along the ground the camera stays near the bird.
         var running = traces.Where(t => On(t, "Ground") && t.x > -400 && t.x < 200).ToList();
         Assert.NotEmpty(running);
-        Assert.All(running, t => Assert.InRange(Pair(t.fields["cam"]).x - t.x, -150, 150));
+        Assert.All(running, t => Assert.InRange(HostRunner.Pair(t.fields["cam"]).x - t.x, -150, 150));
 
         // In the zone (x 1056..1600, y 640..1280) it moves off the bird onto the zone's centre.
         var end = traces.Last();
-        var cam = Pair(end.fields["cam"]);
+        var cam = HostRunner.Pair(end.fields["cam"]);
         Assert.True(end.y > 640 && end.x < 1300);
         Assert.InRange(cam.x, 1290, 1340);
         Assert.InRange(cam.y, 920, 970);

@@ -33,23 +33,17 @@ public class PlayerRuleTests : IClassFixture<PlayerRuleTests.Level>
 
     static Player Bird => MasterController.GetPlayer();
 
-    static void Frames(int count)
-    {
-        for (int i = 0; i < count; i++)
-            EngineHost.Frame();
-    }
-
     /// <summary>Every checkpoint open and unlit, the bird at the start with none.</summary>
     static void Restart()
     {
         Checkpoint.FullResetCheckpoints(Bird);
-        Frames(3);
+        HostRunner.Frames(3);
     }
 
     static void Touch(string checkpoint)
     {
         Bird.Teleport(checkpoint == "A" ? SpawnA : SpawnB, Coord.Zero);
-        Frames(3);
+        HostRunner.Frames(3);
     }
 
     static void AssertAt(Coord expected)
@@ -71,9 +65,9 @@ public class PlayerRuleTests : IClassFixture<PlayerRuleTests.Level>
         Assert.Equal(kept, Bird.Checkpoint.name);
 
         Bird.Teleport(new Coord(448, -100));    // in the pit
-        Frames(3);
+        HostRunner.Frames(3);
         Assert.True(Bird.Killed);
-        Frames(100);
+        HostRunner.Frames(100);
         Assert.False(Bird.Killed);
         AssertAt(kept == "A" ? SpawnA : SpawnB);
     }
@@ -88,13 +82,13 @@ public class PlayerRuleTests : IClassFixture<PlayerRuleTests.Level>
         if (checkpoint != null)
             Touch(checkpoint);
         Bird.Teleport(new Coord(1000, 32), Coord.Zero);
-        Frames(30);
+        HostRunner.Frames(30);
         Bird.CheckpointResetAvailable = available;
         int frames = Bird.framesInLevel;
 
         // The pause menu's "restart from checkpoint" forces the key down.
         MasterController.GetInput().SetForcible(InputManager.Key.Reset, true);
-        Frames(6);
+        HostRunner.Frames(6);
 
         Assert.Equal(x, Bird.Position.x, 3);
         Assert.False(MasterController.GetInput().IsPressed(InputManager.Key.Reset));
@@ -125,7 +119,7 @@ public class PlayerRuleTests : IClassFixture<PlayerRuleTests.Level>
                 Touch("A");
                 break;
         }
-        Frames(1);
+        HostRunner.Frames(1);
 
         Assert.Equal(cleared, debris == null);
         Assert.Equal(!cleared, MasterController.GetObjects().GetObjects<ClearOnLoadCheckpoint>().Contains(debris));

@@ -90,9 +90,15 @@ namespace Host
         public static SceneReference SceneRef(string name)
         {
             object reference = new SceneReference();
-            typeof(SceneReference).GetField("name", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(reference, name);
-            typeof(SceneReference).GetField("path", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(reference, ScenePath(name));
+            SetPrivate(reference, "name", name);
+            SetPrivate(reference, "path", ScenePath(name));
             return (SceneReference)reference;
+        }
+
+        /// <summary>A private serialised field, set as loading a scene or prefab file sets it.</summary>
+        public static void SetPrivate(object target, string field, object value)
+        {
+            target.GetType().GetField(field, BindingFlags.NonPublic | BindingFlags.Instance).SetValue(target, value);
         }
 
         public static string ScenePath(string name)

@@ -62,6 +62,9 @@ namespace Host
             Content.Geometry(("Ground", Ground));
 
             PlayerRig.Build(Start + new Vector2(0, 64));
+            // With a Canvas in the scene, EditorManager.CheckRequiredObjects does not clone its own and
+            // hand it to Camera.main, which, while a level loads from the management scene, is still
+            // the management camera.
             GameObject canvas = new GameObject("Canvas");
             Image fade = Content.Child(canvas, "Fader").AddComponent<Image>();
             fade.color = Color.black;

@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using System.Linq;
-using System.Reflection;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
@@ -89,8 +88,8 @@ namespace Host
 
             GameObject dialog = Content.Child(pages, "Confirm");
             ConfirmationMenu confirm = menu.confirm = dialog.AddComponent<ConfirmationMenu>();
-            SetPrivate(confirm, "HeaderText", Content.Child(dialog, "Header").AddComponent<Text>());
-            SetPrivate(confirm, "QuestionText", Content.Child(dialog, "Question").AddComponent<Text>());
+            Content.SetPrivate(confirm, "HeaderText", Content.Child(dialog, "Header").AddComponent<Text>());
+            Content.SetPrivate(confirm, "QuestionText", Content.Child(dialog, "Question").AddComponent<Text>());
             confirm.YesBtn = Item<Button>(dialog, "Yes", 0, 0);
             confirm.NoBtn = Item<Button>(dialog, "No", 200, 0);
             ((Button)confirm.YesBtn).onClick.AddPersistentListener(confirm, "Confirm", true);
@@ -160,11 +159,6 @@ namespace Host
         static T Control<T>(GameObject options, string path) where T : Component
         {
             return Content.Child(options, path).AddComponent<T>();
-        }
-
-        static void SetPrivate(object target, string field, object value)
-        {
-            target.GetType().GetField(field, BindingFlags.NonPublic | BindingFlags.Instance).SetValue(target, value);
         }
     }
 }

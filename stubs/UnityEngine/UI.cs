@@ -164,7 +164,6 @@ namespace UnityEngine.EventSystems {
     }
 
     protected virtual void Update() {
-      UpdateModules();
       foreach (BaseInputModule module in m_Modules) {
         if (module.IsActive()) {
           module.Process();
@@ -178,6 +177,12 @@ namespace UnityEngine.EventSystems {
   public abstract class BaseInputModule : UIBehaviour {
     protected EventSystem eventSystem => GetComponent<EventSystem>();
     public abstract void Process();
+
+    // A module makes itself known to its event system when it is enabled, as in the engine.
+    protected override void OnEnable() {
+      base.OnEnable();
+      eventSystem.UpdateModules();
+    }
 
     // The larger axis beyond the dead zone gives the direction.
     protected virtual AxisEventData GetAxisEventData(float x, float y, float deadZone) {
