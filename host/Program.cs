@@ -94,8 +94,8 @@ namespace Host
         /// <summary>
         /// trace frame=&lt;n&gt; scene=&lt;name&gt; pos=(x,y) vel=(x,y) grounded=&lt;b&gt; killed=&lt;b&gt; paused=&lt;b&gt; sel=&lt;name&gt; hud=&lt;texts&gt;
         /// anim=&lt;animation&gt; surface=&lt;kind&gt; cloaking=&lt;b&gt; checkpoint=&lt;name&gt; cam=(x,y)
-        /// fade=&lt;alpha of the fade image&gt; panel=&lt;texts of the doors' info panel&gt;;
-        /// "-" for what does not exist (yet).
+        /// fade=&lt;alpha of the fade image&gt; panel=&lt;texts of the doors' info panel&gt;, then the
+        /// fields of Content.TraceFields; "-" for what does not exist (yet).
         /// </summary>
         static string TraceLine()
         {
@@ -117,7 +117,8 @@ namespace Host
                 " checkpoint=" + Show(() => player.Checkpoint != null ? player.Checkpoint.name : "-") +
                 " cam=" + Show(() => camera != null ? Pair((Coord)camera.transform.position) : "-") +
                 " fade=" + (FadeLoader.fl != null && FadeLoader.fl.fader != null ? Number(FadeLoader.fl.fader.color.a) : "-") +
-                " panel=" + Panel();
+                " panel=" + Panel() +
+                string.Concat(Content.TraceFields.Select(f => " " + f.name + "=" + f.value()));
         }
 
         /// <summary>A field of the player, or "-" when there is no player.</summary>

@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using System.Reflection;
 using UnityEngine;
@@ -14,9 +15,16 @@ namespace Host
         /// <summary>The level scenes the host builds; each gets a SceneNode in the management scene.</summary>
         public static readonly List<string> Levels = new List<string>();
 
+        /// <summary>
+        /// The fields a job's content adds at the end of the trace line, in the order added: a name
+        /// of lowercase letters and the field's text ("-" where it does not apply).
+        /// </summary>
+        public static readonly List<(string name, Func<string> value)> TraceFields = new List<(string, Func<string>)>();
+
         public static void Register()
         {
             Levels.Clear();
+            TraceFields.Clear();
             TestLevel.Register();
             MovementLevel.Register();
             PlayerRig.Register();
