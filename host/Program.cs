@@ -66,12 +66,11 @@ namespace Host
 
             Content.Register();
 
-            // The title scene's DemoInput.Start makes the persistent objects and loads the management
-            // scene; a run that starts at another scene does the same first (for the management
-            // scene itself the second load is a no-op).
-            DDObjectChecker.CheckDDOL();
-            SceneManager.LoadScene(scene, LoadSceneMode.Single);
-            LevelManager.LoadManagement();
+            // A run starts as the game does, in the title scene: its DemoInput.Start makes the
+            // persistent objects and loads the management scene, and its first key starts the scene
+            // named here.
+            Title.FirstLevel = scene;
+            SceneManager.LoadScene(Title.Menu, LoadSceneMode.Single);
 
             // The keys held in each frame; past the end of the script none are held.
             var held = new List<KeyCode[]>();

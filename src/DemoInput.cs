@@ -53,6 +53,8 @@ public class DemoInput : MonoBehaviour
     private void Start()
     {
         DDObjectChecker.CheckDDOL();
+        // A level's start and every unpause turn the event system off; the title needs it on.
+        MenuInputModuleUpdater.Enabled = true;
         EventSystem.current.UpdateModules();
         LevelManager.LoadManagement();
         nextLevelsPublic = nextLevels;

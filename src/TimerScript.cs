@@ -16,7 +16,6 @@ public class TimerScript : MonoBehaviour {
         score = GameObject.Find("Scores");
         if (score != null) {
             score.SetActive(false);
-            SceneManager.sceneLoaded += OnLoad;
         }
     }
 
@@ -43,9 +42,9 @@ public class TimerScript : MonoBehaviour {
     void OnDestroy() => SceneManager.sceneLoaded -= OnLoad;
 
     void OnLoad(Scene scene, LoadSceneMode mode) {
-        if (SceneManager.GetActiveScene().name == "GDCMenu") {
+        if (scene.name == "GDCMenu") {
             score.SetActive(false);
-        } else if (SceneManager.GetActiveScene().name == "ThanksForPlaying") {
+        } else if (scene.name == "ThanksForPlaying") {
             keepTrack = false;
             if (!dontSave) {
                 Debug.Log("You got time " + timeScore);
@@ -57,7 +56,7 @@ public class TimerScript : MonoBehaviour {
 
                 TimerReader.WriteTimes(timeScore);
             }
-        } else if (SceneManager.GetActiveScene().name != "LoadingScene") {
+        } else if (scene.name != "LoadingScene") {
             keepTrack = true;
             dontSave = false;
             sent = false;

@@ -7,11 +7,11 @@ using ValviRio.KingsBird.Save;
 using Xunit;
 
 /// <summary>
-/// The level flow through the host, started from the management scene as the README shows:
-/// host/keys/flow.keys leaves the hub Forest_0_Grove through the door of Forest_1_Canopy, collects
+/// The level flow through the host, started from the title into the level tree's first scene as the
+/// README shows: host/keys/flow.keys leaves the hub Forest_0_Grove through the door of Forest_1_Canopy, collects
 /// three of its four spirit birds and its totem, finishes it, comes back to the hub at that door and
-/// goes on into the hub Forest_3_Summit; host/keys/flow-saves.keys then starts again with the same
-/// data folder and uses the save slots of the pause menu.
+/// goes on into the hub Forest_3_Summit; host/keys/flow-saves.keys then starts again in that hub with
+/// the same data folder and uses the save slots of the pause menu.
 /// </summary>
 public class LevelFlowJobTests : IClassFixture<LevelFlowJobTests.FlowRun>
 {
@@ -144,10 +144,10 @@ public class LevelFlowJobTests : IClassFixture<LevelFlowJobTests.FlowRun>
         Directory.CreateDirectory(data);
         foreach (string file in Directory.GetFiles(flow.Data))
             File.Copy(file, Path.Combine(data, Path.GetFileName(file)));
-        List<string> lines = HostRunner.RunIn(data, Host.Management.Name, HostRunner.Keys("flow-saves.keys"), "--trace", "1");
+        List<string> lines = HostRunner.RunIn(data, Host.Hub.Summit, HostRunner.Keys("flow-saves.keys"), "--trace", "1");
         List<List<HostRunner.Trace>> visits = Visits(Traces(lines));
 
-        // The saved hub; the new game's first hub, where the Summit door is locked again; the loaded
+        // The hub; the new game's first hub, where the Summit door is locked again; the loaded
         // slot's hub.
         Assert.Equal(new[] { Host.Hub.Summit, Host.Hub.Grove, Host.Hub.Summit }, visits.Select(v => v[0].scene));
         Assert.Equal(1, lines.Count(l => l == "Log: Door locked: SummitDoor (SubHub to Summit)"));

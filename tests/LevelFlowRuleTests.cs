@@ -8,7 +8,7 @@ using Xunit;
 
 /// <summary>
 /// The rules of the level flow, in the host's game run in this process: started from the
-/// management scene with a new save, 60 frames on the bird stands in the hub Forest_0_Grove.
+/// title with a new save, into the hub Forest_0_Grove, where the bird stands 160 frames on.
 /// </summary>
 [Collection("Engine")]
 public class LevelFlowRuleTests : IClassFixture<LevelFlowRuleTests.Game>
@@ -19,7 +19,7 @@ public class LevelFlowRuleTests : IClassFixture<LevelFlowRuleTests.Game>
 
         public Game()
         {
-            Assert.Equal(0, Host.Program.Main(new[] { Host.Management.Name, "--frames", "60", "--data", Data }));
+            Assert.Equal(0, Host.Program.Main(new[] { Host.Management.Name, HostRunner.Keys("title.keys"), "--frames", "160", "--data", Data }));
         }
 
         public void Dispose()

@@ -13,14 +13,14 @@ using Xunit;
 [Collection("Engine")]
 public class PlayerRuleTests : IClassFixture<PlayerRuleTests.Level>
 {
-    /// <summary>The level, loaded once and played 60 frames so the bird stands at its start.</summary>
+    /// <summary>The level, started once from the title and played so the bird stands at its start.</summary>
     public class Level : IDisposable
     {
         readonly string data = Path.Combine(Path.GetTempPath(), "player-rules-" + Guid.NewGuid().ToString("N"));
 
         public Level()
         {
-            Assert.Equal(0, Host.Program.Main(new[] { Host.MovementLevel.Name, "--frames", "60", "--data", data }));
+            Assert.Equal(0, Host.Program.Main(new[] { Host.MovementLevel.Name, HostRunner.Keys("title.keys"), "--frames", "160", "--data", data }));
         }
 
         public void Dispose()

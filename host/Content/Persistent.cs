@@ -15,6 +15,8 @@ namespace Host
     /// the pause menu, and the menu: the main page (its Options button), the options with the save
     /// slots first (rows cloned from the SaveSlot prefab, the last row starts a new game) and the
     /// option controls that UserSettings finds by path, and the yes/no dialog.
+    /// TimerScript sits on the root, its Scores texts in DDCanvas; PauseMenuMusicCompression on the pause
+    /// menu ducks the music through the mixer (Title.Mixer).
     /// DDCanvas_LevelInfoPanel holds the doors' info panel (LevelInfoPanel) and the Leaderboard that
     /// the panel updates.
     /// </summary>
@@ -32,8 +34,8 @@ namespace Host
             root.AddComponent<MenuInputManager>();
             // The sounds the game plays by name, as placeholder clips.
             SoundEffects sounds = root.AddComponent<SoundEffects>();
-            sounds.soundsName = new List<string> { "LevelEnter", "FootStep1", "FootStep2", "FootSlide" };
-            sounds.sounds = sounds.soundsName.Select(name => new AudioClip { name = name }).ToList();
+            sounds.soundsName = new List<string> { "LevelEnter", "FootStep1", "FootStep2", "FootSlide", "LevelMusic" };
+            sounds.sounds = sounds.soundsName.Select(name => Title.Clip(name, name == "LevelMusic" ? 60 : 1)).ToList();
 
             GameObject events = Content.Child(root, "EventSystem");
             events.AddComponent<EventSystem>();
@@ -41,9 +43,16 @@ namespace Host
 
             GameObject canvas = Content.Child(root, "DDCanvas");
             Content.Child(canvas, "Overlay");
+            // The run timer's texts (best, previous, this run), shown on the thanks screen.
+            TimerScript timer = root.AddComponent<TimerScript>();
+            timer.scores = new[] { "Best", "Previous", "Current" }.Select(text => Content.Child(canvas, "Scores/" + text).AddComponent<Text>()).ToArray();
             GameObject pause = Content.Child(canvas, "PauseMenu");
             pause.AddComponent<PauseMenuSettings>();
             PauseMenu menu = pause.AddComponent<PauseMenu>();
+            PauseMenuMusicCompression compression = pause.AddComponent<PauseMenuMusicCompression>();
+            Content.SetPrivate(compression, "audioMixer", Title.Mixer);
+            Content.SetPrivate(compression, "thresholdIncrementSpeed", 60f);
+            Content.SetPrivate(menu, "musicCompression", compression);
 
             foreach (string text in new[] { "Time", "Score", "Totems" })
                 Content.Child(pause, "HUD/HUDInfoDisplay/" + text).AddComponent<Text>();

@@ -1,5 +1,8 @@
-// Stand-in for the AVPro Video player: the members src/DemoInput.cs uses.
+// Stand-in for the AVPro Video player: the members src/DemoInput.cs uses. A plain video renderer
+// that decodes nothing: a video opens when its file exists, and plays for the length the host gives
+// it, in real (unscaled) time, then raises FinishedPlaying.
 using System;
+using System.IO;
 using UnityEngine;
 using UnityEngine.Events;
 
@@ -16,6 +19,9 @@ namespace RenderHeads.Media.AVProVideo
     {
         public enum FileLocation
         {
+            AbsolutePathOrURL,
+            RelativeToDataFolder,
+            RelativeToPersistentDataFolder,
         }
 
         public FileLocation m_VideoLocation;
@@ -28,19 +34,49 @@ namespace RenderHeads.Media.AVProVideo
 
         public MediaPlayerEvent Events = new MediaPlayerEvent();
 
+        /// <summary>The stand-in's own: the video's length in seconds, which it cannot read off the file.</summary>
+        public float lengthSeconds = 10;
+
+        bool opened;
+
+        public bool IsPlaying { get; private set; }
+
+        public float CurrentTime { get; private set; }
+
+        /// <summary>True only for a file that exists at the path, taken from the location's folder.</summary>
         public bool OpenVideoFromFile(FileLocation location, string path, bool autoPlay)
         {
-            throw new NotImplementedException("Title, timer, music and sound");
+            string folder = location == FileLocation.RelativeToDataFolder ? Application.dataPath
+                : location == FileLocation.RelativeToPersistentDataFolder ? Application.persistentDataPath : "";
+            opened = !string.IsNullOrEmpty(path) && File.Exists(Path.Combine(folder, path));
+            m_AutoStart = autoPlay;
+            CurrentTime = 0;
+            IsPlaying = opened && autoPlay;
+            return opened;
         }
 
         public void Play()
         {
-            throw new NotImplementedException("Title, timer, music and sound");
+            IsPlaying = opened;
         }
 
         public void Rewind(bool pause)
         {
-            throw new NotImplementedException("Title, timer, music and sound");
+            CurrentTime = 0;
+            if (pause)
+                IsPlaying = false;
+        }
+
+        void Update()
+        {
+            if (!IsPlaying)
+                return;
+            CurrentTime = Math.Min(CurrentTime + Time.unscaledDeltaTime, lengthSeconds);
+            if (CurrentTime >= lengthSeconds)
+            {
+                IsPlaying = false;
+                Events.Invoke(this, MediaPlayerEvent.EventType.FinishedPlaying, ErrorCode.None);
+            }
         }
     }
 

@@ -104,7 +104,10 @@ namespace UnityEngine {
     public float volume { get; set; } = 1; public int timeSamples { get; set; }
     public AudioClip clip { get; set; } public float pitch { get; set; } = 1; public bool loop { get; set; }
     public bool isPlaying { get; private set; }
-    public void Play() { isPlaying = true; } public void Stop() { isPlaying = false; }
+    public float time { get; private set; }
+    public void Play() { isPlaying = true; time = 0; } public void Stop() { isPlaying = false; }
+    // A clip that does not loop stops at its end.
+    void Update() { if (!isPlaying || loop || clip == null) return; time += Time.deltaTime * pitch; if (time >= clip.length) Stop(); }
   }
   public class ParticleSystem : Component { public bool IsAlive() => false; }
   public class Collider2D : Behaviour { }
@@ -164,6 +167,13 @@ namespace UnityEngine {
   public static class Physics2D { public static Collider2D[] OverlapPointAll(Vector2 p) => new Collider2D[0]; }
   public class AnimationEvent { public string stringParameter { get; set; } }
 }
-namespace UnityEngine.Audio { public class AudioMixer : Object { public bool SetFloat(string n, float v) => true; } }
+namespace UnityEngine.Audio {
+  // Exposed parameters by name, kept as set.
+  public class AudioMixer : Object {
+    readonly System.Collections.Generic.Dictionary<string, float> values = new System.Collections.Generic.Dictionary<string, float>();
+    public bool SetFloat(string n, float v) { values[n] = v; return true; }
+    public bool GetFloat(string n, out float v) => values.TryGetValue(n, out v);
+  }
+}
 namespace UnityEngine.Rendering { public enum ShadowCastingMode { Off, On, TwoSided, ShadowsOnly } public enum LightProbeUsage { Off = 0, BlendProbes = 1 } public enum ReflectionProbeUsage { Off, BlendProbes, BlendProbesAndSkybox, Simple } }
 // Named by a using line in src; a type must exist for the namespace to exist.
