@@ -207,8 +207,56 @@ public class LeaderBoard : MonoBehaviour {
 			close5Entries100 = close5Entries.ToArray();
 	}
 
+	/// <summary>
+	/// Loads the top 10 of one board, or the page of scores below or above the given value, into
+	/// that board's cache, and into the rows when the panel is open on it; with close5 it also
+	/// starts LoadClose5. The rows are ranked from the rank of the page's first score.
+	/// </summary>
 	public void UpdateScores(bool isAnyPercent, int? below = null, int? above = null, bool close5 = false)
 	{
+		var tableId = isAnyPercent ? currentSceneNode.levelData.tableIDAnyPercent : currentSceneNode.levelData.tableID100Percent;
+
+		loadingTop10.SetActive(true);
+		Action<LeaderboardEntry[]> loaded = (LeaderboardEntry[] results) =>
+		{
+			if (results == null || results.Length == 0)
+			{
+				ShowTop10(isAnyPercent, new LeaderboardEntry[0]);
+				return;
+			}
+			ScoreManager.GetRank(tableId, results[0].value, (int rank) =>
+			{
+				for (int i = 0; i < results.Length; i++)
+					results[i].rank = rank + i;
+				ShowTop10(isAnyPercent, results);
+			});
+		};
+		if (below.HasValue)
+			ScoreManager.LoadScoresBelow(tableId, below.Value, top10.Count, loaded);
+		else if (above.HasValue)
+			ScoreManager.LoadScoresAbove(tableId, above.Value, top10.Count, loaded);
+		else
+			ScoreManager.LoadTop10(tableId, loaded);
+
+		if (close5)
+		{
+			loadingClose5.SetActive(true);
+			StartCoroutine(LoadClose5(tableId, isAnyPercent));
+		}
+	}
+
+	void ShowTop10(bool isAnyPercent, LeaderboardEntry[] entries)
+	{
+		if (isAnyPercent)
+			top10EntriesAny = entries;
+		else
+			top10Entries100 = entries;
+
+		if (!visible || isAnyPercent != boardTypeAny.activeInHierarchy)
+			return;
+		loadingTop10.SetActive(false);
+		for (int i = 0; i < top10.Count; i++)
+			top10[i].Entry = i < entries.Length ? entries[i] : (LeaderboardEntry?)null;
 	}
 
 	public void ToggleVisible()

@@ -262,10 +262,10 @@ public class LevelInfoDisplay : MonoBehaviour
             LeaderBoard.UpdateLevel(point.NextLevel);
         }
         // Showing the panel resets its buttons. Hiding it also hides the leaderboard, when one
-        // exists.
+        // exists and a point has shown it (not in Awake, while the level's input does not exist yet).
         if (val == true)
             levelInfoPanel.UpdateButtons(false);
-        else if (LeaderBoard.Singleton)
+        else if (LeaderBoard.Singleton && point != null)
             LeaderBoard.Singleton.ToggleVisible(false);
         // Even when val is true, the panel stays hidden while no EndDoor was found.
         uiDisplay.SetActive(val && door != null);

@@ -27,37 +27,45 @@ public static class ScoreManager
 
     public static string GetPlayerName(string extraData)
     {
-        throw new NotImplementedException("Leaderboards and replays");
+        return GetDelimitedString(extraData, 0);
     }
 
+    /// <summary>
+    /// A field of the extra data: 0 the player's name, 1 the replay, 2 the version.
+    /// </summary>
     public static string GetDelimitedString(string extraData, int index)
     {
-        throw new NotImplementedException("Leaderboards and replays");
+        return extraData.Split(new string[] { Delimiter }, StringSplitOptions.None)[index];
     }
 
     public static string GetVersionString(string extraData)
     {
-        throw new NotImplementedException("Leaderboards and replays");
+        return GetDelimitedString(extraData, 2);
+    }
+
+    public static void LoadTop10(int tableId, Action<LeaderboardEntry[]> callback)
+    {
+        controller.LoadTop10(tableId, callback);
     }
 
     public static void LoadOwnScore(int tableId, Action<LeaderboardEntry> callback)
     {
-        throw new NotImplementedException("Leaderboards and replays");
+        controller.LoadOwnScore(tableId, callback);
     }
 
     public static void LoadScoresAbove(int tableId, int score, int count, Action<LeaderboardEntry[]> callback)
     {
-        throw new NotImplementedException("Leaderboards and replays");
+        controller.LoadScoresAbove(tableId, score, count, callback);
     }
 
     public static void LoadScoresBelow(int tableId, int score, int count, Action<LeaderboardEntry[]> callback)
     {
-        throw new NotImplementedException("Leaderboards and replays");
+        controller.LoadScoresBelow(tableId, score, count, callback);
     }
 
     public static void GetRank(int tableId, int score, Action<int> callback)
     {
-        throw new NotImplementedException("Leaderboards and replays");
+        controller.GetRank(tableId, score, callback);
     }
 
     /// <summary>

@@ -32,6 +32,7 @@ namespace Host
             Hub.Register();
             FlowLevels.Register();
             Persistent.Register();
+            Leaderboards.Register();
             Management.Register();
         }
 

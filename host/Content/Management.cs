@@ -37,10 +37,13 @@ namespace Host
             SceneNode grove = Node(levels, Hub.Grove, SceneNode.LevelType.Hub, 0, 0, 0,
                 new[] { start, toCanopy, toRoots, toSummit },
                 (toCanopy, FlowLevels.Canopy, start), (toRoots, FlowLevels.Roots, start), (toSummit, Hub.Summit, summitExit));
-            Node(grove.gameObject, FlowLevels.Canopy, SceneNode.LevelType.Level, 4, 1, 0,
+            SceneNode canopy = Node(grove.gameObject, FlowLevels.Canopy, SceneNode.LevelType.Level, 4, 1, 0,
                 new[] { start, levelExit }, (levelExit, Hub.Grove, toCanopy));
-            Node(grove.gameObject, FlowLevels.Roots, SceneNode.LevelType.Level, 1, 0, 0,
+            SceneNode roots = Node(grove.gameObject, FlowLevels.Roots, SceneNode.LevelType.Level, 1, 0, 0,
                 new[] { start, levelExit }, (levelExit, Hub.Grove, toRoots));
+            // The levels' score tables (any% and 100%) on the leaderboard service.
+            (canopy.levelData.tableIDAnyPercent, canopy.levelData.tableID100Percent) = (1, 2);
+            (roots.levelData.tableIDAnyPercent, roots.levelData.tableID100Percent) = (3, 4);
             Node(grove.gameObject, Hub.Summit, SceneNode.LevelType.Hub, 0, 0, 1,
                 new[] { start, summitExit }, (summitExit, Hub.Grove, toSummit));
 

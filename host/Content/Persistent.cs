@@ -116,12 +116,45 @@ namespace Host
             info.xboxButtons = Buttons(panel, "XBox");
             info.ps4Buttons = Buttons(panel, "PS4");
 
-            GameObject board = Content.Child(canvas, "Leaderboard");
-            board.AddComponent<RectTransform>();
+            BuildLeaderboard(Content.Child(canvas, "Leaderboard"));
+        }
+
+        /// <summary>
+        /// The Leaderboard: the level's name, the loading markers, the any% and 100% board-type
+        /// objects (any% showing), and the rows (LeaderboardEntryUI: Position, Name, Time and a
+        /// Button that queues the row's replay), ten in Top10 and the five around the player's own
+        /// score in Close5 beside them. The rows move up and down only; left and right switch the
+        /// board. The host runs the game with its online boards, which the Leaderboard key opens
+        /// beside the doors' info panel; the game's default local replay mode keeps them shut.
+        /// </summary>
+        static void BuildLeaderboard(GameObject board)
+        {
+            LeaderBoard.localReplayMode = false;
+            board.AddComponent<RectTransform>().sizeDelta = new Vector2(400, 600);
             LeaderBoard leaderboard = board.AddComponent<LeaderBoard>();
             leaderboard.levelName = Content.Child(board, "LevelName").AddComponent<Text>();
             leaderboard.loadingTop10 = Content.Child(board, "LoadingTop10");
             leaderboard.loadingClose5 = Content.Child(board, "LoadingClose5");
+            leaderboard.boardTypeAny = Content.Child(board, "BoardTypeAny");
+            leaderboard.boardType100 = Content.Child(board, "BoardType100");
+            leaderboard.boardType100.SetActive(false);
+            leaderboard.top10 = Enumerable.Range(1, 10).Select(i => Row(board, "Top10/Row" + i, 0, -30 * i)).ToList();
+            leaderboard.close5 = Enumerable.Range(1, 5).Select(i => Row(board, "Close5/Row" + i, 400, -30 * i)).ToList();
+        }
+
+        static LeaderboardEntryUI Row(GameObject board, string path, float x, float y)
+        {
+            GameObject row = Content.Child(board, path);
+            RectTransform rect = row.AddComponent<RectTransform>();
+            rect.localPosition = new Vector3(x, y, 0);
+            rect.sizeDelta = new Vector2(360, 24);
+            // Before the Button, so that its move handler runs first and can stop the Button's own move.
+            LeaderboardEntryUI entry = row.AddComponent<LeaderboardEntryUI>();
+            row.AddComponent<Button>().navigation = new Navigation { mode = Navigation.Mode.Vertical };
+            entry.position = Content.Child(row, "Position").AddComponent<Text>();
+            entry.playerName = Content.Child(row, "Name").AddComponent<Text>();
+            entry.time = Content.Child(row, "Time").AddComponent<Text>();
+            return entry;
         }
 
         static GameObject Buttons(GameObject panel, string peripheral)

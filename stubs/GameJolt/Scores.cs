@@ -1,47 +1,96 @@
-// Stand-in for the GameJolt client API: the score calls that src/GameJoltController.cs makes, over
-// score tables kept in memory.
+// Stand-in for the GameJolt client API: the score calls that src/GameJoltController.cs makes. The
+// score tables are kept in a file under Application.persistentDataPath, so a later run sees them,
+// and each call answers through its callback on a later frame, as the web call would. Tables sort
+// as the game's time tables do: fewer frames rank better.
 using System;
 using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Text.Json;
+using UnityEngine;
 
 namespace GameJolt.API
 {
     public static class Scores
     {
-        static readonly Dictionary<int, List<Objects.Score>> tables = new Dictionary<int, List<Objects.Score>>();
+        static string FilePath => Path.Combine(Application.persistentDataPath, "GameJoltScores.json");
 
         public static void Add(int value, string text, string guestName, int table, string extra, Action<bool> callback)
         {
-            if (!tables.ContainsKey(table))
-            {
-                tables[table] = new List<Objects.Score>();
-            }
-            tables[table].Add(new Objects.Score { Value = value, Text = text, Extra = extra, Guest = guestName });
-            callback(true);
+            List<Objects.Score> scores = Load();
+            scores.Add(new Objects.Score { Table = table, Value = value, Text = text, Extra = extra, Guest = guestName });
+            File.WriteAllText(FilePath, JsonSerializer.Serialize(scores));
+            Requests.Answer(() => callback(true));
         }
 
         public static void Get(Action<Objects.Score[]> callback, int table, int limit, bool currentUserOnly)
         {
-            throw new NotImplementedException("Leaderboards and replays");
+            Objects.Score[] scores = Table(table).Take(limit).ToArray();
+            Requests.Answer(() => callback(scores));
         }
 
         public static void Get(string guest, Action<Objects.Score[]> callback, int table, int limit)
         {
-            throw new NotImplementedException("Leaderboards and replays");
+            Objects.Score[] scores = Table(table).Where(x => x.Guest == guest).Take(limit).ToArray();
+            Requests.Answer(() => callback(scores));
         }
 
+        /// <summary>The rank a score of this value has: one more than the scores better than it.</summary>
         public static void GetRank(int value, int table, Action<int> callback)
         {
-            throw new NotImplementedException("Leaderboards and replays");
+            int rank = Table(table).Count(x => x.Value < value) + 1;
+            Requests.Answer(() => callback(rank));
         }
 
+        /// <summary>The scores better than the value nearest to it, in the table's order.</summary>
         public static void GetBetterThan(int value, Action<Objects.Score[]> callback, int table, int limit, bool currentUserOnly)
         {
-            throw new NotImplementedException("Leaderboards and replays");
+            Objects.Score[] scores = Table(table).Where(x => x.Value < value).Reverse().Take(limit).Reverse().ToArray();
+            Requests.Answer(() => callback(scores));
         }
 
+        /// <summary>The scores worse than the value nearest to it, in the table's order.</summary>
         public static void GetWorseThan(int value, Action<Objects.Score[]> callback, int table, int limit, bool currentUserOnly)
         {
-            throw new NotImplementedException("Leaderboards and replays");
+            Objects.Score[] scores = Table(table).Where(x => x.Value > value).Take(limit).ToArray();
+            Requests.Answer(() => callback(scores));
+        }
+
+        /// <summary>A table's scores, best first; equal values in the order they were added.</summary>
+        static IEnumerable<Objects.Score> Table(int table)
+        {
+            return Load().Where(x => x.Table == table).OrderBy(x => x.Value);
+        }
+
+        static List<Objects.Score> Load()
+        {
+            return File.Exists(FilePath) ? JsonSerializer.Deserialize<List<Objects.Score>>(File.ReadAllText(FilePath)) : new List<Objects.Score>();
+        }
+    }
+
+    /// <summary>Hands the answers of the calls to their callbacks, each on a frame after its call.</summary>
+    class Requests : MonoBehaviour
+    {
+        static Requests instance;
+        readonly List<(int frame, Action answer)> pending = new List<(int, Action)>();
+
+        public static void Answer(Action answer)
+        {
+            if (instance == null)
+            {
+                GameObject go = new GameObject("GameJoltAPI");
+                DontDestroyOnLoad(go);
+                instance = go.AddComponent<Requests>();
+            }
+            instance.pending.Add((EngineHost.FrameCount, answer));
+        }
+
+        void Update()
+        {
+            var due = pending.Where(x => x.frame < EngineHost.FrameCount).ToList();
+            pending.RemoveAll(x => x.frame < EngineHost.FrameCount);
+            foreach (var (_, answer) in due)
+                answer();
         }
     }
 }
@@ -56,6 +105,8 @@ namespace GameJolt.API.Objects
 
         public string Extra { get; set; }
 
-        internal string Guest { get; set; }
+        public string Guest { get; set; }
+
+        public int Table { get; set; }
     }
 }
