@@ -117,8 +117,8 @@ public class LeaderBoard : MonoBehaviour {
 
 		var hasScoresAbove = false;
 		LeaderboardEntry[] scoresAbove = new LeaderboardEntry[0];
-		// Asking for scores from value + 1 leaves out the player's own score, while the below
-		// query starts at the player's value and so includes it.
+		// Fewer frames rank better: scores better than value + 1 end with the player's own score,
+		// and scores worse than its value leave it out.
 		ScoreManager.LoadScoresAbove(tableId, ownScore.value + 1, 4, (LeaderboardEntry[] results) =>
 		{
 			hasScoresAbove = true;
