@@ -33,6 +33,7 @@ namespace Host
             FlowLevels.Register();
             Title.Register();
             Persistent.Register();
+            Leaderboards.Register();
             Management.Register();
         }
 
