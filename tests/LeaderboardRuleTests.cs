@@ -21,7 +21,7 @@ public class LeaderboardRuleTests : IClassFixture<LeaderboardRuleTests.Game>
 
         public Game()
         {
-            Assert.Equal(0, Host.Program.Main(new[] { Host.Management.Name, "--frames", "60", "--data", Data }));
+            Assert.Equal(0, Host.Program.Main(new[] { Host.Management.Name, HostRunner.Keys("title.keys"), "--frames", "160", "--data", Data }));
             MasterController.GetPlayer().Teleport(new Coord(Host.Hub.Doors[1], 32), Coord.Zero);
             HostRunner.Frames(5);
             EngineHost.SetHeldKeys(new[] { KeyCode.C });
@@ -177,7 +177,7 @@ public class ReplayFileRuleTests
     public void SaveReplayWritesTheFileThatLoadReplayReads()
     {
         string data = Path.Combine(Path.GetTempPath(), "replay-file-" + Guid.NewGuid().ToString("N"));
-        Assert.Equal(0, Host.Program.Main(new[] { Host.FlowLevels.Roots, "--frames", "60", "--data", data }));
+        Assert.Equal(0, Host.Program.Main(new[] { Host.FlowLevels.Roots, HostRunner.Keys("title.keys"), "--frames", "160", "--data", data }));
         Directory.Delete(data, true);
         Scene level = SceneManager.GetActiveScene();
         new GameObject("LevelDataManager").AddComponent<LevelDataManager>().levelData.ID = (uint)level.buildIndex;
