@@ -23,6 +23,7 @@ namespace Host
         {
             string scene = null, keysFile = null, data = "data";
             int trace = 0;
+            bool editor = false;
             int? frames = null;
             KeysScript script;
             try
@@ -34,6 +35,7 @@ namespace Host
                         case "--trace": trace = int.Parse(args[++i]); break;
                         case "--data": data = args[++i]; break;
                         case "--frames": frames = int.Parse(args[++i]); break;
+                        case "--editor": editor = true; break;
                         default:
                             if (scene == null) scene = args[i];
                             else if (keysFile == null) keysFile = args[i];
@@ -43,7 +45,7 @@ namespace Host
                 }
                 if (scene == null)
                     throw new FormatException("no scene given");
-                script = keysFile != null ? KeysScript.Load(keysFile) : new KeysScript();
+                script = keysFile != null && !editor ? KeysScript.Load(keysFile) : new KeysScript();
             }
             catch (Exception e) when (e is FormatException || e is IndexOutOfRangeException || e is IOException)
             {
@@ -64,6 +66,8 @@ namespace Host
             EngineHost.SetExecutionOrder(typeof(InputGameplayUpdater), -100);
             EngineHost.SetExecutionOrder(typeof(MenuInputManager), -100);
 
+            if (editor)
+                return EditorMode.Run(scene, keysFile);
             Content.Register();
 
             // The title scene's DemoInput.Start makes the persistent objects and loads the management
@@ -127,7 +131,7 @@ namespace Host
             return MasterController.GetPlayer() != null ? field().ToString() : "-";
         }
 
-        static string Pair(Coord c)
+        internal static string Pair(Coord c)
         {
             return "(" + Number(c.x) + "," + Number(c.y) + ")";
         }

@@ -99,7 +99,10 @@ public class EditorManager : MonoBehaviour
 
     public void Step(Coord mouse, Camera sceneCamera)
     {
-     
+        if (editor != null)
+        {
+            editor.Step(mouse, sceneCamera);
+        }
     }
 
     public void InitEditor<T>() where T : GameEditor 

@@ -9,14 +9,13 @@ public abstract class GameEditor : MonoBehaviour {
 		public EventType type;
 		public int details;
 		/// <summary>
-		/// A null modifier means any modifiers match; the two-argument constructor requires none
-		/// pressed.
+		/// A null modifier, as the two-argument constructor leaves it, means any modifiers match.
 		/// </summary>
 		public EventModifiers? modifiers;
 		public EditorEvent(EventType type, int details) {
 			this.type = type;
 			this.details = details;
-			modifiers = EventModifiers.None;
+			modifiers = null;
 		}
 		public EditorEvent(EventType type, KeyCode key) : this(type, (int)key) { }
 		public EditorEvent(EventType type, int details, EventModifiers? modifiers) {

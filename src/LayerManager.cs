@@ -445,6 +445,21 @@ public class LayerManager : MonoBehaviour
 
 	public static void FixLayers(bool markDirty = true, bool sortLayers = true)
 	{
+		if (sortLayers)
+		{
+			// The layers take their sorted order among the manager's children
+			List<Layer> layers = Manager.SortedLayers;
+			for (int i = 0; i < layers.Count; i++)
+			{
+				layers[i].transform.SetSiblingIndex(i);
+			}
+		}
+		CheckZDepths();
+
+		if (markDirty)
+		{
+			SaveManager.MarkDirty();
+		}
 	}
 	#endregion
 

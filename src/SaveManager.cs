@@ -268,7 +268,11 @@ public static class SaveManager
 		}
 	}
 
+	/// <summary> Set when the level holds changes that are not saved yet </summary>
+	public static bool dirty;
+
 	public static void MarkDirty()
 	{
+		dirty = true;
 	}
 }

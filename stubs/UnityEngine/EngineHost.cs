@@ -43,6 +43,9 @@ namespace UnityEngine {
     /// Exceptions thrown by the game's messages arrive as "Error" with their stack trace.
     public static Action<string, string> LogSink = (kind, message) => Console.WriteLine(kind + ": " + message);
 
+    /// The engine editor's scene camera, which Camera.current gives while set.
+    public static Camera SceneCamera;
+
     /// Set by Application.Quit.
     public static bool QuitRequested;
   }

@@ -13,7 +13,8 @@ namespace UnityEngine {
   public class Camera : Behaviour {
     // The first enabled camera on an active object tagged "MainCamera".
     public static Camera main => FindObjectsOfType<Camera>().FirstOrDefault(c => c.isActiveAndEnabled && c.gameObject.tag == "MainCamera");
-    public static Camera current => main;
+    // The camera drawing now: the main camera, or the editor's scene camera while the host's editor mode sets it.
+    public static Camera current => EngineHost.SceneCamera != null ? EngineHost.SceneCamera : main;
 
     float aspectSet;
     public float orthographicSize { get; set; } = 5;

@@ -24,10 +24,21 @@ namespace UnityEngine {
 
   public enum EventType { MouseDown = 0, MouseUp = 1, MouseMove = 2, MouseDrag = 3, KeyDown = 4, KeyUp = 5, ScrollWheel = 6, Repaint = 7, Layout = 8, Ignore = 11, Used = 12 }
   [Flags] public enum EventModifiers { None = 0, Shift = 1, Control = 2, Alt = 4, Command = 8, Numeric = 16, CapsLock = 32, FunctionKey = 64 }
-  // IMGUI is not run: there is never a current event.
-  public sealed class Event { public static Event current => null; public EventType type { get; set; } public KeyCode keyCode { get; set; } public EventModifiers modifiers { get; set; } public int button { get; set; } public bool isKey => false; public bool isMouse => false; public bool shift => false; public bool control => false; public void Use() {} }
+  // The IMGUI event being handled: the host's editor mode sets current for each event of its script.
+  public sealed class Event {
+    public static Event current { get; set; }
+    public EventType type { get; set; } public KeyCode keyCode { get; set; } public EventModifiers modifiers { get; set; } public int button { get; set; }
+    public bool isKey => type == EventType.KeyDown || type == EventType.KeyUp;
+    public bool isMouse => type == EventType.MouseDown || type == EventType.MouseUp || type == EventType.MouseMove || type == EventType.MouseDrag;
+    public bool shift => (modifiers & EventModifiers.Shift) != 0;
+    public bool control => (modifiers & EventModifiers.Control) != 0;
+    // A used event is handled: no one else acts on it.
+    public void Use() { type = EventType.Used; }
+  }
   public sealed class GUILayoutOption {}
-  public static class GUIUtility { public static void ExitGUI() {} }
+  public sealed class ExitGUIException : Exception {}
+  // ExitGUI ends the current GUI pass; whoever runs the pass catches the exception.
+  public static class GUIUtility { public static void ExitGUI() { throw new ExitGUIException(); } }
 
   public static class Time {
     internal static double now, fixedNow;
