@@ -31,6 +31,7 @@ namespace Host
             LevelAssets.Register();
             Hub.Register();
             FlowLevels.Register();
+            VisualsLevel.Register();
             Persistent.Register();
             Management.Register();
         }
@@ -56,7 +57,8 @@ namespace Host
         }
 
         /// <summary>
-        /// What every level holds: the root Controller (EditorManager) and a LayerManager whose
+        /// What every level holds: the root Controller (EditorManager), ColorChanges (the
+        /// ColorChangeManager that SceneStart finds by name) and a LayerManager whose
         /// PlayerLayer has the given solid outlines (clockwise, y up, on the 16-unit grid that
         /// SaveManager.CheckVectorAlign asks for) as polygons. A level file also holds the layer's
         /// collision vectors, made from the outlines by the level editor; SaveManager.LoadPolygonVectors,
@@ -65,6 +67,7 @@ namespace Host
         public static void Geometry(params (string name, Vector2[] outline)[] outlines)
         {
             new GameObject("Controller").AddComponent<EditorManager>();
+            new GameObject("ColorChanges").AddComponent<ColorChangeManager>();
 
             GameObject layers = new GameObject("LayerManager");
             layers.AddComponent<LayerManager>();

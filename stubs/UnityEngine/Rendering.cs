@@ -156,6 +156,7 @@ namespace UnityEngine {
     public void SetFloat(string n, float v) { props = props.SetItem(n, v); }
     public void SetTexture(string n, Texture t) { props = props.SetItem(n, t); }
     public Texture GetTexture(string n) => props.GetValueOrDefault(n) as Texture;
+    public Color GetColor(string n) => props.GetValueOrDefault(n) is Color c ? c : default;
   }
 
   public static class Gizmos { public static Color color { get; set; } public static Matrix4x4 matrix { get; set; }
