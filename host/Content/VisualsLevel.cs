@@ -144,6 +144,13 @@ namespace Host
             GameObject sheet = Content.Child(fall, "Sheet");
             sheet.AddComponent<SpriteRenderer>().sharedMaterial = Seeded("Waterfall", ("_tilexscale", 1f), ("_tileyscale", 4f), ("_tileystretch", 2f), ("_opacity", 0.8f), ("_speed", 1f));
             sheet.AddComponent<WaterfallMaterialSerializer>().block = new WaterfallMaterialSerializer.WaterfallBlock { tilexScale = 1, tileyScale = 4, tileyStretch = 2, opacity = 0.8f, speed = 1 };
+            // The other sprites whose shader values their serializers push, under their layers.
+            Serialized<WaterEdgeSplashMaterialSerializer>(mountains, "WaterEdge");
+            Serialized<WaterfallSplashMaterialSerializer>(mountains, "Waterfall/Splash");
+            Serialized<CloudMaterialSerializer>(hills, "Cloud");
+            Serialized<GenericFloatMaterialSerializer>(hills, "Mist").block = new GenericFloatMaterialSerializer.Block { ["_opacity"] = 0.5f };
+            Serialized<GenericColorMaterialSerializer>(mountains, "Glint").block = new GenericColorMaterialSerializer.Block { ["_MainColor"] = Color.white };
+            Serialized<GlowMaterialSerializer>(player, "Glow").transform.position = new Vector2(-384, 96);
             GameObject flow = Content.Child(mountains.ArtParent.gameObject, "FlowLayer");
             flow.AddComponent<MeshRenderer>().sharedMaterial = new Material((Shader)null) { name = "Flow" };
             flow.AddComponent<FlowShaderProcessor>();
@@ -213,6 +220,14 @@ namespace Host
                 material.SetFloat(property, value);
             material.SetColor("_MainColor", Color.white);
             return material;
+        }
+
+        /// <summary>A sprite in the layer's art with a material serializer.</summary>
+        static T Serialized<T>(Layer layer, string path) where T : UniqueMaterialHelper
+        {
+            GameObject go = Content.Child(layer.ArtParent.gameObject, path);
+            go.AddComponent<SpriteRenderer>().sharedMaterial = Seeded(go.name, ("_speed", 1f));
+            return go.AddComponent<T>();
         }
 
         static List<Sprite> Frames(string name, int count)
