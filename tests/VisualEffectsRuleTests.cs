@@ -1,0 +1,115 @@
+using System;
+using System.IO;
+using UnityEngine;
+using Xunit;
+
+/// <summary>
+/// The rules the visual effects rest on, in the host's Kingdom_Test_Visuals run in this process:
+/// which way a trigger pair's blend runs as the bird leaves it, what a checkpoint's ramp restores,
+/// and how the flow layer simulates. Trigger A (64 wide) stands at x = 256, the zone from there to B at x = 768.
+/// </summary>
+[Collection("Engine")]
+public class VisualEffectsRuleTests : IClassFixture<VisualEffectsRuleTests.Level>
+{
+    public class Level : IDisposable
+    {
+        readonly string data = Path.Combine(Path.GetTempPath(), "visual-rules-" + Guid.NewGuid().ToString("N"));
+
+        public Level()
+        {
+            Assert.Equal(0, Host.Program.Main(new[] { Host.VisualsLevel.Name, "--frames", "60", "--data", data }));
+        }
+
+        public void Dispose()
+        {
+            Directory.Delete(data, true);
+        }
+    }
+
+    static ColorChangeManager Manager => ColorChangeManager.instance;
+
+    static Color Main => LayerManager.Manager.PlayerLayer.Main;
+
+    static void AssertMain(int ramp)
+    {
+        Color expected = Host.VisualsLevel.Ramps[ramp][0], main = Main;
+        Assert.True(Math.Abs(expected.r - main.r) + Math.Abs(expected.g - main.g) + Math.Abs(expected.b - main.b) < 1e-4, "main colour " + main);
+    }
+
+    static void Move(float x, int frames)
+    {
+        MasterController.GetPlayer().Teleport(new Coord(x, 32), Coord.Zero);
+        HostRunner.Frames(frames);
+    }
+
+    /// <summary>The bird before the triggers, the world on ramp 1, no blend started.</summary>
+    static void Reset()
+    {
+        Move(-100, 5);
+        LayerManager.Manager.currentRamp = 2;
+        Manager.ActivateWithTimer(1, 100);
+        HostRunner.Frames(10);
+        Manager.Restart();
+        AssertMain(0);
+    }
+
+    [Theory]
+    [InlineData(new float[] { 236, 150 }, 0)]            // back out through the start trigger: the blend runs back
+    [InlineData(new float[] { 256, 512, 768, 900 }, 1)]  // through the zone and out past the end trigger: it completes
+    public void LeavingATriggerPairOutsideItsZoneFinishesTheBlendTowardTheSideLeft(float[] path, int ramp)
+    {
+        Reset();
+        foreach (float x in path[..^1])
+            Move(x, 5);
+        Assert.True(Manager.activated);
+        Move(path[^1], 60);
+        Assert.False(Manager.activated);
+        Assert.Equal(2, LayerManager.Manager.currentRamp);
+        AssertMain(ramp);
+    }
+
+    [Theory]
+    [InlineData(2, 2, 1)]   // a timed blend to the checkpoint's ramp
+    [InlineData(3, 1, 0)]   // a ramp past the level's ramps: nothing
+    [InlineData(0, 1, 0)]   // replay the last trigger blend, and none has run: nothing
+    public void ACheckpointReloadBlendsToItsRampWhereTheLevelHasIt(int checkpointRamp, int currentRamp, int ramp)
+    {
+        Reset();
+        LayerManager.Manager.currentRamp = 1;
+        Manager.OverrideCheckpointRamp(checkpointRamp);
+        Manager.LoadCheckpoint();
+        HostRunner.Frames(10);
+        Assert.Equal(currentRamp, LayerManager.Manager.currentRamp);
+        AssertMain(ramp);
+    }
+
+    [Fact]
+    public void AFlowLayerSimulatesEverySkipCountFramesAtItsQualitysSizeUntilCleared()
+    {
+        FlowShaderProcessor flow = GameObject.Find("FlowLayer").GetComponent<FlowShaderProcessor>();
+        float quality = FlowShaderProcessor.AllQuality;
+        try
+        {
+            // A new quality starts over at the camera's size divided by it.
+            int before = flow.steps;
+            FlowShaderProcessor.AllQuality = 4;
+            HostRunner.Frames(2);
+            Assert.Equal((480, 270), (flow.field.width, flow.field.height));
+            Assert.True(flow.steps <= 2 && before > 2);
+
+            flow.skipCount = 3;
+            before = flow.steps;
+            HostRunner.Frames(9);
+            Assert.Equal(before + 3, flow.steps);
+
+            FlowShaderProcessor.ClearAllFlowLayers();
+            Assert.Equal(0, flow.steps);
+            Assert.Null(flow.field);
+        }
+        finally
+        {
+            FlowShaderProcessor.AllQuality = quality;
+            flow.skipCount = 0;
+        }
+    }
+}
