@@ -6,7 +6,7 @@ using Xunit;
 /// <summary>
 /// The rules the visual effects rest on, in the host's Kingdom_Test_Visuals run in this process:
 /// which way a trigger pair's blend runs as the bird leaves it, what a checkpoint's ramp restores,
-/// and how the flow layer simulates. Trigger A (64 wide) stands at x = 256, the zone from there to B at x = 768.
+/// how the edge decorations are laid and how the flow layer simulates. Trigger A (64 wide) stands at x = 256, the zone from there to B at x = 768.
 /// </summary>
 [Collection("Engine")]
 public class VisualEffectsRuleTests : IClassFixture<VisualEffectsRuleTests.Level>
@@ -81,6 +81,28 @@ public class VisualEffectsRuleTests : IClassFixture<VisualEffectsRuleTests.Level
         HostRunner.Frames(10);
         Assert.Equal(currentRamp, LayerManager.Manager.currentRamp);
         AssertMain(ramp);
+    }
+
+    [Fact]
+    public void EdgeDecorationsFillTheirEdgeEndToEndInPiecesOf128And64And16()
+    {
+        // The top of the ground, x = -704 to 1152 (1856 long): 14 large pieces and one medium one.
+        Transform ground = GameObject.Find("LayerManager/PlayerLayer/Polygons/Ground").transform;
+        var pieces = new System.Collections.Generic.List<Transform>();
+        foreach (Transform child in ground)
+            if (child.gameObject.tag == VectorAssets.TAG)
+                pieces.Add(child);
+        Assert.Equal(14, pieces.FindAll(p => p.name == "vectorLarge_Leaves").Count);
+        Assert.Single(pieces.FindAll(p => p.name == "vectorMedium_Leaves"));
+        Assert.Equal(15, pieces.Count);
+        pieces.Sort((a, b) => a.position.x.CompareTo(b.position.x));
+        float x = -704;
+        foreach (Transform piece in pieces)
+        {
+            Assert.Equal(x, piece.position.x, 0.01f);
+            Assert.Equal("path" + (piece.name == "vectorLarge_Leaves" ? 128 : 64) + "_Leaves", piece.GetComponent<SpriteRenderer>().sprite.name);
+            x += piece.name == "vectorLarge_Leaves" ? 128 : 64;
+        }
     }
 
     [Fact]
