@@ -1,4 +1,3 @@
-using System;
 using System.Collections.Generic;
 using UnityEngine;
 
@@ -13,12 +12,27 @@ public class FlowShaderProcessor : MonoBehaviour
 
     public int skipCount;
 
+    static readonly List<FlowShaderProcessor> flows = new List<FlowShaderProcessor>();
+
+    /// <summary>
+    /// The live flow layers, active or not: each is listed from its Awake to its OnDestroy.
+    /// </summary>
     public static IEnumerable<FlowShaderProcessor> AllFlows
     {
         get
         {
-            throw new NotImplementedException("Pause menu and settings");
+            return flows.ToArray();
         }
+    }
+
+    void Awake()
+    {
+        flows.Add(this);
+    }
+
+    void OnDestroy()
+    {
+        flows.Remove(this);
     }
 
     /// <summary>

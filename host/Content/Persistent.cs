@@ -23,6 +23,24 @@ namespace Host
         public static void Register()
         {
             EngineHost.RegisterResource("DontDestroyOnLoadObjects", Build);
+            // The page of the pause menu that shows, the texts of the menu (level info, options,
+            // dialog), the language and the longest frame step that frame skipping allows.
+            Content.TraceFields.Add(("menu", () => PauseMenu.IsPaused && PauseMenu.instance != null ? Page(PauseMenu.instance) : "-"));
+            Content.TraceFields.Add(("texts", () => PauseMenu.IsPaused && PauseMenu.instance != null ? Texts(PauseMenu.instance) : "-"));
+            Content.TraceFields.Add(("lang", () => LocalizationManager.curLanguage.ToString()));
+            Content.TraceFields.Add(("maxstep", () => Time.maximumDeltaTime.ToString("0.###", System.Globalization.CultureInfo.InvariantCulture)));
+        }
+
+        static string Page(PauseMenu menu)
+        {
+            Transform page = menu.selectionController.transform.Cast<Transform>().FirstOrDefault(t => t.gameObject.activeSelf);
+            return page != null ? page.name : "-";
+        }
+
+        static string Texts(PauseMenu menu)
+        {
+            string[] texts = menu.GetComponentsInChildren<Text>().Select(t => t.text).Where(t => !string.IsNullOrEmpty(t)).ToArray();
+            return texts.Length > 0 ? string.Join("|", texts) : "-";
         }
 
         static Object Build()
@@ -30,6 +48,7 @@ namespace Host
             GameObject root = new GameObject("DontDestroyOnLoadObjects");
             root.AddComponent<GameManagementLoader>().gameManagement = Content.SceneRef(Management.Name);
             root.AddComponent<MenuInputManager>();
+            LocalizationManager texts = root.AddComponent<LocalizationManager>();
             // The sounds the game plays by name, as placeholder clips.
             SoundEffects sounds = root.AddComponent<SoundEffects>();
             sounds.soundsName = new List<string> { "LevelEnter", "FootStep1", "FootStep2", "FootSlide" };
@@ -42,7 +61,7 @@ namespace Host
             GameObject canvas = Content.Child(root, "DDCanvas");
             Content.Child(canvas, "Overlay");
             GameObject pause = Content.Child(canvas, "PauseMenu");
-            pause.AddComponent<PauseMenuSettings>();
+            PauseMenuSettings settings = pause.AddComponent<PauseMenuSettings>();
             PauseMenu menu = pause.AddComponent<PauseMenu>();
 
             foreach (string text in new[] { "Time", "Score", "Totems" })
@@ -57,8 +76,7 @@ namespace Host
             GameObject pages = Content.Child(pause, "Menu");
             menu.selectionController = pages.AddComponent<UIMenu>();
             menu.mainMenu = Content.Child(pages, "Main");
-            menu.mainMenu.AddComponent<FlagCategorizer>();
-            Item<Button>(menu.mainMenu, "Options", 0, 0).onClick.AddPersistentListener(menu, "SwitchToOptions");
+            MainPage(menu);
 
             GameObject options = Content.Child(pages, "Options");
             menu.optionsMenu = options;
@@ -66,25 +84,7 @@ namespace Host
             saves.AddComponent<UISavesController>().savePrefab = SaveSlot();
             Item<Button>(saves, "NewGame", 0, -300).onClick.AddPersistentListener(menu, "ResetSave");
 
-            Control<Toggle>(options, "VideoGroup/Options/Bloom");
-            Control<Toggle>(options, "VideoGroup/Options/FullScreen");
-            // Its values are the screen resolutions, filled in by PauseMenuSettings.Awake.
-            Control<UISelectorString>(options, "VideoGroup/Options/Resolution");
-            Control<Toggle>(options, "VideoGroup/Options/V-Sync");
-            Control<Slider>(options, "VideoGroup/Options/SimulatedEffectsQuality");
-            Control<Toggle>(options, "VideoGroup/Options/SimulatedEffectsAutoAdjustment");
-            // Selected by index: background quality 2 - BackgroundQuality, frame skipping 3 - FrameSkipping.
-            Control<UISelectorString>(options, "VideoGroup/Options/BackgroundQuality").ValuesToUse = new[] { "High", "Medium", "Low" };
-            Control<UISelectorString>(options, "VideoGroup/Options/FrameSkipping").ValuesToUse = new[] { "3", "2", "1", "0" };
-            Control<Slider>(options, "AudioGroup/Options/MusicVolume");
-            Control<Slider>(options, "AudioGroup/Options/SoundEffectsVolume");
-            Control<Toggle>(options, "GameplayGroup/Options/ShowHUD");
-            Control<Toggle>(options, "GameplayGroup/Options/DisableCheckpoints");
-            Control<Toggle>(options, "AssistModeGroup/Options/AssistOn");
-            foreach (string assist in new[] { "Limitless", "Lossless", "Invulnerable", "ResumeCheckpoints", "OfferSkips", "GenerousCollisions" })
-                Control<Toggle>(options, "AssistModeGroup/Options/Assists/" + assist);
-            Control<UISelectorInt>(options, "AssistModeGroup/Options/Assists/ExtraHits");
-            Control<Slider>(options, "AssistModeGroup/Options/Assists/GameSpeed");
+            OptionControls(options, settings, menu, texts);
 
             GameObject dialog = Content.Child(pages, "Confirm");
             ConfirmationMenu confirm = menu.confirm = dialog.AddComponent<ConfirmationMenu>();
@@ -156,9 +156,139 @@ namespace Host
             return go.AddComponent<T>();
         }
 
-        static T Control<T>(GameObject options, string path) where T : Component
+        /// <summary>
+        /// The main page's buttons, top down, each shown in the categories (kinds of scene) where
+        /// FlagCategorizer lets it show: resume everywhere; restart from the checkpoint, restart
+        /// the level, skip it and return to the hub in a level (restart and return also in a
+        /// replay); the title from a hub or the story; options and quit everywhere.
+        /// </summary>
+        static void MainPage(PauseMenu menu)
         {
-            return Content.Child(options, path).AddComponent<T>();
+            const FlagCategorizer.Categories all = FlagCategorizer.Categories.ALL;
+            const FlagCategorizer.Categories level = FlagCategorizer.Categories.Level;
+            const FlagCategorizer.Categories replay = FlagCategorizer.Categories.Replay;
+            const FlagCategorizer.Categories hub = FlagCategorizer.Categories.Hub;
+            const FlagCategorizer.Categories story = FlagCategorizer.Categories.Story;
+            var buttons = new (string name, string action, FlagCategorizer.Categories categories)[] {
+                ("Resume", "ToggleMenu", all),
+                ("RestartFromCheckpoint", "RestartFromCheckpoint", level),
+                ("RestartLevel", "RestartLevel", level | replay),
+                ("SkipLevel", "SkipLevel", level),
+                ("ReturnToHub", "ReturnToHub", level | replay),
+                ("Options", "SwitchToOptions", all),
+                ("ReturnToGDCMenu", "ReturnToGDCMenu", hub | story | FlagCategorizer.Categories.Demo),
+                ("Quit", "CloseGame", all),
+            };
+            var rows = new List<GameObject>();
+            for (int i = 0; i < buttons.Length; i++)
+            {
+                Button button = Item<Button>(menu.mainMenu, buttons[i].name, 0, -100 * i);
+                button.onClick.AddPersistentListener(menu, buttons[i].action);
+                rows.Add(button.gameObject);
+            }
+            // The category of each row, as the scene file stores the dictionary.
+            var categories = menu.mainMenu.AddComponent<FlagCategorizer>().m_categories;
+            SetBase(categories, "keys", rows.ToArray());
+            SetBase(categories, "values", buttons.Select(b => b.categories).ToArray());
+        }
+
+        /// <summary>
+        /// The options page below the save slots: Back (up from the slots) and, down from New Game,
+        /// the language, frame skipping, HUD and checkpoint rows, then the other video, audio and
+        /// assist controls at the paths UserSettings reads, and the reset of the game's progress.
+        /// Each control drives its PauseMenuSettings setter; the description of the selected row
+        /// shows below them.
+        /// </summary>
+        static void OptionControls(GameObject options, PauseMenuSettings settings, PauseMenu menu, LocalizationManager texts)
+        {
+            Item<Button>(options, "Back", 0, 100).onClick.AddPersistentListener(menu, "BackToMenu", options);
+            float y = -300;
+
+            UISelectorLanguage language = Item<UISelectorLanguage>(options, "GameplayGroup/Options/Language", 0, y -= 100);
+            SetBase(language, "m_Text", Content.Child(language.gameObject, "Value").AddComponent<Text>());
+            language.OnLanguageChanged.AddPersistentListener(texts, "SetLanguage");
+
+            // Selected by index: background quality 2 - BackgroundQuality, frame skipping 3 - FrameSkipping.
+            Selector(options, "VideoGroup/Options/FrameSkipping", y -= 100, "3", "2", "1", "0").OnIndexChanged.AddPersistentListener(settings, "set_FrameSkippingIndex");
+            // The HUD shows at first, so its toggle starts on.
+            Toggle hud = Item<Toggle>(options, "GameplayGroup/Options/ShowHUD", 0, y -= 100);
+            hud.isOn = true;
+            hud.onValueChanged.AddPersistentListener(settings, "set_ShowHUD");
+            Item<Toggle>(options, "GameplayGroup/Options/DisableCheckpoints", 0, y -= 100).onValueChanged.AddPersistentListener(settings, "set_DisableCheckpoints");
+
+            foreach (var (toggle, setter) in new[] { ("Bloom", "Bloom"), ("FullScreen", "Fullscreen"), ("V-Sync", "VSync"), ("SimulatedEffectsAutoAdjustment", "SimulatedEffectsAutoAdjustment") })
+                Item<Toggle>(options, "VideoGroup/Options/" + toggle, 0, y -= 100).onValueChanged.AddPersistentListener(settings, "set_" + setter);
+            // Its values are the screen resolutions, filled in by PauseMenuSettings.Awake.
+            Selector(options, "VideoGroup/Options/Resolution", y -= 100).OnIndexChanged.AddPersistentListener(settings, "set_SelectResolutionIndex");
+            Selector(options, "VideoGroup/Options/BackgroundQuality", y -= 100, "High", "Medium", "Low").OnIndexChanged.AddPersistentListener(settings, "set_BackgroundQualityIndex");
+            Slider quality = Item<Slider>(options, "VideoGroup/Options/SimulatedEffectsQuality", 0, y -= 100);
+            quality.minValue = 2;
+            quality.maxValue = 8;
+            quality.wholeNumbers = true;
+            quality.value = 2;
+            quality.onValueChanged.AddPersistentListener(settings, "set_SimulatedEffectsQuality");
+            quality.onValueChanged.AddPersistentListener(Content.Child(quality.gameObject, "Value").AddComponent<SliderToTextEventReciver>(), "SetValue");
+            foreach (string volume in new[] { "MusicVolume", "SoundEffectsVolume" })
+                Item<Slider>(options, "AudioGroup/Options/" + volume, 0, y -= 100).onValueChanged.AddPersistentListener(settings, "set_" + volume);
+            Content.Child(options, "AudioGroup/Options/MusicVolume").AddComponent<NoMusicOptionDisabler>();
+
+            // Assist mode: its assists show faded while it is off, and Down from it skips them.
+            Toggle assist = Item<Toggle>(options, "AssistModeGroup/Options/AssistOn", 0, y -= 100);
+            GameObject assists = Content.Child(options, "AssistModeGroup/Options/Assists");
+            ChangeAlphaOnBool fade = assists.AddComponent<ChangeAlphaOnBool>();
+            Content.SetPrivate(fade, "Group", assists.AddComponent<CanvasGroup>());
+            Content.SetPrivate(fade, "On", 1f);
+            Content.SetPrivate(fade, "Off", 0.5f);
+            assist.onValueChanged.AddPersistentListener(fade, "OnChanged");
+            var rows = new List<Selectable>();
+            foreach (string toggle in new[] { "Limitless", "Lossless", "Invulnerable", "ResumeCheckpoints", "OfferSkips", "GenerousCollisions" })
+                rows.Add(Item<Toggle>(assists, toggle, 0, y -= 100));
+            rows.Add(Item<UISelectorInt>(assists, "ExtraHits", 0, y -= 100));
+            rows.Add(Item<Slider>(assists, "GameSpeed", 0, y -= 100));
+            Button reset = Item<Button>(options, "ResetProgress", 0, y -= 100);
+            reset.onClick.AddPersistentListener(menu, "RestartGameStartConfirmation");
+            assist.navigation = new Navigation { mode = Navigation.Mode.Explicit, selectOnUp = options.transform.Find("AudioGroup/Options/SoundEffectsVolume").GetComponent<Slider>(), selectOnDown = reset };
+            ToggleExplicitNavigation skip = assist.gameObject.AddComponent<ToggleExplicitNavigation>();
+            skip.offSelectable = reset;
+            skip.onSelectable = rows[0];
+            assist.onValueChanged.AddPersistentListener(skip, "ToggleNavigationDown");
+
+            foreach (Selectable row in options.GetComponentsInChildren<Selectable>(true))
+                row.gameObject.AddComponent<SelectOnHover>();
+
+            OptionDescriptionController descriptions = options.AddComponent<OptionDescriptionController>();
+            descriptions.descriptionText = Content.Child(options, "Description/Text").AddComponent<Text>();
+            descriptions.descriptionTitles = new List<string> { "Language", "FrameSkipping", "ShowHUD", "DisableCheckpoints" };
+            descriptions.descriptionTexts = new List<string> {
+                "The language of the game's texts.",
+                "Frames the game may skip to keep its speed when drawing falls behind.",
+                "Shows the time, spirit birds and totems while you play.",
+                "Deaths send you back to the start of the level."
+            };
+        }
+
+        /// <summary>A string selector with the text that shows its value, and its values if given.</summary>
+        static UISelectorString Selector(GameObject options, string path, float y, params string[] values)
+        {
+            UISelectorString selector = Item<UISelectorString>(options, path, 0, y);
+            if (values.Length > 0)
+                selector.ValuesToUse = values;
+            SetBase(selector, "m_Text", Content.Child(selector.gameObject, "Value").AddComponent<Text>());
+            return selector;
+        }
+
+        /// <summary>A private serialised field declared by a base class, set as loading a scene file sets it.</summary>
+        static void SetBase(object target, string field, object value)
+        {
+            for (System.Type type = target.GetType(); type != null; type = type.BaseType)
+            {
+                var info = type.GetField(field, System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.DeclaredOnly);
+                if (info != null)
+                {
+                    info.SetValue(target, value);
+                    return;
+                }
+            }
         }
     }
 }

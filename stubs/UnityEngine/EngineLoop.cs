@@ -231,6 +231,8 @@ namespace UnityEngine {
       Phase(LateUpdate);
       for (int i = 0; i < doomed.Count; i++) DestroyNow(doomed[i]);
       doomed.Clear();
+      // After the frame in which the game quits, every object is destroyed, as the engine does on closing.
+      if (EngineHost.QuitRequested) foreach (var g in Roots()) DestroyNow(g);
       if (purge) {
         purge = false;
         All.RemoveAll(c => c.destroyed);

@@ -385,13 +385,50 @@ namespace UnityEngine.UI {
     public virtual void OnPointerClick(PointerEventData e) { Press(); }
     public virtual void OnSubmit(BaseEventData e) { Press(); }
   }
-  public class Toggle : Selectable {
+  // Submit flips the toggle; a change of isOn raises onValueChanged.
+  public class Toggle : Selectable, IPointerClickHandler, ISubmitHandler {
+    [Serializable] public class ToggleEvent : UnityEvent<bool> {}
     [SerializeField] bool m_IsOn;
-    public bool isOn { get => m_IsOn; set => m_IsOn = value; }
+    public ToggleEvent onValueChanged = new ToggleEvent();
+    public bool isOn { get => m_IsOn; set { if (m_IsOn == value) return; m_IsOn = value; onValueChanged.Invoke(value); } }
+
+    void Flip() {
+      if (IsActive() && IsInteractable()) isOn = !isOn;
+    }
+
+    public virtual void OnPointerClick(PointerEventData e) { Flip(); }
+    public virtual void OnSubmit(BaseEventData e) { Flip(); }
   }
+  // A horizontal slider: Left and Right step it by a tenth of its range (1 for whole numbers) instead of leaving it;
+  // a change of value, clamped to the range, raises onValueChanged.
   public class Slider : Selectable {
-    [SerializeField] float m_Value;
-    public float value { get => m_Value; set => m_Value = value; }
+    [Serializable] public class SliderEvent : UnityEvent<float> {}
+    [SerializeField] float m_Value, m_MinValue, m_MaxValue = 1;
+    [SerializeField] bool m_WholeNumbers;
+    public SliderEvent onValueChanged = new SliderEvent();
+    public float minValue { get => m_MinValue; set => m_MinValue = value; }
+    public float maxValue { get => m_MaxValue; set => m_MaxValue = value; }
+    public bool wholeNumbers { get => m_WholeNumbers; set => m_WholeNumbers = value; }
+    public float value {
+      get => m_Value;
+      set {
+        float v = Mathf.Clamp(value, m_MinValue, m_MaxValue);
+        if (m_WholeNumbers) v = MathF.Round(v);
+        if (m_Value == v) return;
+        m_Value = v;
+        onValueChanged.Invoke(v);
+      }
+    }
+    float step => m_WholeNumbers ? 1 : (m_MaxValue - m_MinValue) * 0.1f;
+
+    public override Selectable FindSelectableOnLeft() => navigation.mode == Navigation.Mode.Automatic ? null : base.FindSelectableOnLeft();
+    public override Selectable FindSelectableOnRight() => navigation.mode == Navigation.Mode.Automatic ? null : base.FindSelectableOnRight();
+
+    public override void OnMove(AxisEventData e) {
+      if (IsActive() && IsInteractable() && e.moveDir == MoveDirection.Left && FindSelectableOnLeft() == null) value -= step;
+      else if (IsActive() && IsInteractable() && e.moveDir == MoveDirection.Right && FindSelectableOnRight() == null) value += step;
+      else base.OnMove(e);
+    }
   }
   public class Scrollbar : Selectable {
     [SerializeField] float m_Value;

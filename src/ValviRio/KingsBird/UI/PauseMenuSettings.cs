@@ -247,7 +247,8 @@ namespace ValviRio.KingsBird.UI
             set
             {
                 settings.ShowHUD = value;
-                UnityEngine.GameObject.Find ("DDCanvas/PauseMenu/HUD/HUDInfoDisplay").SetActive (value);
+                // Found from the menu, as the HUD is hidden while the menu shows.
+                UnityEngine.GameObject.Find ("DDCanvas/PauseMenu").transform.Find ("HUD/HUDInfoDisplay").gameObject.SetActive (value);
             }
         }
 
