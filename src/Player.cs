@@ -636,8 +636,17 @@ public class Player : PhysicsObject, ICollidesWith<DeathZone>, ICollidesWith<Dea
         Modules.anim.Die();
     }
 
+    /// <summary>
+    /// With checkpoints disabled in the options none is kept, and a death goes back to the start.
+    /// </summary>
     public void SaveCheckpoint(Checkpoint checkpoint)
     {
+        GameObject canvas = GameObject.Find("DDCanvas");
+        ValviRio.KingsBird.UI.PauseMenuSettings options = canvas != null ? canvas.GetComponentInChildren<ValviRio.KingsBird.UI.PauseMenuSettings>() : null;
+        if (options != null && options.DisableCheckpoints)
+        {
+            return;
+        }
         Checkpoint = checkpoint;
         CheckpointResetAvailable = true;
     }

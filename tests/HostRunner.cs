@@ -4,7 +4,9 @@ using System.Diagnostics;
 using System.Globalization;
 using System.IO;
 using System.Linq;
+using System.Runtime.Serialization.Formatters.Binary;
 using System.Text.RegularExpressions;
+using ValviRio.KingsBird.Save;
 
 /// <summary>
 /// Runs the built host program as a subprocess, each run with a fresh data folder, and reads its
@@ -121,6 +123,16 @@ public static class HostRunner
             return (double.NaN, double.NaN);
         string[] parts = text.Trim('(', ')').Split(',');
         return (double.Parse(parts[0], CultureInfo.InvariantCulture), double.Parse(parts[1], CultureInfo.InvariantCulture));
+    }
+
+    /// <summary>Settings.dat in a data folder as UserSettings writes it: the defaults with a change.</summary>
+    public static void SaveSettings(string data, Func<UserSettings, UserSettings> change)
+    {
+        Directory.CreateDirectory(data);
+        using (FileStream file = File.Create(Path.Combine(data, "Settings.dat")))
+#pragma warning disable SYSLIB0011
+            new BinaryFormatter().Serialize(file, change(UserSettings.Default()));
+#pragma warning restore SYSLIB0011
     }
 
     /// <summary>Runs frames of the engine in this process (the in-process rule tests).</summary>

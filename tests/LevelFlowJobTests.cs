@@ -23,6 +23,8 @@ public class LevelFlowJobTests : IClassFixture<LevelFlowJobTests.FlowRun>
 
         public FlowRun()
         {
+            // The player has the HUD on.
+            HostRunner.SaveSettings(Data, settings => { settings.ShowHUD = true; return settings; });
             Lines = HostRunner.RunIn(Data, Host.Management.Name, HostRunner.Keys("flow.keys"), "--trace", "1");
         }
 
