@@ -216,8 +216,13 @@ namespace Host
             hud.onValueChanged.AddPersistentListener(settings, "set_ShowHUD");
             Item<Toggle>(options, "GameplayGroup/Options/DisableCheckpoints", 0, y -= 100).onValueChanged.AddPersistentListener(settings, "set_DisableCheckpoints");
 
+            // These start on, as the screen and the camera's bloom do: the default settings change nothing.
             foreach (var (toggle, setter) in new[] { ("Bloom", "Bloom"), ("FullScreen", "Fullscreen"), ("V-Sync", "VSync"), ("SimulatedEffectsAutoAdjustment", "SimulatedEffectsAutoAdjustment") })
-                Item<Toggle>(options, "VideoGroup/Options/" + toggle, 0, y -= 100).onValueChanged.AddPersistentListener(settings, "set_" + setter);
+            {
+                Toggle on = Item<Toggle>(options, "VideoGroup/Options/" + toggle, 0, y -= 100);
+                on.isOn = true;
+                on.onValueChanged.AddPersistentListener(settings, "set_" + setter);
+            }
             // Its values are the screen resolutions, filled in by PauseMenuSettings.Awake.
             Selector(options, "VideoGroup/Options/Resolution", y -= 100).OnIndexChanged.AddPersistentListener(settings, "set_SelectResolutionIndex");
             Selector(options, "VideoGroup/Options/BackgroundQuality", y -= 100, "High", "Medium", "Low").OnIndexChanged.AddPersistentListener(settings, "set_BackgroundQualityIndex");
