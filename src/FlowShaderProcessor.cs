@@ -13,12 +13,22 @@ public class FlowShaderProcessor : MonoBehaviour
 
     public int skipCount;
 
+    static readonly List<FlowShaderProcessor> flows = new List<FlowShaderProcessor>();
+
+    /// <summary>
+    /// The live flow layers, active or not: each is listed from its Awake to its OnDestroy.
+    /// </summary>
     public static IEnumerable<FlowShaderProcessor> AllFlows
     {
         get
         {
-            throw new NotImplementedException("Pause menu and settings");
+            return flows.ToArray();
         }
+    }
+
+    void Awake()
+    {
+        flows.Add(this);
     }
 
     /// <summary>
@@ -66,6 +76,7 @@ public class FlowShaderProcessor : MonoBehaviour
 
     void OnDestroy()
     {
+        flows.Remove(this);
         Clear();
     }
 

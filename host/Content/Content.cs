@@ -32,9 +32,9 @@ namespace Host
             Hub.Register();
             FlowLevels.Register();
             Title.Register();
-            Persistent.Register();
             Leaderboards.Register();
             VisualsLevel.Register();
+            Persistent.Register();
             Management.Register();
         }
 
