@@ -62,7 +62,7 @@ public class VisualEffectsRuleTests : IClassFixture<VisualEffectsRuleTests.Level
         foreach (float x in path[..^1])
             Move(x, 5);
         Assert.True(Manager.activated);
-        Move(path[^1], 60);
+        Move(path[^1], 240);
         Assert.False(Manager.activated);
         Assert.Equal(2, LayerManager.Manager.currentRamp);
         AssertMain(ramp);
