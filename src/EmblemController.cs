@@ -1,40 +1,53 @@
-using System;
 using UnityEngine;
 
 /// <summary>
-/// Emblem of an ending choice.
+/// Emblem of an ending choice. Its Animator shows the emblem's state, the integer parameter
+/// "State", and plays the slow burst of light while the bool "Burst" is on.
 /// </summary>
 public class EmblemController : MonoBehaviour
 {
+    public enum State
+    {
+        Default,
+        Ready,
+        Special,
+        Completed
+    }
+
     public Animator Anim;
 
     public void SlowBurst()
     {
-        throw new NotImplementedException("Cutscenes, ending, credits");
+        Anim.SetBool("Burst", true);
     }
 
     public void StopBurst()
     {
-        throw new NotImplementedException("Cutscenes, ending, credits");
+        Anim.SetBool("Burst", false);
     }
 
     public void ToCompleted()
     {
-        throw new NotImplementedException("Cutscenes, ending, credits");
+        To(State.Completed);
     }
 
     public void ToReady()
     {
-        throw new NotImplementedException("Cutscenes, ending, credits");
+        To(State.Ready);
     }
 
     public void ToSpecial()
     {
-        throw new NotImplementedException("Cutscenes, ending, credits");
+        To(State.Special);
     }
 
     public void ToDefault()
     {
-        throw new NotImplementedException("Cutscenes, ending, credits");
+        To(State.Default);
+    }
+
+    private void To(State state)
+    {
+        Anim.SetInteger("State", (int)state);
     }
 }

@@ -31,6 +31,8 @@ namespace Host
             LevelAssets.Register();
             Hub.Register();
             FlowLevels.Register();
+            CutsceneLevel.Register();
+            Ending.Register();
             Persistent.Register();
             Management.Register();
         }

@@ -95,6 +95,8 @@ namespace UnityEngine {
     [NonSerialized] float stateTime;
     public void SetBool(string n, bool v) { (parameters ??= new Dictionary<string, object>())[n] = v; }
     public void SetInteger(string n, int v) { (parameters ??= new Dictionary<string, object>())[n] = v; }
+    public bool GetBool(string n) => parameters != null && parameters.TryGetValue(n, out object v) && (bool)v;
+    public int GetInteger(string n) => parameters != null && parameters.TryGetValue(n, out object v) ? (int)v : 0;
     public void PlayInFixedTime(int stateNameHash, int layer, float fixedTime) { state = stateNameHash; stateLayer = layer; stateTime = fixedTime; }
     public float speed { get; set; } = 1;
   }

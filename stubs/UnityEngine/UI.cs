@@ -393,9 +393,27 @@ namespace UnityEngine.UI {
     [SerializeField] float m_Value;
     public float value { get => m_Value; set => m_Value = value; }
   }
+  // A vertical scrollbar (bottom to top): Up and Down step its value by a tenth while there is no selectable that way.
   public class Scrollbar : Selectable {
+    [Serializable] public class ScrollEvent : UnityEvent<float> {}
     [SerializeField] float m_Value;
-    public float value { get => m_Value; set => m_Value = value; }
+    [SerializeField] ScrollEvent m_OnValueChanged = new ScrollEvent();
+    public ScrollEvent onValueChanged { get => m_OnValueChanged; set => m_OnValueChanged = value; }
+    public float value {
+      get => m_Value;
+      set {
+        value = Mathf.Clamp01(value);
+        if (m_Value == value) return;
+        m_Value = value;
+        m_OnValueChanged.Invoke(value);
+      }
+    }
+
+    public override void OnMove(AxisEventData e) {
+      if (e.moveDir == MoveDirection.Up && FindSelectableOnUp() == null) value += 0.1f;
+      else if (e.moveDir == MoveDirection.Down && FindSelectableOnDown() == null) value -= 0.1f;
+      else base.OnMove(e);
+    }
   }
 
   // Layout is not computed: nothing drives these; they keep what is set and read sizes from sizeDelta.
