@@ -11,7 +11,8 @@ namespace Host
     /// SceneChanger with an AudioListener, and the camera with ManagementCamera.
     /// LevelManager's nodes carry the level data a scene file holds, in the tree that
     /// LevelManager.Refresh makes of it: the hub Forest_0_Grove first, with its levels and the hub
-    /// Forest_3_Summit (which asks for one completed level) below it; then one bare node per test level, and the credits' node, of no type.
+    /// Forest_3_Summit (which asks for one completed level) below it; then one bare node per test level,
+    /// and the credits' node, of no type.
     /// </summary>
     public static class Management
     {
