@@ -33,7 +33,9 @@ namespace Host
             FlowLevels.Register();
             CutsceneLevel.Register();
             Ending.Register();
+            Title.Register();
             Persistent.Register();
+            Leaderboards.Register();
             Management.Register();
         }
 
