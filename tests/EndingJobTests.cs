@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using System.Linq;
 using Xunit;
@@ -54,5 +55,34 @@ public class EndingJobTests
         Assert.Contains(emblems.Replace("Completed+", "Ready").Replace("Default", "Special"), shown);
         Assert.Equal(achievement.EndsWith("PEACE"), lines.Contains("Log: Setting player start"));
         Assert.DoesNotContain(lines, l => l.StartsWith("Error: NotImplementedException"));
+    }
+
+    /// <summary>The frames the thanks screen showed until the title came back, with the run's lines.</summary>
+    static (int frames, List<string> lines) Thanks(string keys)
+    {
+        List<string> lines = HostRunner.Run(Host.Ending.Credits, HostRunner.Keys(keys), "--trace", "1");
+        List<HostRunner.Trace> traces = HostRunner.Traces(lines);
+        int thanks = traces.FindIndex(t => t.scene == Host.Title.Thanks);
+        int menu = traces.FindIndex(Math.Max(thanks, 0), t => t.scene == Host.Title.Menu);
+        Assert.True(thanks > 0 && menu > thanks);
+        Assert.DoesNotContain(lines, l => l.StartsWith("Error: "));
+        return (traces[menu].frame - traces[thanks].frame, lines);
+    }
+
+    [Fact]
+    public void ConfirmSkipsTheCreditsOnToTheThanksScreenWhichReturnsToTheMenuAfterTenSeconds()
+    {
+        (int frames, List<string> lines) = Thanks("credits.keys");
+
+        Assert.Contains(lines, l => l.StartsWith("trace ") && l.Contains("scene=Credits ") && l.Contains(" scroll=1 "));
+        Assert.Contains("Log: Leave Credits through ToThanks for ThanksForPlaying", lines);
+        // Ten seconds of game time at the time scale 0.8, 60 frames a second, then the fade.
+        Assert.InRange(frames, 750, 800);
+    }
+
+    [Fact]
+    public void KeyOnTheThanksScreenReturnsToTheMenu()
+    {
+        Assert.InRange(Thanks("thanks.keys").frames, 180, 240);
     }
 }

@@ -11,14 +11,14 @@ using Xunit;
 /// </summary>
 public static class EndingRuleScene
 {
-    /// <summary>A scene of the host, loaded and played 60 frames, with its data folder.</summary>
+    /// <summary>A scene of the host, started from the title and played until the bird stands, with its data folder.</summary>
     public abstract class Scene : IDisposable
     {
         readonly string data = Path.Combine(Path.GetTempPath(), "ending-rules-" + Guid.NewGuid().ToString("N"));
 
         protected Scene(string scene)
         {
-            Assert.Equal(0, Host.Program.Main(new[] { scene, "--frames", "60", "--data", data }));
+            Assert.Equal(0, Host.Program.Main(new[] { scene, HostRunner.Keys("title.keys"), "--frames", "160", "--data", data }));
         }
 
         public void Dispose()
