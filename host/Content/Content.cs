@@ -35,6 +35,8 @@ namespace Host
             Leaderboards.Register();
             VisualsLevel.Register();
             Persistent.Register();
+            CutsceneLevel.Register();
+            Ending.Register();
             Management.Register();
         }
 
