@@ -73,17 +73,10 @@ namespace Host
             SceneManager.LoadScene(scene, LoadSceneMode.Single);
             LevelManager.LoadManagement();
 
-            // The keys held in each frame; past the end of the script none are held.
-            var held = new List<KeyCode[]>();
-            foreach (KeysScript.Stretch s in script.stretches)
-                held.AddRange(Enumerable.Repeat(s.keys, s.frames));
-            KeyCode[] none = new KeyCode[0], current = null;
-
             for (int frame = 0; frame < total && !EngineHost.QuitRequested; frame++)
             {
-                KeyCode[] keys = frame < held.Count ? held[frame] : none;
-                if (keys != current)
-                    EngineHost.SetHeldKeys(current = keys);
+                // The input held in this frame; past the end of the script none is held.
+                script.Feed(frame);
                 EngineHost.Frame();
                 if (trace > 0 && EngineHost.FrameCount % trace == 0)
                     Console.WriteLine(TraceLine());

@@ -32,6 +32,7 @@ namespace Host
             Hub.Register();
             FlowLevels.Register();
             Persistent.Register();
+            Controls.Register();
             Management.Register();
         }
 

@@ -48,6 +48,7 @@ namespace Host
             Content.Geometry(("Ground", Ground), ("Ceiling", Ceiling));
 
             PlayerRig.Build(new Vector2(-512, 64));
+            Controls.BuildPrompts();
             new GameObject("Start").AddComponent<StartPoint>().transform.position = new Vector2(-512, 0);
 
             GameObject checkpoints = new GameObject("Checkpoints");

@@ -85,6 +85,7 @@ namespace Host
                 Control<Toggle>(options, "AssistModeGroup/Options/Assists/" + assist);
             Control<UISelectorInt>(options, "AssistModeGroup/Options/Assists/ExtraHits");
             Control<Slider>(options, "AssistModeGroup/Options/Assists/GameSpeed");
+            BuildControls(Content.Child(options, "ControlsGroup"));
 
             GameObject dialog = Content.Child(pages, "Confirm");
             ConfirmationMenu confirm = menu.confirm = dialog.AddComponent<ConfirmationMenu>();
@@ -97,6 +98,36 @@ namespace Host
 
             BuildLevelInfoPanel(Content.Child(root, "DDCanvas_LevelInfoPanel"));
             return root;
+        }
+
+        /// <summary>
+        /// The controls group of the options, below the save slots: a header that opens its options,
+        /// closed at first (their rows read the game's InputManager, which the title has not made
+        /// yet), and in them the scheme selector, then a rebind row per key and per axis (a Toggle
+        /// whose change starts the rebind, and its binding's name in the Text "Key"), under the
+        /// ControlsMenu that the rows hand on to.
+        /// </summary>
+        static void BuildControls(GameObject group)
+        {
+            GameObject rows = Content.Child(group, "Options");
+            Item<Button>(group, "Controls", 0, -400).onClick.AddPersistentListener(rows, "SetActive", true);
+            ControlsMenu controls = rows.AddComponent<ControlsMenu>();
+            controls.schemeSelector = Item<UISelectorString>(rows, "Scheme", 0, -500);
+            float y = -500;
+            foreach (InputManager.Key key in System.Enum.GetValues(typeof(InputManager.Key)))
+                Rebinder<UIRebinder>(rows, key.ToString(), y -= 100).key = key;
+            foreach (InputManager.Axis axis in System.Enum.GetValues(typeof(InputManager.Axis)))
+                Rebinder<UIAxisRebinder>(rows, "Axis" + axis, y -= 100).axis = axis;
+            rows.SetActive(false);
+        }
+
+        static T Rebinder<T>(GameObject group, string name, float y) where T : Component
+        {
+            Toggle row = Item<Toggle>(group, name, 0, y);
+            Content.Child(row.gameObject, "Key").AddComponent<Text>();
+            T rebinder = row.gameObject.AddComponent<T>();
+            row.onValueChanged.AddPersistentListener(rebinder, "StartRebind");
+            return rebinder;
         }
 
         /// <summary>

@@ -65,7 +65,8 @@ namespace UnityEngine {
     public static bool GetKey(KeyCode k) => held.Contains(k);
     public static bool GetKeyDown(KeyCode k) => held.Contains(k) && !last.Contains(k);
     public static bool GetKeyUp(KeyCode k) => !held.Contains(k) && last.Contains(k);
-    public static float GetAxis(string a) => axes.TryGetValue(a, out var v) ? v : 0;
+    // A button ("Button0".."Button11") is also a virtual axis: 1 while held.
+    public static float GetAxis(string a) => axes.TryGetValue(a, out var v) ? v : buttons.Contains(a) ? 1 : 0;
     public static bool GetButton(string b) => buttons.Contains(b);
     public static Vector2 mouseScrollDelta => default;
     public static bool anyKeyDown => held.Any(k => !last.Contains(k)) || buttons.Any(b => !lastButtons.Contains(b));

@@ -385,9 +385,27 @@ namespace UnityEngine.UI {
     public virtual void OnPointerClick(PointerEventData e) { Press(); }
     public virtual void OnSubmit(BaseEventData e) { Press(); }
   }
-  public class Toggle : Selectable {
+  public class Toggle : Selectable, IPointerClickHandler, ISubmitHandler {
+    [Serializable] public class ToggleEvent : UnityEvent<bool> {}
     [SerializeField] bool m_IsOn;
-    public bool isOn { get => m_IsOn; set => m_IsOn = value; }
+    [SerializeField] ToggleEvent m_OnValueChanged = new ToggleEvent();
+    public ToggleEvent onValueChanged { get => m_OnValueChanged; set => m_OnValueChanged = value; }
+    // A change of the value is sent to onValueChanged.
+    public bool isOn {
+      get => m_IsOn;
+      set {
+        if (m_IsOn == value) return;
+        m_IsOn = value;
+        m_OnValueChanged.Invoke(value);
+      }
+    }
+
+    void InternalToggle() {
+      if (IsActive() && IsInteractable()) isOn = !isOn;
+    }
+
+    public virtual void OnPointerClick(PointerEventData e) { InternalToggle(); }
+    public virtual void OnSubmit(BaseEventData e) { InternalToggle(); }
   }
   public class Slider : Selectable {
     [SerializeField] float m_Value;
