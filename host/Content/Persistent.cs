@@ -14,7 +14,7 @@ namespace Host
     /// MenuInputModuleUpdater and DDCanvas below it. DDCanvas/PauseMenu holds PauseMenu and PauseMenuSettings, the HUD, the level info of
     /// the pause menu, and the menu: the main page (its Options button), the options with the save
     /// slots first (rows cloned from the SaveSlot prefab, the last row starts a new game) and the
-    /// option controls that UserSettings finds by path, and the yes/no dialog.
+    /// option controls that UserSettings finds by path, the controls group, and the yes/no dialog.
     /// DDCanvas_LevelInfoPanel holds the doors' info panel (LevelInfoPanel) and the Leaderboard that
     /// the panel updates.
     /// </summary>
