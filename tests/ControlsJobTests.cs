@@ -17,10 +17,10 @@ public class ControlsJobTests
         return HostRunner.Traces(HostRunner.RunIn(data, Host.MovementLevel.Name, HostRunner.Keys(keys), "--trace", "1")).Where(t => t.hasPlayer).ToList();
     }
 
-    /// <summary>The trace of a new start with the data folder, a few frames in.</summary>
+    /// <summary>The last trace of a new start with the data folder, from the title into the level.</summary>
     static HostRunner.Trace Restart(string data)
     {
-        return HostRunner.Traces(HostRunner.RunIn(data, Host.MovementLevel.Name, "--frames", "20", "--trace", "20")).Single();
+        return HostRunner.Traces(HostRunner.RunIn(data, Host.MovementLevel.Name, HostRunner.Keys("title.keys"), "--trace", "10")).Last();
     }
 
     /// <summary>The values a field takes in turn, repeats dropped.</summary>

@@ -5,7 +5,7 @@ using UnityEngine.UI;
 using Xunit;
 
 /// <summary>
-/// The rules the controls jobs rest on, in the host's movement level run in this process: the keys
+/// The rules the controls jobs rest on, in the host's movement level started from the title in this process: the keys
 /// a rebind row refuses, toggle and inverted bindings, the gamepad's axes, and the menu keys kept
 /// apart from the game's. Every test starts from the scheme "keyboard: default", chosen.
 /// </summary>
@@ -18,7 +18,7 @@ public class ControlsRuleTests : IClassFixture<ControlsRuleTests.Level>
 
         public Level()
         {
-            Assert.Equal(0, Host.Program.Main(new[] { Host.MovementLevel.Name, "--frames", "60", "--data", data }));
+            Assert.Equal(0, Host.Program.Main(new[] { Host.MovementLevel.Name, HostRunner.Keys("title.keys"), "--frames", "160", "--data", data }));
         }
 
         public void Dispose()

@@ -31,7 +31,9 @@ namespace Host
             LevelAssets.Register();
             Hub.Register();
             FlowLevels.Register();
+            Title.Register();
             Persistent.Register();
+            Leaderboards.Register();
             Controls.Register();
             Management.Register();
         }
