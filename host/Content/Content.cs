@@ -37,6 +37,7 @@ namespace Host
             Persistent.Register();
             CutsceneLevel.Register();
             Ending.Register();
+            Controls.Register();
             Management.Register();
         }
 

@@ -14,7 +14,7 @@ namespace Host
     /// MenuInputModuleUpdater and DDCanvas below it. DDCanvas/PauseMenu holds PauseMenu and PauseMenuSettings, the HUD, the level info of
     /// the pause menu, and the menu: the main page (its Options button), the options with the save
     /// slots first (rows cloned from the SaveSlot prefab, the last row starts a new game) and the
-    /// option controls that UserSettings finds by path, and the yes/no dialog.
+    /// option controls that UserSettings finds by path, the controls group, and the yes/no dialog.
     /// TimerScript sits on the root, its Scores texts in DDCanvas; PauseMenuMusicCompression on the pause
     /// menu ducks the music through the mixer (Title.Mixer).
     /// DDCanvas_LevelInfoPanel holds the doors' info panel (LevelInfoPanel) and the Leaderboard that
@@ -94,6 +94,7 @@ namespace Host
             Item<Button>(saves, "NewGame", 0, -300).onClick.AddPersistentListener(menu, "ResetSave");
 
             OptionControls(options, settings, menu, texts);
+            BuildControls(Content.Child(options, "ControlsGroup"));
 
             GameObject dialog = Content.Child(pages, "Confirm");
             ConfirmationMenu confirm = menu.confirm = dialog.AddComponent<ConfirmationMenu>();
@@ -106,6 +107,36 @@ namespace Host
 
             BuildLevelInfoPanel(Content.Child(root, "DDCanvas_LevelInfoPanel"));
             return root;
+        }
+
+        /// <summary>
+        /// The controls group of the options, below the save slots: a header that opens its options,
+        /// closed at first (their rows read the game's InputManager, which the title has not made
+        /// yet), and in them the scheme selector, then a rebind row per key and per axis (a Toggle
+        /// whose change starts the rebind, and its binding's name in the Text "Key"), under the
+        /// ControlsMenu that the rows hand on to.
+        /// </summary>
+        static void BuildControls(GameObject group)
+        {
+            GameObject rows = Content.Child(group, "Options");
+            Item<Button>(group, "Controls", 0, -400).onClick.AddPersistentListener(rows, "SetActive", true);
+            ControlsMenu controls = rows.AddComponent<ControlsMenu>();
+            controls.schemeSelector = Item<UISelectorString>(rows, "Scheme", 0, -500);
+            float y = -500;
+            foreach (InputManager.Key key in System.Enum.GetValues(typeof(InputManager.Key)))
+                Rebinder<UIRebinder>(rows, key.ToString(), y -= 100).key = key;
+            foreach (InputManager.Axis axis in System.Enum.GetValues(typeof(InputManager.Axis)))
+                Rebinder<UIAxisRebinder>(rows, "Axis" + axis, y -= 100).axis = axis;
+            rows.SetActive(false);
+        }
+
+        static T Rebinder<T>(GameObject group, string name, float y) where T : Component
+        {
+            Toggle row = Item<Toggle>(group, name, 0, y);
+            Content.Child(row.gameObject, "Key").AddComponent<Text>();
+            T rebinder = row.gameObject.AddComponent<T>();
+            row.onValueChanged.AddPersistentListener(rebinder, "StartRebind");
+            return rebinder;
         }
 
         /// <summary>
