@@ -109,7 +109,8 @@ public class TitleJobTests : IClassFixture<TitleJobTests.TimedRun>
         List<HostRunner.Trace> level = traces.Where(t => t.scene == Host.Title.Run).ToList();
         List<HostRunner.Trace> thanks = traces.Where(t => t.scene == "ThanksForPlaying").ToList();
 
-        // Faded in from 0 over 2 seconds, then held.
+        // The chime once, and the music faded in from 0 over 2 seconds, then held.
+        Assert.Contains(level.Take(30), t => t.fields["audio"].Contains("OneShot:Chime@1"));
         Assert.True(Volume(level[0], "Music") < 0.1);
         Assert.Equal(1, Volume(level[150], "Music"));
         // The pause ducks the music through the mixer to -30 and the resume brings it back.

@@ -17,7 +17,8 @@ namespace Host
     /// the test levels), the menu music, the attract video (a blank placeholder file that plays for
     /// VideoSeconds) and Canvas/FaderPanel, the fade image of the camera's FadeLoader.
     /// Kingdom_Test_Run: a room whose music loops on the "Music" channel (BasicLoopPlayer, started on
-    /// enable) and whose exit leads to ThanksForPlaying, which returns to the title.
+    /// enable, with a chime by BasicOneShotPlayer) and whose exit leads to ThanksForPlaying, which
+    /// returns to the title.
     /// Also the mixer that the pause menu's PauseMenuMusicCompression ducks.
     /// </summary>
     public static class Title
@@ -105,6 +106,11 @@ namespace Host
             OnEnableEventInvoker invoker = music.AddComponent<OnEnableEventInvoker>();
             invoker.enableEvent = new UnityEvent();
             invoker.enableEvent.AddPersistentListener(loop, "Play");
+            // A chime with no named sound: its own clip plays once.
+            BasicOneShotPlayer chime = music.AddComponent<BasicOneShotPlayer>();
+            chime.soundName = "";
+            chime.fallbackClip = Clip("Chime", 1);
+            invoker.enableEvent.AddPersistentListener(chime, "Play");
             music.SetActive(true);
         }
 
