@@ -3,9 +3,7 @@ using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
 using System.Linq;
-using System.Runtime.Serialization.Formatters.Binary;
 using Host;
-using ValviRio.KingsBird.Save;
 using Xunit;
 
 /// <summary>
@@ -102,13 +100,9 @@ public class VisualEffectsJobTests : IClassFixture<VisualEffectsJobTests.Visuals
         foreach (var (setting, shown) in new[] { (1, "2:3"), (2, "8:3") })
         {
             string data = Path.Combine(Path.GetTempPath(), "visuals-" + Guid.NewGuid().ToString("N"));
-            Directory.CreateDirectory(data);
             try
             {
-                UserSettings settings = UserSettings.Default();
-                settings.BackgroundQuality = setting;
-                using (FileStream file = File.Create(Path.Combine(data, "Settings.dat")))
-                    new BinaryFormatter().Serialize(file, settings);
+                HostRunner.SaveSettings(data, settings => { settings.BackgroundQuality = setting; return settings; });
                 HostRunner.Trace t = HostRunner.Traces(HostRunner.RunIn(data, VisualsLevel.Name, HostRunner.Keys("title.keys"), "--frames", "100", "--trace", "100")).Single();
                 Assert.Equal(shown, t.fields["bg"]);
             }
