@@ -11,7 +11,8 @@ namespace Host
     /// SceneChanger with an AudioListener, and the camera with ManagementCamera.
     /// LevelManager's nodes carry the level data a scene file holds, in the tree that
     /// LevelManager.Refresh makes of it: the hub Forest_0_Grove first, with its levels and the hub
-    /// Forest_3_Summit (which asks for one completed level) below it; then one bare node per test level.
+    /// Forest_3_Summit (which asks for one completed level) below it; then one bare node per test level
+    /// and per dream.
     /// </summary>
     public static class Management
     {
@@ -46,6 +47,9 @@ namespace Host
 
             foreach (string level in Content.Levels)
                 Node(levels, level, SceneNode.LevelType.Level, 0, 0, 0, new Point[0]);
+            // The dreams are story scenes: they leave without results.
+            foreach (string dream in Dreams.Names)
+                Node(levels, dream, SceneNode.LevelType.Null, 0, 0, 0, new Point[0]);
 
             new GameObject("PlayerPip").AddComponent<PlayerPip>();
 

@@ -1,0 +1,147 @@
+using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
+using UnityEngine;
+using UnityEngine.UI;
+
+namespace Host
+{
+    /// <summary>
+    /// The five dream scenes, each a story scene (a node of type Null in the level tree) around its
+    /// DreamController: the dream's box of Size centred on
+    /// the origin with the ground along its bottom, the bird standing on it, the colour ramps that
+    /// the dreams switch (ColorChanges), the canvas with the FadeLoader's fade image and the dream's
+    /// own fader, and the dream's EndPoint, far below the box, leading to the hub Forest_0_Grove.
+    /// The trace field dream= shows the dream's stage or counts.
+    /// </summary>
+    public static class Dreams
+    {
+        public const string Cage = "Kingdom_Dream_Cage";
+
+        public static readonly string[] Names = { Cage };
+
+        public static readonly Vector2 Size = new Vector2(1024, 768);
+
+        public static void Register()
+        {
+            EngineHost.RegisterScene(Cage, BuildCage);
+            // The thought bubbles find their text and image in Start, before the cage dream's Start
+            // sets their colour.
+            EngineHost.SetExecutionOrder(typeof(NineSliceTextFitter), -1);
+            Content.TraceFields.Add(("dream", Trace));
+        }
+
+        /// <summary>What the dream of the active scene keeps: its stage, counts or timer.</summary>
+        static string Trace()
+        {
+            DreamController dream = Object.FindObjectOfType<DreamController>();
+            switch (dream)
+            {
+                case CageDreamController cage:
+                    return "stage" + cage.Stage + ",ring" + System.Math.Round(Get<double>(cage, "cageRadius"));
+                default:
+                    return "-";
+            }
+        }
+
+        static T Get<T>(object target, string field)
+        {
+            return (T)target.GetType().GetField(field, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(target);
+        }
+
+        /// <summary>
+        /// The scene around a dream: the level's geometry, the bird at the start on the ground, the
+        /// canvas and ColorChanges with three ramps, the dream's box and its EndPoint.
+        /// </summary>
+        static T Dream<T>(string name, Vector2 start) where T : DreamController
+        {
+            float w = Size.x, h = Size.y;
+            Content.Geometry(("Ground", new[] {
+                new Vector2(-w, -h), new Vector2(-w, -h / 2), new Vector2(w, -h / 2), new Vector2(w, -h)
+            }));
+            Object.FindObjectOfType<LayerManager>().Gradients.AddRange(new[] { new Gradient(), new Gradient() });
+            new GameObject("ColorChanges").AddComponent<ColorChangeManager>();
+
+            PlayerRig.Build(start + new Vector2(0, 32));
+            new GameObject("Start").AddComponent<StartPoint>().transform.position = start;
+            GameObject canvas = new GameObject("Canvas");
+            Image fade = Content.Child(canvas, "Fader").AddComponent<Image>();
+            fade.color = Color.black;
+            GameObject.Find("Main Camera/FadeLoader").GetComponent<FadeLoader>().fader = fade;
+            Content.Child(canvas, "DreamFader").AddComponent<Image>().color = new Color(0, 0, 0, 0);
+
+            T dream = Content.Box<T>(new GameObject(name), 0, 0, w, h);
+            typeof(T).GetField("fader")?.SetValue(dream, canvas.transform.Find("DreamFader").GetComponent<Image>());
+            Content.Box<EndPoint>(new GameObject("DreamEnd"), 0, -4 * h, 32, 32).nextLevel = Content.SceneRef(Hub.Grove);
+            return dream;
+        }
+
+        static AudioClip Clip(string name)
+        {
+            return new AudioClip { name = name };
+        }
+
+        static SpriteRenderer Sprite(GameObject parent, string path)
+        {
+            return Content.Child(parent, path).AddComponent<SpriteRenderer>();
+        }
+
+        /// <summary>
+        /// The prompts of each peripheral (AntiTransform/Tutorial{KB,GB,PS}), shown by PeripheralToggle
+        /// for the peripheral in use, each with the given sprites.
+        /// </summary>
+        static void Prompts(DreamController dream, params string[] sprites)
+        {
+            string[] names = { "KB", "GB", "PS" };
+            for (int i = 0; i < names.Length; i++)
+            {
+                GameObject prompt = Content.Child(dream.gameObject, "AntiTransform/Tutorial" + names[i]);
+                prompt.AddComponent<PeripheralToggle>().activateOn = (Peripheral)i;
+                foreach (string sprite in sprites)
+                    Sprite(prompt, sprite);
+            }
+        }
+
+        /// <summary>
+        /// The cage: the bird wakes on the ground; the ring (AntiTransform/CageRing) and the jump
+        /// prompts of each peripheral inside the box, three thought bubbles on the canvas, and the
+        /// scene's animation of the dream's Stage.
+        /// </summary>
+        static void BuildCage()
+        {
+            CageDreamController cage = Dream<CageDreamController>("CageDream", new Vector2(0, -Size.y / 2));
+            Sprite(cage.gameObject, "AntiTransform/CageRing");
+            Prompts(cage, "Jump");
+            GameObject canvas = GameObject.Find("Canvas");
+            cage.texts = new[] { "CouldFly", "Thought2", "Thought3" }.Select(name => {
+                GameObject bubble = Content.Child(canvas, name);
+                bubble.AddComponent<RectTransform>();
+                bubble.AddComponent<Image>();
+                GameObject text = Content.Child(bubble, "Text");
+                text.AddComponent<RectTransform>();
+                text.AddComponent<Text>();
+                return bubble.AddComponent<NineSliceTextFitter>();
+            }).ToArray();
+            cage.setup = Clip("CageSetup");
+            cage.trigger1 = Clip("CageTrigger1");
+            cage.trigger2 = Clip("CageTrigger2");
+            cage.gameObject.AddComponent<StageAnimation>().keys = new[] { 100, 500, 550, 850, 900, 1200, 1250 };
+        }
+
+        /// <summary>
+        /// Stands for the cage scene's animation: from the scene's start it writes the dream's Stage,
+        /// 1 to 7, at its keys (fixed steps).
+        /// </summary>
+        public class StageAnimation : MonoBehaviour
+        {
+            public int[] keys;
+            int steps;
+
+            void FixedUpdate()
+            {
+                steps++;
+                GetComponent<CageDreamController>().Stage = keys.Count(k => steps >= k);
+            }
+        }
+    }
+}
