@@ -17,14 +17,16 @@ namespace Host
     public static class Dreams
     {
         public const string Cage = "Kingdom_Dream_Cage";
+        public const string Finale = "Kingdom_Dream_Finale";
 
-        public static readonly string[] Names = { Cage };
+        public static readonly string[] Names = { Cage, Finale };
 
         public static readonly Vector2 Size = new Vector2(1024, 768);
 
         public static void Register()
         {
             EngineHost.RegisterScene(Cage, BuildCage);
+            EngineHost.RegisterScene(Finale, BuildFinale);
             // The thought bubbles find their text and image in Start, before the cage dream's Start
             // sets their colour.
             EngineHost.SetExecutionOrder(typeof(NineSliceTextFitter), -1);
@@ -39,6 +41,8 @@ namespace Host
             {
                 case CageDreamController cage:
                     return "stage" + cage.Stage + ",ring" + System.Math.Round(Get<double>(cage, "cageRadius"));
+                case FinaleDreamController finale:
+                    return "phase" + finale.phase;
                 default:
                     return "-";
             }
@@ -126,6 +130,55 @@ namespace Host
             cage.trigger1 = Clip("CageTrigger1");
             cage.trigger2 = Clip("CageTrigger2");
             cage.gameObject.AddComponent<StageAnimation>().keys = new[] { 100, 500, 550, 850, 900, 1200, 1250 };
+        }
+
+        /// <summary>
+        /// The finale: the bird hidden and held; the king and two quills, each quill with its cloak
+        /// (CloakPositioner over the quill's own animations); the cage ring with its place for each
+        /// phase, the danger ring, and the Down and Up prompts of each peripheral.
+        /// </summary>
+        static void BuildFinale()
+        {
+            FinaleDreamController finale = Dream<FinaleDreamController>("FinaleDream", new Vector2(0, -Size.y / 2));
+            GameObject go = finale.gameObject;
+            finale.king = Animated<KingDreamKingAnimator>(go, "King", 0, 128, Anim<AnimationData>("Base", 50));
+            finale.quills = new[] { -256f, 256f }.Select((x, i) => {
+                PlayerAnimation[] anims = { Anim<PlayerAnimation>("Backup", 30), Anim<PlayerAnimation>("Turn", 20), Anim<PlayerAnimation>("Offer", 20) };
+                KingDreamQuillAnimator quill = Animated<KingDreamQuillAnimator>(go, "Quill" + i, x, 0, anims);
+                quill.gameObject.AddComponent<CloakPositioner>().animations = anims.ToList();
+                return quill;
+            }).ToArray();
+            Sprite(go, "AntiTransform/CageRing");
+            finale.rings = new[] { 0, 1, 2, 3 }.Select(i => {
+                Transform ring = Content.Child(go, "Rings/Ring" + i).transform;
+                ring.position = new Vector3(0, 64 * i, 0);
+                return ring;
+            }).ToArray();
+            finale.dangerRing = Sprite(go, "AntiTransform/DangerRing").transform;
+            finale.ringCurve = new AnimationCurve(new Keyframe(0, 1), new Keyframe(1, 3));
+            Prompts(finale, "Down", "Up");
+        }
+
+        /// <summary>An animator of the dream on its own sprite, at (x, y), with its animations.</summary>
+        static T Animated<T>(GameObject dream, string name, float x, float y, params AnimationData[] anims) where T : RootAnimator
+        {
+            GameObject go = Content.Child(dream, "AntiTransform/" + name);
+            go.transform.position = new Vector3(x, y, 0);
+            go.AddComponent<SpriteRenderer>().sharedMaterial = new Material((Shader)null) { name = name };
+            T animator = go.AddComponent<T>();
+            animator.anims.AddRange(anims);
+            return animator;
+        }
+
+        /// <summary>Blank placeholder frames (and cloak points, for a PlayerAnimation).</summary>
+        static T Anim<T>(string name, int frames) where T : AnimationData, new()
+        {
+            T anim = new T { name = name };
+            for (int i = 0; i < frames; i++)
+                anim.frames.Add(new UnityEngine.Sprite { name = name + i });
+            if (anim is PlayerAnimation cloaked)
+                cloaked.cloakPoint = Enumerable.Repeat(Vector3.zero, frames).ToList();
+            return anim;
         }
 
         /// <summary>
