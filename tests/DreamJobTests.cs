@@ -18,6 +18,8 @@ public class DreamJobTests
     [Theory]
     // The thoughts at stages 1, 3 and 5, the ring from stage 7 shrinking from 2500 down to 1.
     [InlineData(Host.Dreams.Cage, "dream-cage.keys", "Cage", new[] { @"^stage0,ring2500$", @"^stage1,ring2500$", @"^stage6,ring2500$", @"^stage7,ring24\d\d$", @"^stage7,ring1$" })]
+    // The spots found one by one; with all sixteen the count of steps runs on to the end.
+    [InlineData(Host.Dreams.Water, "dream-water.keys", "Water", new[] { "^spots0$", "^spots8$", "^spots15$", "^found1$", "^found240$", "^found7\\d\\d$" })]
     // Down, Up, Down move the finale on, phase by phase; phase 3 leaves.
     [InlineData(Host.Dreams.Finale, "dream-finale.keys", "Finale", new[] { "^phase0$", "^phase1$", "^phase2$", "^phase3$", "^phase4$" })]
     public void DreamPlaysToItsEndAndTheNextSceneLoads(string scene, string keys, string shortName, string[] stages)

@@ -18,8 +18,9 @@ namespace Host
     {
         public const string Cage = "Kingdom_Dream_Cage";
         public const string Finale = "Kingdom_Dream_Finale";
+        public const string Water = "Water_Dream_Water";
 
-        public static readonly string[] Names = { Cage, Finale };
+        public static readonly string[] Names = { Cage, Water, Finale };
 
         public static readonly Vector2 Size = new Vector2(1024, 768);
 
@@ -27,6 +28,7 @@ namespace Host
         {
             EngineHost.RegisterScene(Cage, BuildCage);
             EngineHost.RegisterScene(Finale, BuildFinale);
+            EngineHost.RegisterScene(Water, BuildWater);
             // The thought bubbles find their text and image in Start, before the cage dream's Start
             // sets their colour.
             EngineHost.SetExecutionOrder(typeof(NineSliceTextFitter), -1);
@@ -41,6 +43,9 @@ namespace Host
             {
                 case CageDreamController cage:
                     return "stage" + cage.Stage + ",ring" + System.Math.Round(Get<double>(cage, "cageRadius"));
+                case WaterDreamController water:
+                    int found = Get<int>(water, "found");
+                    return found == 0 ? "spots" + water.transform.Find("AntiTransform").Cast<Transform>().Take(16).Count(t => t.gameObject.activeSelf) : "found" + found;
                 case FinaleDreamController finale:
                     return "phase" + finale.phase;
                 default:
@@ -130,6 +135,35 @@ namespace Host
             cage.trigger1 = Clip("CageTrigger1");
             cage.trigger2 = Clip("CageTrigger2");
             cage.gameObject.AddComponent<StageAnimation>().keys = new[] { 100, 500, 550, 850, 900, 1200, 1250 };
+        }
+
+        /// <summary>
+        /// The water: the sixteen spots, hidden until touched, first under AntiTransform, each with
+        /// its material (DreamTreeMaterialSerializer); the crack and its borders.
+        /// </summary>
+        static void BuildWater()
+        {
+            WaterDreamController water = Dream<WaterDreamController>("WaterDream", new Vector2(0, -Size.y / 2));
+            for (int i = 0; i < 16; i++)
+            {
+                GameObject spot = Content.Child(water.gameObject, "AntiTransform/Spot" + i);
+                Sprite(spot, "Sprite");
+                spot.AddComponent<DreamTreeMaterialSerializer>();
+            }
+            water.crack = Crack(water, "Crack");
+            water.borders = new[] { Crack(water, "BorderLeft"), Crack(water, "BorderRight") };
+            water.crackColor = new Color(0.5f, 0.8f, 1, 1);
+            water.setup = Clip("WaterSetup");
+            water.knowledge1 = Clip("Knowledge1");
+            water.knowledge2 = Clip("Knowledge2");
+            water.knowledge3 = Clip("Knowledge3");
+            water.finalTrigger = Clip("WaterFinalTrigger");
+        }
+
+        static DreamCrackMaterialSerializer Crack(DreamController dream, string name)
+        {
+            SpriteRenderer sprite = Sprite(dream.gameObject, "AntiTransform/" + name);
+            return sprite.gameObject.AddComponent<DreamCrackMaterialSerializer>();
         }
 
         /// <summary>
