@@ -18,6 +18,8 @@ public class DreamJobTests
     [Theory]
     // The thoughts at stages 1, 3 and 5, the ring from stage 7 shrinking from 2500 down to 1.
     [InlineData(Host.Dreams.Cage, "dream-cage.keys", "Cage", new[] { @"^stage0,ring2500$", @"^stage1,ring2500$", @"^stage6,ring2500$", @"^stage7,ring24\d\d$", @"^stage7,ring1$" })]
+    // Trees spring up and grow, nine of them fully; the overgrowth then runs 600 steps.
+    [InlineData(Host.Dreams.Forest, "dream-forest.keys", "Forest", new[] { "^trees0,grown0$", "^trees[3-9],grown0$", "^trees\\d+,grown[1-8]$", "^overgrown1$", "^overgrown600$" })]
     // The spots found one by one; with all sixteen the count of steps runs on to the end.
     [InlineData(Host.Dreams.Water, "dream-water.keys", "Water", new[] { "^spots0$", "^spots8$", "^spots15$", "^found1$", "^found240$", "^found7\\d\\d$" })]
     // Down, Up, Down move the finale on, phase by phase; phase 3 leaves.

@@ -8,7 +8,7 @@ namespace Host
 {
     /// <summary>
     /// The five dream scenes, each a story scene (a node of type Null in the level tree) around its
-    /// DreamController: the dream's box of Size centred on
+    /// DreamController: the dream's box of the dream's size centred on
     /// the origin with the ground along its bottom, the bird standing on it, the colour ramps that
     /// the dreams switch (ColorChanges), the canvas with the FadeLoader's fade image and the dream's
     /// own fader, and the dream's EndPoint, far below the box, leading to the hub Forest_0_Grove.
@@ -19,16 +19,24 @@ namespace Host
         public const string Cage = "Kingdom_Dream_Cage";
         public const string Finale = "Kingdom_Dream_Finale";
         public const string Water = "Water_Dream_Water";
+        public const string Forest = "Forest_Dream_Forest";
 
-        public static readonly string[] Names = { Cage, Water, Finale };
+        public static readonly string[] Names = { Cage, Forest, Water, Finale };
 
-        public static readonly Vector2 Size = new Vector2(1024, 768);
+        /// <summary>The height of every dream's box, and the width of all but the forest's.</summary>
+        const float Height = 768, Width = 1024;
 
         public static void Register()
         {
             EngineHost.RegisterScene(Cage, BuildCage);
             EngineHost.RegisterScene(Finale, BuildFinale);
             EngineHost.RegisterScene(Water, BuildWater);
+            EngineHost.RegisterScene(Forest, BuildForest);
+            EngineHost.RegisterResource("Dreams/Tree", () => {
+                GameObject tree = new GameObject("Tree", typeof(SpriteRenderer));
+                tree.AddComponent<DreamTreeMaterialSerializer>();
+                return tree;
+            });
             // The thought bubbles find their text and image in Start, before the cage dream's Start
             // sets their colour.
             EngineHost.SetExecutionOrder(typeof(NineSliceTextFitter), -1);
@@ -46,6 +54,10 @@ namespace Host
                 case WaterDreamController water:
                     int found = Get<int>(water, "found");
                     return found == 0 ? "spots" + water.transform.Find("AntiTransform").Cast<Transform>().Take(16).Count(t => t.gameObject.activeSelf) : "found" + found;
+                case ForestDreamController forest:
+                    int overgrown = Get<int>(forest, "overgrown");
+                    return overgrown == 0 ? "trees" + Get<System.Collections.IList>(forest, "trees").Count + ",grown" + Object.FindObjectsOfType<DreamTreeMaterialSerializer>().Count(t => t.Appear >= 1)
+                        : "overgrown" + overgrown;
                 case FinaleDreamController finale:
                     return "phase" + finale.phase;
                 default:
@@ -62,9 +74,10 @@ namespace Host
         /// The scene around a dream: the level's geometry, the bird at the start on the ground, the
         /// canvas and ColorChanges with three ramps, the dream's box and its EndPoint.
         /// </summary>
-        static T Dream<T>(string name, Vector2 start) where T : DreamController
+        static T Dream<T>(string name, float w = Width) where T : DreamController
         {
-            float w = Size.x, h = Size.y;
+            float h = Height;
+            Vector2 start = new Vector2(0, -h / 2);
             Content.Geometry(("Ground", new[] {
                 new Vector2(-w, -h), new Vector2(-w, -h / 2), new Vector2(w, -h / 2), new Vector2(w, -h)
             }));
@@ -118,7 +131,7 @@ namespace Host
         /// </summary>
         static void BuildCage()
         {
-            CageDreamController cage = Dream<CageDreamController>("CageDream", new Vector2(0, -Size.y / 2));
+            CageDreamController cage = Dream<CageDreamController>("CageDream");
             Sprite(cage.gameObject, "AntiTransform/CageRing");
             Prompts(cage, "Jump");
             GameObject canvas = GameObject.Find("Canvas");
@@ -138,12 +151,29 @@ namespace Host
         }
 
         /// <summary>
+        /// The forest: its box wide enough for the nine trees it grows, at least 150 apart; the
+        /// trees' prefab and sprites, the sprite of the overgrowth and the trees' colours.
+        /// </summary>
+        static void BuildForest()
+        {
+            ForestDreamController forest = Dream<ForestDreamController>("ForestDream", 1920);
+            forest.treePrefab = Resources.Load<GameObject>("Dreams/Tree");
+            forest.treeSprites = Enumerable.Range(0, 8).Select(i => new UnityEngine.Sprite { name = "Tree" + i }).ToList();
+            forest.overgrowSprite = new UnityEngine.Sprite { name = "Overgrowth" };
+            forest.gradient = new Gradient();
+            forest.setup = Clip("ForestSetup");
+            forest.grow1 = Clip("Grow1");
+            forest.grow2 = Clip("Grow2");
+            forest.finalTrigger = Clip("ForestFinalTrigger");
+        }
+
+        /// <summary>
         /// The water: the sixteen spots, hidden until touched, first under AntiTransform, each with
         /// its material (DreamTreeMaterialSerializer); the crack and its borders.
         /// </summary>
         static void BuildWater()
         {
-            WaterDreamController water = Dream<WaterDreamController>("WaterDream", new Vector2(0, -Size.y / 2));
+            WaterDreamController water = Dream<WaterDreamController>("WaterDream");
             for (int i = 0; i < 16; i++)
             {
                 GameObject spot = Content.Child(water.gameObject, "AntiTransform/Spot" + i);
@@ -173,7 +203,7 @@ namespace Host
         /// </summary>
         static void BuildFinale()
         {
-            FinaleDreamController finale = Dream<FinaleDreamController>("FinaleDream", new Vector2(0, -Size.y / 2));
+            FinaleDreamController finale = Dream<FinaleDreamController>("FinaleDream");
             GameObject go = finale.gameObject;
             finale.king = Animated<KingDreamKingAnimator>(go, "King", 0, 128, Anim<AnimationData>("Base", 50));
             finale.quills = new[] { -256f, 256f }.Select((x, i) => {
