@@ -22,6 +22,8 @@ public class DreamJobTests
     [InlineData(Host.Dreams.Forest, "dream-forest.keys", "Forest", new[] { "^trees0,grown0$", "^trees[3-9],grown0$", "^trees\\d+,grown[1-8]$", "^overgrown1$", "^overgrown600$" })]
     // The spots found one by one; with all sixteen the count of steps runs on to the end.
     [InlineData(Host.Dreams.Water, "dream-water.keys", "Water", new[] { "^spots0$", "^spots8$", "^spots15$", "^found1$", "^found240$", "^found7\\d\\d$" })]
+    // The four copies caught one by one; then the fall runs 800 steps.
+    [InlineData(Host.Dreams.Flying, "dream-flying.keys", "Flying", new[] { "^caught0$", "^caught1$", "^caught2$", "^caught3$", "^caught4$", "^falling800$" })]
     // Down, Up, Down move the finale on, phase by phase; phase 3 leaves.
     [InlineData(Host.Dreams.Finale, "dream-finale.keys", "Finale", new[] { "^phase0$", "^phase1$", "^phase2$", "^phase3$", "^phase4$" })]
     public void DreamPlaysToItsEndAndTheNextSceneLoads(string scene, string keys, string shortName, string[] stages)

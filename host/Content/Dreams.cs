@@ -20,8 +20,9 @@ namespace Host
         public const string Finale = "Kingdom_Dream_Finale";
         public const string Water = "Water_Dream_Water";
         public const string Forest = "Forest_Dream_Forest";
+        public const string Flying = "Flying_Dream_Flying";
 
-        public static readonly string[] Names = { Cage, Forest, Water, Finale };
+        public static readonly string[] Names = { Cage, Forest, Water, Flying, Finale };
 
         /// <summary>The height of every dream's box, and the width of all but the forest's.</summary>
         const float Height = 768, Width = 1024;
@@ -32,6 +33,12 @@ namespace Host
             EngineHost.RegisterScene(Finale, BuildFinale);
             EngineHost.RegisterScene(Water, BuildWater);
             EngineHost.RegisterScene(Forest, BuildForest);
+            EngineHost.RegisterScene(Flying, BuildFlying);
+            EngineHost.RegisterResource("Dreams/FlyingCopy", () => {
+                GameObject copy = new GameObject("FlyingCopy", typeof(SpriteRenderer));
+                Content.Child(copy, "Trail").AddComponent<FlowTrail>();
+                return copy;
+            });
             EngineHost.RegisterResource("Dreams/Tree", () => {
                 GameObject tree = new GameObject("Tree", typeof(SpriteRenderer));
                 tree.AddComponent<DreamTreeMaterialSerializer>();
@@ -58,6 +65,9 @@ namespace Host
                     int overgrown = Get<int>(forest, "overgrown");
                     return overgrown == 0 ? "trees" + Get<System.Collections.IList>(forest, "trees").Count + ",grown" + Object.FindObjectsOfType<DreamTreeMaterialSerializer>().Count(t => t.Appear >= 1)
                         : "overgrown" + overgrown;
+                case FlyingDreamController flying:
+                    int falling = Get<int>(flying, "falling");
+                    return falling == 0 ? "caught" + Get<System.Collections.IEnumerable>(flying, "copies").Cast<object>().Count(c => Get<bool>(c, "stolen", true)) : "falling" + falling;
                 case FinaleDreamController finale:
                     return "phase" + finale.phase;
                 default:
@@ -65,9 +75,9 @@ namespace Host
             }
         }
 
-        static T Get<T>(object target, string field)
+        static T Get<T>(object target, string field, bool isPublic = false)
         {
-            return (T)target.GetType().GetField(field, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(target);
+            return (T)target.GetType().GetField(field, (isPublic ? BindingFlags.Public : BindingFlags.NonPublic) | BindingFlags.Instance).GetValue(target);
         }
 
         /// <summary>
@@ -165,6 +175,29 @@ namespace Host
             forest.grow1 = Clip("Grow1");
             forest.grow2 = Clip("Grow2");
             forest.finalTrigger = Clip("ForestFinalTrigger");
+        }
+
+        /// <summary>
+        /// The flying dream: the copies' prefab (a sprite with its flow trail), their flight
+        /// animations of 72 headings, and the rubble's sprites.
+        /// </summary>
+        static void BuildFlying()
+        {
+            FlyingDreamController flying = Dream<FlyingDreamController>("FlyingDream");
+            flying.flyingPrefab = Resources.Load<GameObject>("Dreams/FlyingCopy");
+            flying.flyingAnim = Anim<AnimationData>("Fly", 72);
+            flying.flyingSlow = Anim<AnimationData>("FlySlow", 72);
+            flying.rubbleSprites = Enumerable.Range(0, 3).Select(i => new UnityEngine.Sprite { name = "Rubble" + i }).ToList();
+            flying.setup1 = Clip("FlyingSetup1");
+            flying.setup2 = Clip("FlyingSetup2");
+            flying.layer1 = Clip("Layer1");
+            flying.layer2 = Clip("Layer2");
+            flying.layer3 = Clip("Layer3");
+            flying.kill1 = Clip("Kill1");
+            flying.kill2 = Clip("Kill2");
+            flying.kill3 = Clip("Kill3");
+            flying.kill4 = Clip("Kill4");
+            flying.finalTrigger = Clip("FlyingFinalTrigger");
         }
 
         /// <summary>
