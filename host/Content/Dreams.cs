@@ -1,4 +1,3 @@
-using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
 using UnityEngine;
@@ -8,8 +7,7 @@ namespace Host
 {
     /// <summary>
     /// The five dream scenes, each a story scene (a node of type Null in the level tree) around its
-    /// DreamController: the dream's box of the dream's size centred on
-    /// the origin with the ground along its bottom, the bird standing on it, the colour ramps that
+    /// DreamController: the dream's box centred on the origin with the ground along its bottom, the bird standing on it, the colour ramps that
     /// the dreams switch (ColorChanges), the canvas with the FadeLoader's fade image and the dream's
     /// own fader, and the dream's EndPoint, far below the box, leading to the hub Forest_0_Grove.
     /// The trace field dream= shows the dream's stage or counts.
