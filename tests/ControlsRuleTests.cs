@@ -84,6 +84,17 @@ public class ControlsRuleTests : IClassFixture<ControlsRuleTests.Level>
         Assert.Equal(cloak, Input.KeyBindingName(InputManager.Key.Cloak));
     }
 
+    /// <summary>A level change makes a new InputManager: the row shows its bindings, not the old one's.</summary>
+    [Fact]
+    public void JumpRowShowsTheBindingOfTheInputManagerOfTheLevelInForce()
+    {
+        Assert.Equal("A", Rebind("Jump", KeyCode.A));
+        UnityEngine.Object.Destroy(Input.gameObject);
+        HostRunner.Frames(2);
+        Assert.Equal("S", Rebind("Jump", KeyCode.S));
+        Assert.Equal("S", Input.KeyBindingName(InputManager.Key.Jump));
+    }
+
     [Fact]
     public void AxisRowBindsTheNegativeSideThenThePositiveAndRefusesEscapeOnEither()
     {

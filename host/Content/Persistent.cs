@@ -94,7 +94,7 @@ namespace Host
             Item<Button>(saves, "NewGame", 0, -300).onClick.AddPersistentListener(menu, "ResetSave");
 
             OptionControls(options, settings, menu, texts);
-            BuildControls(Content.Child(options, "ControlsGroup"));
+            BuildControls(Content.Child(options, "ControlsGroup"), options.transform.Find("ResetProgress").localPosition.y - 100);
 
             GameObject dialog = Content.Child(pages, "Confirm");
             ConfirmationMenu confirm = menu.confirm = dialog.AddComponent<ConfirmationMenu>();
@@ -110,19 +110,18 @@ namespace Host
         }
 
         /// <summary>
-        /// The controls group of the options, below the save slots: a header that opens its options,
-        /// closed at first (their rows read the game's InputManager, which the title has not made
-        /// yet), and in them the scheme selector, then a rebind row per key and per axis (a Toggle
-        /// whose change starts the rebind, and its binding's name in the Text "Key"), under the
-        /// ControlsMenu that the rows hand on to.
+        /// The controls group of the options, last, its header at y (down from the reset of the
+        /// progress): the header opens its options, closed at first (their rows read the game's
+        /// InputManager, which the title has not made yet), and in them the scheme selector, then a
+        /// rebind row per key and per axis (a Toggle whose change starts the rebind, and its
+        /// binding's name in the Text "Key"), under the ControlsMenu that the rows hand on to.
         /// </summary>
-        static void BuildControls(GameObject group)
+        static void BuildControls(GameObject group, float y)
         {
             GameObject rows = Content.Child(group, "Options");
-            Item<Button>(group, "Controls", 0, -400).onClick.AddPersistentListener(rows, "SetActive", true);
+            Item<Button>(group, "Controls", 0, y).onClick.AddPersistentListener(rows, "SetActive", true);
             ControlsMenu controls = rows.AddComponent<ControlsMenu>();
-            controls.schemeSelector = Item<UISelectorString>(rows, "Scheme", 0, -500);
-            float y = -500;
+            controls.schemeSelector = Item<UISelectorString>(rows, "Scheme", 0, y -= 100);
             foreach (InputManager.Key key in System.Enum.GetValues(typeof(InputManager.Key)))
                 Rebinder<UIRebinder>(rows, key.ToString(), y -= 100).key = key;
             foreach (InputManager.Axis axis in System.Enum.GetValues(typeof(InputManager.Axis)))

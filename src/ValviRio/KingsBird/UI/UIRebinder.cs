@@ -19,7 +19,7 @@ namespace ValviRio.KingsBird.UI {
 		InputManager _input;
 		InputManager GameInput {
 			get {
-				return (_input ?? (_input = MasterController.GetInput ()));
+				return (_input != null ? _input : (_input = MasterController.GetInput ()));
 			}
 		}
 		string KeyName {
