@@ -94,10 +94,7 @@ namespace Host
 
             PlayerRig.Build(start + new Vector2(0, 32));
             new GameObject("Start").AddComponent<StartPoint>().transform.position = start;
-            GameObject canvas = new GameObject("Canvas");
-            Image fade = Content.Child(canvas, "Fader").AddComponent<Image>();
-            fade.color = Color.black;
-            GameObject.Find("Main Camera/FadeLoader").GetComponent<FadeLoader>().fader = fade;
+            GameObject canvas = GameObject.Find("Canvas");
             Content.Child(canvas, "DreamFader").AddComponent<Image>().color = new Color(0, 0, 0, 0);
 
             T dream = Content.Box<T>(new GameObject(name), 0, 0, w, h);

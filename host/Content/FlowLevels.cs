@@ -54,21 +54,13 @@ namespace Host
         }
 
         /// <summary>
-        /// Controller, the ground, the bird with its camera, the canvas whose fade image the camera's
-        /// FadeLoader uses, and the start point.
+        /// Controller, the ground, the bird with its camera and canvas, and the start point.
         /// </summary>
         public static void Room()
         {
             Content.Geometry(("Ground", Ground));
 
             PlayerRig.Build(Start + new Vector2(0, 64));
-            // With a Canvas in the scene, EditorManager.CheckRequiredObjects does not clone its own and
-            // hand it to Camera.main, which, while a level loads from the management scene, is still
-            // the management camera.
-            GameObject canvas = new GameObject("Canvas");
-            Image fade = Content.Child(canvas, "Fader").AddComponent<Image>();
-            fade.color = Color.black;
-            GameObject.Find("Main Camera/FadeLoader").GetComponent<FadeLoader>().fader = fade;
 
             new GameObject("Start").AddComponent<StartPoint>().transform.position = Start;
         }

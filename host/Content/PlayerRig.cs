@@ -1,5 +1,6 @@
 using System;
 using UnityEngine;
+using UnityEngine.UI;
 
 namespace Host
 {
@@ -35,7 +36,8 @@ namespace Host
         /// <summary>
         /// The Player object at the given place (PlayerPip moves it to the level's entrance) with its
         /// animator on the child Sprite and its modules, all abilities on; and the main camera with
-        /// CameraController, ParallaxMover (its orthographic camera is child 0) and the FadeLoader.
+        /// CameraController, ParallaxMover (its orthographic camera is child 0) and the FadeLoader, whose
+    /// fade image is Canvas/Fader.
         /// </summary>
         public static Player Build(Vector2 position)
         {
@@ -48,7 +50,12 @@ namespace Host
             parallax.perspectiveLength = 1000;
             parallax.orthoStart = 10;
             parallax.orthoBack = 110;
-            Content.Child(camera, "FadeLoader").AddComponent<FadeLoader>();
+            // The level's own Canvas with the fade image. With a Canvas in the scene,
+            // EditorManager.CheckRequiredObjects clones none to hand to Camera.main, which, while a
+            // level loads from the management scene, is still the management camera.
+            Image fade = Content.Child(new GameObject("Canvas"), "Fader").AddComponent<Image>();
+            fade.color = Color.black;
+            Content.Child(camera, "FadeLoader").AddComponent<FadeLoader>().fader = fade;
 
             GameObject go = new GameObject("Player");
             go.transform.position = position;
