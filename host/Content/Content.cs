@@ -31,6 +31,7 @@ namespace Host
             LevelAssets.Register();
             Hub.Register();
             FlowLevels.Register();
+            BossArena.Register();
             Persistent.Register();
             Management.Register();
         }
