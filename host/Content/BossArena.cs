@@ -15,9 +15,10 @@ namespace Host
     /// above it; eight FlyPoints; the WindBattery; a camera zone over the room (the boss shrinks it
     /// on a hit) and the ColorChangeManager with the five colour ramps the boss switches between.
     /// The EndPoint, high out of reach, leads to the hub Forest_0_Grove once the boss is beaten.
-    /// Resources: Bossfight/ArrowStrike, BeamSweep, ChaseOrb, ClapFX, LobOrb, and AddableObjects/BasicText.
+    /// Resources: Bossfight/ArrowStrike, BeamSweep, ChaseOrb, ClapFX, LobOrb, and AddableObjects/BasicText that
+    /// the code loads; Bossfight/GrabParticle and BatteryStream, the prefabs of the lights and the battery.
     /// The trace adds the fight's phase (0..2, 3 for the ending), the boss's health in the phase,
-    /// its animation, and the cloaks in the four receptacles.
+    /// its animation and position, and the cloaks in the four receptacles.
     /// </summary>
     public static class BossArena
     {
@@ -28,6 +29,11 @@ namespace Host
         static readonly Vector2[] Room = {
             new Vector2(-896, -448), new Vector2(-896, 640), new Vector2(-832, 640), new Vector2(-832, -320),
             new Vector2(832, -320), new Vector2(832, 640), new Vector2(896, 640), new Vector2(896, -448)
+        };
+
+        // Over the left of Receptacle1: cover from the boss's beam for the bird standing under it.
+        static readonly Vector2[] Shelter = {
+            new Vector2(-816, -192), new Vector2(-816, -160), new Vector2(-448, -160), new Vector2(-448, -192)
         };
 
         static readonly Vector2[] FlyPoints = {
@@ -71,10 +77,18 @@ namespace Host
                 orb.AddComponent<LobOrb>();
                 return orb;
             });
+            // The prefabs that the receptacles' lights and the battery clone.
+            EngineHost.RegisterResource("Bossfight/GrabParticle", () => {
+                GameObject spark = Sprite("GrabParticle");
+                spark.AddComponent<GrabParticle>();
+                Content.Child(spark, "Spark");
+                return spark;
+            });
+            EngineHost.RegisterResource("Bossfight/BatteryStream", () => Sprite("BatteryStream").AddComponent<OldFlowParticle>().gameObject);
             EngineHost.RegisterResource("AddableObjects/BasicText", () => new GameObject("BasicText", typeof(TextMesh)));
             Content.TraceFields.Add(("phase", () => Boss == null ? "-" : Boss.phase.ToString()));
             Content.TraceFields.Add(("health", () => Boss == null ? "-" : Boss.health.ToString()));
-            Content.TraceFields.Add(("boss", () => Boss == null ? "-" : Boss.animator.CurrentAnim.ToString()));
+            Content.TraceFields.Add(("boss", () => Boss == null ? "-" : Boss.animator.CurrentAnim + "(" + Math.Round(Boss.Position.x) + "," + Math.Round(Boss.Position.y) + ")"));
             Content.TraceFields.Add(("recs", () => Boss == null ? "-" : string.Concat(Receptacles.Select((x, i) =>
                 GameObject.Find("Receptacles/Receptacle" + (i + 1)).GetComponent<FightReceptacle>().Count))));
         }
@@ -90,18 +104,18 @@ namespace Host
 
         static void Build()
         {
-            Content.Geometry(("Room", Room));
+            Content.Geometry(("Room", Room), ("Shelter", Shelter));
             List<Gradient> ramps = Enumerable.Range(0, 5).Select(i => new Gradient()).ToList();
             Content.SetPrivate(GameObject.Find("LayerManager").GetComponent<LayerManager>(), "gradients", ramps);
             new GameObject("ColorChanges").AddComponent<ColorChangeManager>();
 
-            PlayerRig.Build(new Vector2(-704, -256));
+            PlayerRig.Build(new Vector2(-624, -256));
             GameObject canvas = new GameObject("Canvas");
             Image fade = Content.Child(canvas, "Fader").AddComponent<Image>();
             fade.color = Color.black;
             GameObject.Find("Main Camera/FadeLoader").GetComponent<FadeLoader>().fader = fade;
-            new GameObject("Start").AddComponent<StartPoint>().transform.position = new Vector2(-704, -320);
-            Checkpoint checkpoint = Content.Box<Checkpoint>(new GameObject("FightCheckpoint"), -704, -256, 64, 128);
+            new GameObject("Start").AddComponent<StartPoint>().transform.position = new Vector2(-624, -320);
+            Checkpoint checkpoint = Content.Box<Checkpoint>(new GameObject("FightCheckpoint"), -624, -256, 64, 128);
             checkpoint.spawnPosition = new Coord(0, -32);
 
             CameraZone zone = Content.Box<CameraZone>(new GameObject("ArenaZone"), 0, 0, 5000, 4000);
@@ -140,9 +154,7 @@ namespace Host
                 light.starSprite = new UnityEngine.Sprite { name = "Star" };
                 light.glowSprite = new UnityEngine.Sprite { name = "Glow" };
                 light.barSprite = new UnityEngine.Sprite { name = "Bar" };
-                light.grabParticle = Sprite("GrabParticle");
-                light.grabParticle.AddComponent<GrabParticle>();
-                Content.Child(light.grabParticle, "Spark");
+                light.grabParticle = Resources.Load<GameObject>("Bossfight/GrabParticle");
                 GameObject totem = Content.Child(go, "Pedestal/Totem");
                 totem.AddComponent<SpriteRenderer>().sharedMaterial = Material("Totem");
                 TotemAnimator totemAnimator = totem.AddComponent<TotemAnimator>();
@@ -163,8 +175,7 @@ namespace Host
             mote.AddComponent<QuickScaleAnimator>();
             battery.AddComponent<WindBattery>();
             WindBatteryLegacy stream = battery.AddComponent<WindBatteryLegacy>();
-            stream.spawn = Sprite("Stream");
-            stream.spawn.AddComponent<OldFlowParticle>();
+            stream.spawn = Resources.Load<GameObject>("Bossfight/BatteryStream");
 
             GameObject door = new GameObject("Ending");
             door.AddComponent<EndDoor>();
