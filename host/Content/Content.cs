@@ -38,6 +38,7 @@ namespace Host
             CutsceneLevel.Register();
             Ending.Register();
             Controls.Register();
+            BossArena.Register();
             Management.Register();
         }
 
