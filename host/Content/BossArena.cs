@@ -161,7 +161,7 @@ namespace Host
                 Anims(totemAnimator, typeof(TotemAnimator.Anims), _ => 30);
                 totemAnimator.BuildDictionary();
                 FightReceptacle receptacle = Content.Box<FightReceptacle>(go, Receptacles[i], -320, 224, 224);
-                SlamPoint slam = Content.Box<SlamPoint>(Content.Child(slams, "Slam" + (i + 1)), Receptacles[i], -272, 32, 96);
+                SlamPoint slam = Content.Box<SlamPoint>(Content.Child(slams, "Slam" + (i + 1)), Receptacles[i], -176, 32, 96);
                 slam.nearest = receptacle;
             }
             GameObject flyPoints = new GameObject("FlyPoints");
