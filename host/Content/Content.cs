@@ -39,6 +39,7 @@ namespace Host
             Ending.Register();
             Controls.Register();
             Dreams.Register();
+            BossArena.Register();
             Management.Register();
         }
 
