@@ -41,14 +41,14 @@ public class ObjectManager
     }
 
     /// <summary>
-    /// Offers self to every other registered object; the static type T picks the collision
-    /// interfaces (PlayObject.Collide).
+    /// Offers self to every other registered object that is active; the static type T picks the
+    /// collision interfaces (PlayObject.Collide).
     /// </summary>
     public void CheckCollisions<T>(T self)
     {
         foreach (PlayObject o in objects.ToArray())
         {
-            if (o != null && !ReferenceEquals(o, self))
+            if (o != null && o.gameObject.activeInHierarchy && !ReferenceEquals(o, self))
             {
                 o.Collide(self);
             }

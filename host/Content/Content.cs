@@ -39,6 +39,7 @@ namespace Host
             Ending.Register();
             Controls.Register();
             Management.Register();
+            Sandbox.Register();
         }
 
         /// <summary>

@@ -149,11 +149,14 @@ namespace UnityEngine {
   // Kept in PlayerPrefs.txt under persistentDataPath, a "key=value" line each (both escaped).
   public static class PlayerPrefs {
     static Dictionary<string, string> prefs;
+    static string prefsPath;
     static string FilePath => Path.Combine(EngineHost.PersistentDataPath, "PlayerPrefs.txt");
+    // Read again when the data folder changes (a new start in the same process).
     static Dictionary<string, string> Prefs {
       get {
-        if (prefs != null) return prefs;
+        if (prefs != null && prefsPath == FilePath) return prefs;
         prefs = new Dictionary<string, string>();
+        prefsPath = FilePath;
         if (File.Exists(FilePath))
           foreach (var line in File.ReadAllLines(FilePath)) {
             int i = line.IndexOf('=');
