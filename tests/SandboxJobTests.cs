@@ -101,7 +101,7 @@ public class SandboxJobTests : IClassFixture<SandboxJobTests.Runs>
     {
         // First run: X is Red's, so B tints nothing; then Y green, A blue, X red. Second run: the
         // defaults B red, Y green, A blue.
-        Assert.Equal(new[] { "(0,0,0)", "(0.5,0,0)", "(0,0.5,0)", "(0,0,0.5)", "(0.5,0,0)" }, Changes(Sandbox(runs.First), "bg"));
-        Assert.Equal(new[] { "(0,0,0)", "(0.5,0,0)", "(0,0.5,0)", "(0,0,0.5)" }, Changes(Sandbox(runs.Second), "bg"));
+        Assert.Equal(new[] { "(0,0,0)", "(0.5,0,0)", "(0,0.5,0)", "(0,0,0.5)", "(0.5,0,0)" }, Changes(Sandbox(runs.First), "tint"));
+        Assert.Equal(new[] { "(0,0,0)", "(0.5,0,0)", "(0,0.5,0)", "(0,0,0.5)" }, Changes(Sandbox(runs.Second), "tint"));
     }
 }

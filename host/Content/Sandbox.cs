@@ -24,7 +24,7 @@ namespace Host
         static readonly string[] HudParts = { "Thumbstick", "Jump", "X", "Y", "LT", "LB", "RT", "RB" };
 
         /// <summary>
-        /// fps= the FPSCounter's text, bg=(r,g,b) the main camera's background, binds= the rebind
+        /// fps= the FPSCounter's text, tint=(r,g,b) the main camera's background, binds= the rebind
         /// buttons' texts, padhud= the pad overlay's shown parts (or "gone"), cube= the Cube's angle
         /// and whether it turns, mover=(x,y,z) the Mover, oblique= the ExampleScript camera's
         /// projection [1,2], helpers= the helpers' effects.
@@ -35,7 +35,7 @@ namespace Host
             EngineHost.RegisterScene(Name, Build);
             EngineHost.RegisterResource("Sandbox/Marker", () => new GameObject("Marker", typeof(SpriteRenderer)));
             Content.TraceFields.Add(("fps", () => Find<FPSCounter>(c => c.box.text.Replace(" ", ""))));
-            Content.TraceFields.Add(("bg", () => Find<ControllerRebind>(c => Triple(Camera.main.backgroundColor.r, Camera.main.backgroundColor.g, Camera.main.backgroundColor.b))));
+            Content.TraceFields.Add(("tint", () => Find<ControllerRebind>(c => Triple(Camera.main.backgroundColor.r, Camera.main.backgroundColor.g, Camera.main.backgroundColor.b))));
             Content.TraceFields.Add(("binds", () => Find<ControllerRebind>(c => string.Join("|", c.buttons.Select(b => b.text)))));
             Content.TraceFields.Add(("padhud", PadHud));
             Content.TraceFields.Add(("cube", () => Find<CubeRotation>(c => Number(c.transform.localEulerAngles.z) + (c.enabled ? ":on" : ":off"))));
