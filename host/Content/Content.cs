@@ -41,6 +41,7 @@ namespace Host
             Dreams.Register();
             BossArena.Register();
             Management.Register();
+            Sandbox.Register();
         }
 
         /// <summary>
