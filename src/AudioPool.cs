@@ -4,13 +4,18 @@ using UnityEngine;
 /// <summary>
 /// Shared sound sources on one persistent object: a ring of sources for one-shots and one source
 /// per named loop channel. Volume fades run in unscaled time, so pauses and slow motion do not
-/// stretch them.
+/// stretch them. The loop channels play at musicVolume, the one-shots at soundEffectsVolume (the
+/// options' volumes), applied every frame.
 /// </summary>
 public static class AudioPool
 {
     private const int OneShotSources = 8;
 
     public static bool muteOneShots;
+
+    public static float musicVolume = 1;
+
+    public static float soundEffectsVolume = 1;
 
     private static GameObject root;
 
@@ -43,7 +48,7 @@ public static class AudioPool
         }
     }
 
-    private static SFX NewSource()
+    private static SFX NewSource(bool music)
     {
         if (!root)
         {
@@ -52,7 +57,7 @@ public static class AudioPool
             oneShots.Clear();
             channels.Clear();
         }
-        return new SFX(root.AddComponent<AudioSource>());
+        return new SFX(root.AddComponent<AudioSource>(), music);
     }
 
     /// <summary>
@@ -62,7 +67,7 @@ public static class AudioPool
     {
         if (!root || oneShots.Count < OneShotSources)
         {
-            oneShots.Add(NewSource());
+            oneShots.Add(NewSource(false));
         }
         SFX sfx = oneShots[nextOneShot % oneShots.Count];
         nextOneShot++;
@@ -87,7 +92,7 @@ public static class AudioPool
         SFX sfx;
         if (!root || !channels.TryGetValue(channel, out sfx))
         {
-            sfx = NewSource();
+            sfx = NewSource(true);
             channels[channel] = sfx;
         }
         if (clip != null && (sfx.source.clip != clip || !sfx.source.isPlaying))
@@ -108,7 +113,7 @@ public static class AudioPool
         {
             if (sfx.source != exception)
             {
-                sfx.Fade(sfx.source.volume, 0, fade, true);
+                sfx.Fade(sfx.Level, 0, fade, true);
             }
         }
     }

@@ -2,11 +2,16 @@ using UnityEngine;
 
 /// <summary>
 /// One of AudioPool's sound sources with the volume fade it runs: from one volume to another over
-/// a time in seconds, and then stopped if the fade asks for it.
+/// a time in seconds, and then stopped if the fade asks for it. The source plays the fade's level
+/// times the settings' volume of its kind: music for a loop channel, sound effects for a one-shot.
 /// </summary>
 public class SFX
 {
     public readonly AudioSource source;
+
+    private readonly bool music;
+
+    private float level;
 
     private float from;
 
@@ -20,10 +25,13 @@ public class SFX
 
     private bool stopAtEnd;
 
-    public SFX(AudioSource source)
+    public SFX(AudioSource source, bool music)
     {
         this.source = source;
+        this.music = music;
     }
+
+    public float Level => level;
 
     public void Fade(float from, float to, float duration, bool stopAtEnd)
     {
@@ -38,19 +46,19 @@ public class SFX
 
     public void Step(float delta)
     {
-        if (!fading)
+        if (fading)
         {
-            return;
-        }
-        time += delta;
-        source.volume = time < duration ? Mathf.Lerp(from, to, time / duration) : to;
-        if (time >= duration)
-        {
-            fading = false;
-            if (stopAtEnd)
+            time += delta;
+            level = time < duration ? Mathf.Lerp(from, to, time / duration) : to;
+            if (time >= duration)
             {
-                source.Stop();
+                fading = false;
+                if (stopAtEnd)
+                {
+                    source.Stop();
+                }
             }
         }
+        source.volume = level * (music ? AudioPool.musicVolume : AudioPool.soundEffectsVolume);
     }
 }

@@ -50,6 +50,7 @@ public class PauseMenuJobTests
     [InlineData("restart.keys", Host.FlowLevels.Canopy, Host.FlowLevels.Canopy, -512)]       // the level again from its start
     [InlineData("skip.keys", Host.FlowLevels.Canopy, Host.Hub.Grove, -128)]                  // through the exit to the hub's Canopy door
     [InlineData("hub.keys", Host.Management.Name, Host.Hub.Grove, -128)]                     // to the hub of the save, at the Canopy door
+    [InlineData("reset.keys", Host.Management.Name, Host.Title.Menu, double.NaN)]           // asked to reset, then from the hub to the title
     public void EachButtonOfTheMainPageRunsItsAction(string keys, string scene, string endScene, double endX)
     {
         List<string> lines = HostRunner.Run(scene, HostRunner.Keys(keys), "--trace", "1");
@@ -68,6 +69,8 @@ public class PauseMenuJobTests
             HostRunner.Trace back = traces.First(t => t.frame > asked.Last(a => a.sel == "No").frame && F(t, "menu") == "Main");
             Assert.Equal(asked[0].x, back.x);
         }
+        if (keys == "reset.keys")
+            Assert.Contains(traces, t => F(t, "texts") == "Reset Game Progress|Are you sure you want to reset your current progress?");
         if (keys == "skip.keys")
             Assert.Contains("Log: Totem collected: Totem", lines);
     }
@@ -82,6 +85,16 @@ public class PauseMenuJobTests
         // No: back on the main page, still playing; Yes: the run stops before the script's end.
         Assert.Contains(traces, t => t.frame > asked[0].frame && F(t, "menu") == "Main");
         Assert.True(traces.Last().frame < 380);
+    }
+
+    [Fact]
+    public void TheOptionsVolumesSetTheMusicChannelsAndTheOneShots()
+    {
+        List<HostRunner.Trace> traces = Run(Host.Title.Run, "volume.keys");
+
+        // The music at 0.7 and the footsteps (played at 0.8) at half their volume.
+        Assert.Contains("Music:LevelMusic@0.7", F(traces.Last(), "audio"));
+        Assert.Contains(traces, t => t.paused == "False" && F(t, "audio").Contains("OneShot:FootStep1@0.4"));
     }
 
     [Fact]

@@ -84,6 +84,8 @@ namespace Host
 
             GameObject pages = Content.Child(pause, "Menu");
             menu.selectionController = pages.AddComponent<UIMenu>();
+            // The highlight frame that follows the selected item.
+            menu.selectionController.highlightPrefabs = new[] { Content.Child(pause, "Highlight").AddComponent<RectTransform>() };
             menu.mainMenu = Content.Child(pages, "Main");
             MainPage(menu);
 
@@ -274,11 +276,20 @@ namespace Host
         /// </summary>
         static void OptionControls(GameObject options, PauseMenuSettings settings, PauseMenu menu, LocalizationManager texts)
         {
-            Item<Button>(options, "Back", 0, 100).onClick.AddPersistentListener(menu, "BackToMenu", options);
+            Button back = Item<Button>(options, "Back", 0, 100);
+            back.onClick.AddPersistentListener(menu, "BackToMenu", options);
+            // The page's scroll bar, right of Back (Left returns there); the highlight hides while it is selected.
+            Scrollbar scroll = Item<Scrollbar>(options, "Scrollbar", 400, 100);
+            scroll.navigation = new Navigation { mode = Navigation.Mode.Explicit, selectOnLeft = back };
+            scroll.gameObject.AddComponent<ValviRio.KingsBird.UI.Interfaces.ScrollBarOnMenuActions>();
             float y = -300;
 
+            // The gameplay rows line up on the language's value and a fixed bar for the toggles.
+            Content.Child(options, "GameplayGroup/Options").AddComponent<RectTransform>().gameObject.AddComponent<VerticalLayoutGroupWithContentAlignment>();
             UISelectorLanguage language = Item<UISelectorLanguage>(options, "GameplayGroup/Options/Language", 0, y -= 100);
-            SetBase(language, "m_Text", Content.Child(language.gameObject, "Value").AddComponent<Text>());
+            Text value = Content.Child(language.gameObject, "Value").AddComponent<Text>();
+            SetBase(language, "m_Text", value);
+            Content.SetPrivate(language.gameObject.AddComponent<AlignComponent>(), "component", value.gameObject.AddComponent<RectTransform>());
             language.OnLanguageChanged.AddPersistentListener(texts, "SetLanguage");
 
             // Selected by index: background quality 2 - BackgroundQuality, frame skipping 3 - FrameSkipping.
@@ -287,7 +298,10 @@ namespace Host
             Toggle hud = Item<Toggle>(options, "GameplayGroup/Options/ShowHUD", 0, y -= 100);
             hud.isOn = true;
             hud.onValueChanged.AddPersistentListener(settings, "set_ShowHUD");
-            Item<Toggle>(options, "GameplayGroup/Options/DisableCheckpoints", 0, y -= 100).onValueChanged.AddPersistentListener(settings, "set_DisableCheckpoints");
+            Toggle checkpoints = Item<Toggle>(options, "GameplayGroup/Options/DisableCheckpoints", 0, y -= 100);
+            checkpoints.onValueChanged.AddPersistentListener(settings, "set_DisableCheckpoints");
+            hud.gameObject.AddComponent<AlignmentBar>();
+            checkpoints.gameObject.AddComponent<AlignmentBar>();
 
             // These start on, as the screen and the camera's bloom do: the default settings change nothing.
             foreach (var (toggle, setter) in new[] { ("Bloom", "Bloom"), ("FullScreen", "Fullscreen"), ("V-Sync", "VSync"), ("SimulatedEffectsAutoAdjustment", "SimulatedEffectsAutoAdjustment") })

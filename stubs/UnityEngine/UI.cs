@@ -453,11 +453,14 @@ namespace UnityEngine.UI {
     }
   }
 
-  // Layout is not computed: nothing drives these; they keep what is set and read sizes from sizeDelta.
+  // Layout is computed only when a group is enabled, as the engine rebuilds it then: SetLayoutHorizontal and
+  // SetLayoutVertical, which do nothing here but in the scripts' own groups; sizes are read from sizeDelta.
   public abstract class LayoutGroup : UIBehaviour {
     [SerializeField] RectOffset m_Padding = new RectOffset();
     public RectOffset padding { get => m_Padding; set => m_Padding = value; }
     protected RectTransform rectTransform => transform as RectTransform;
+
+    protected override void OnEnable() { SetLayoutHorizontal(); SetLayoutVertical(); }
 
     // Active RectTransform children.
     protected List<RectTransform> rectChildren {

@@ -223,6 +223,7 @@ namespace ValviRio.KingsBird.UI
             set
             {
                 settings.MusicVolume = value;
+                AudioPool.musicVolume = value;
             }
         }
 
@@ -235,6 +236,7 @@ namespace ValviRio.KingsBird.UI
             set
             {
                 settings.SoundEffectsVolume = value;
+                AudioPool.soundEffectsVolume = value;
             }
         }
 
