@@ -27,12 +27,13 @@ public class BossJobTests
 
         // The flight toward the receptacle's centre puts the cloak in: 1 becomes 2.
         Assert.Contains(traces, t => t.fields["recs"] == "2111");
-        // Each turned lob spends a cloak and takes one health: 4, 3, 2, 1 in the first phase.
-        var healths = traces.Select(Health).Distinct().ToList();
-        Assert.Equal(new[] { 4, 3, 2, 1 }, healths);
-        Assert.All(traces, t => Assert.Equal("0", t.fields["phase"]));
-        int hit = traces.FindIndex(t => Health(t) == 3);
-        Assert.StartsWith("Hit(", traces[hit].fields["boss"]);
+        // Each turned lob spends a cloak and takes one health: 4, 3, 2, 1 in the first phase; the
+        // fourth hit begins the second at 4. At health 1 the bird dodges the arrow: no death there.
+        var steps = traces.Select(t => (t.fields["phase"], Health(t))).Distinct().ToList();
+        Assert.Equal(new[] { ("0", 4), ("0", 3), ("0", 2), ("0", 1), ("1", 4) }, steps);
+        Assert.DoesNotContain(traces, t => Health(t) == 1 && t.killed == "True");
+        foreach (var step in steps.Skip(1))
+            Assert.StartsWith("Hit(", traces.First(t => (t.fields["phase"], Health(t)) == step).fields["boss"]);
     }
 
     [Fact]
