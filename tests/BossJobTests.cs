@@ -21,19 +21,28 @@ public class BossJobTests
     static int Health(HostRunner.Trace t) => int.Parse(t.fields["health"]);
 
     [Fact]
-    public void CloaksPutInReceptacle1TurnTheLobsBackAndEachHitCounts()
+    public void TheFightIsPlayedThroughItsThreePhasesToTheNextScene()
     {
-        var traces = Run("boss.keys");
+        var lines = HostRunner.Run(Host.BossArena.Name, HostRunner.Keys("boss.keys"), "--trace", "10");
+        var all = HostRunner.Traces(lines);
+        var traces = all.Where(t => t.fields.ContainsKey("phase") && t.fields["phase"] != "-").ToList();
 
         // The flight toward the receptacle's centre puts the cloak in: 1 becomes 2.
         Assert.Contains(traces, t => t.fields["recs"] == "2111");
-        // Each turned lob spends a cloak and takes one health: 4, 3, 2, 1 in the first phase; the
-        // fourth hit begins the second at 4. At health 1 the bird dodges the arrow: no death there.
-        var steps = traces.Select(t => (t.fields["phase"], Health(t))).Distinct().ToList();
-        Assert.Equal(new[] { ("0", 4), ("0", 3), ("0", 2), ("0", 1), ("1", 4) }, steps);
-        Assert.DoesNotContain(traces, t => Health(t) == 1 && t.killed == "True");
-        foreach (var step in steps.Skip(1))
+        // Four hits a phase, in order, with no step back: a death in phase 2 would refill its health.
+        var steps = new List<(string, int)>();
+        foreach (var t in traces)
+            if (steps.Count == 0 || steps[^1] != (t.fields["phase"], Health(t)))
+                steps.Add((t.fields["phase"], Health(t)));
+        Assert.Equal(new[] { ("0", 4), ("0", 3), ("0", 2), ("0", 1), ("1", 4), ("1", 3), ("1", 2), ("1", 1),
+            ("2", 4), ("2", 3), ("2", 2), ("2", 1), ("2", 0), ("3", 0), ("3", -1) }, steps);
+        // Turned lobs hit the boss in phases 0 and 1; in phase 2 the cloaks hit it on its slams.
+        foreach (var step in steps.Skip(1).Take(8))
             Assert.StartsWith("Hit(", traces.First(t => (t.fields["phase"], Health(t)) == step).fields["boss"]);
+        Assert.DoesNotContain(traces, t => t.fields["phase"] == "2" && t.killed == "True");
+        // The final hit: the boss dies where it slammed, on Receptacle1, and the next scene loads.
+        Assert.StartsWith("Die(-528,", traces.First(t => t.fields["phase"] == "3").fields["boss"]);
+        Assert.Equal("Forest_0_Grove", all[^1].scene);
     }
 
     [Fact]

@@ -31,9 +31,13 @@ namespace Host
             new Vector2(832, -320), new Vector2(832, 640), new Vector2(896, 640), new Vector2(896, -448)
         };
 
-        // Over the left of Receptacle1: cover from the boss's beam for the bird standing under it.
+        // Over the left of Receptacle1, a roof with a wall hanging from its right end to the floor:
+        // cover that the chase orbs, which home only on a bird they can see, fly into. The bird
+        // stands in the receptacle's left edge; the lob comes in over its open right part. The gap
+        // at the left wall lets the bird out.
         static readonly Vector2[] Shelter = {
-            new Vector2(-816, -192), new Vector2(-816, -160), new Vector2(-448, -160), new Vector2(-448, -192)
+            new Vector2(-784, -192), new Vector2(-784, -160), new Vector2(-544, -160), new Vector2(-544, -320),
+            new Vector2(-560, -320), new Vector2(-560, -192)
         };
 
         static readonly Vector2[] FlyPoints = {
