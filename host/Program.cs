@@ -12,12 +12,13 @@ namespace Host
 {
     /// <summary>
     /// dotnet run --project host -- &lt;scene&gt; [keys-file] [--trace N] [--data DIR] [--frames N]
-    /// Registers the content, loads the scene, runs frames with the keys of the script held, and prints
-    /// the log and, with --trace N, a trace line every N frames.
+    /// Registers the content, starts in the title, whose first key starts the scene, runs frames with
+    /// the keys of the script held, and prints the log and, with --trace N, a trace line every N frames.
+    /// With --editor, EditorMode runs the level editor on an event script instead.
     /// </summary>
     public static class Program
     {
-        const string Usage = "usage: host <scene> [keys-file] [--trace N] [--data DIR] [--frames N]";
+        const string Usage = "usage: host <scene> [keys-file] [--trace N] [--data DIR] [--frames N]\n       host <level> <events-file> --editor";
 
         public static int Main(string[] args)
         {
