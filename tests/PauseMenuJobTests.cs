@@ -132,6 +132,7 @@ public class PauseMenuJobTests
             Assert.True(ISaveExtentions.LoadWithBinaryFormatterAbsolute(Path.Combine(data, "Settings.dat"), out UserSettings saved));
             Assert.Equal(1, saved.FrameSkipping);
             Assert.True(saved.ShowHUD);
+            Assert.True(saved.AssistMode.AssistOn);
 
             List<HostRunner.Trace> next = Traces(HostRunner.RunIn(data, Host.FlowLevels.Canopy, HostRunner.Keys("pause.keys"), "--trace", "1"));
             Assert.All(next, t => Assert.Equal("0.04", F(t, "maxstep")));

@@ -324,7 +324,9 @@ namespace Host
             Content.Child(options, "AudioGroup/Options/MusicVolume").AddComponent<NoMusicOptionDisabler>();
 
             // Assist mode: its assists show faded while it is off, and Down from it skips them.
+            AssistModeController assistMode = settings.gameObject.AddComponent<AssistModeController>();
             Toggle assist = Item<Toggle>(options, "AssistModeGroup/Options/AssistOn", 0, y -= 100);
+            assist.onValueChanged.AddPersistentListener(assistMode, "SetAssistOn");
             GameObject assists = Content.Child(options, "AssistModeGroup/Options/Assists");
             ChangeAlphaOnBool fade = assists.AddComponent<ChangeAlphaOnBool>();
             Content.SetPrivate(fade, "Group", assists.AddComponent<CanvasGroup>());
@@ -332,10 +334,22 @@ namespace Host
             Content.SetPrivate(fade, "Off", 0.5f);
             assist.onValueChanged.AddPersistentListener(fade, "OnChanged");
             var rows = new List<Selectable>();
-            foreach (string toggle in new[] { "Limitless", "Lossless", "Invulnerable", "ResumeCheckpoints", "OfferSkips", "GenerousCollisions" })
-                rows.Add(Item<Toggle>(assists, toggle, 0, y -= 100));
-            rows.Add(Item<UISelectorInt>(assists, "ExtraHits", 0, y -= 100));
-            rows.Add(Item<Slider>(assists, "GameSpeed", 0, y -= 100));
+            foreach (var (toggle, setter) in new[] { ("Limitless", "SetLimitlessCloak"), ("Lossless", "SetLosslessCloak"), ("Invulnerable", "SetInvulnerable"),
+                ("ResumeCheckpoints", "SetResumeCheckpoints"), ("OfferSkips", "SetAllowCheckpointSkips"), ("GenerousCollisions", "SetGenerousCollisions") })
+            {
+                Toggle row = Item<Toggle>(assists, toggle, 0, y -= 100);
+                row.onValueChanged.AddPersistentListener(assistMode, setter);
+                rows.Add(row);
+            }
+            UISelectorInt hits = Item<UISelectorInt>(assists, "ExtraHits", 0, y -= 100);
+            hits.OnChangedEvent.AddPersistentListener(assistMode, "SetExtraHits");
+            Slider speed = Item<Slider>(assists, "GameSpeed", 0, y -= 100);
+            speed.minValue = 0.5f;
+            speed.maxValue = 1.25f;
+            speed.value = 1;
+            speed.onValueChanged.AddPersistentListener(assistMode, "SetGameSpeed");
+            rows.Add(hits);
+            rows.Add(speed);
             Button reset = Item<Button>(options, "ResetProgress", 0, y -= 100);
             reset.onClick.AddPersistentListener(menu, "RestartGameStartConfirmation");
             assist.navigation = new Navigation { mode = Navigation.Mode.Explicit, selectOnUp = options.transform.Find("AudioGroup/Options/SoundEffectsVolume").GetComponent<Slider>(), selectOnDown = reset };
