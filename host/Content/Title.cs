@@ -1,6 +1,7 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using System.Reflection;
 using RenderHeads.Media.AVProVideo;
@@ -43,7 +44,7 @@ namespace Host
             Content.Levels.Add(Thanks);
             Content.TraceFields.Add(("video", Video));
             Content.TraceFields.Add(("audio", Audio));
-            Content.TraceFields.Add(("mixer", () => Mixer.GetFloat("compressor_threshold_music", out float v) ? v.ToString("0.###") : "-"));
+            Content.TraceFields.Add(("mixer", () => Mixer.GetFloat("compressor_threshold_music", out float v) ? v.ToString("0.###", CultureInfo.InvariantCulture) : "-"));
             Content.TraceFields.Add(("times", Times));
         }
 
@@ -121,7 +122,7 @@ namespace Host
             if (player == null)
                 return "-";
             DisplayIMGUI image = player.GetComponent<DisplayIMGUI>();
-            return (player.IsPlaying ? "playing" : "stopped") + ":" + player.CurrentTime.ToString("0.##") + ":" + image._color.a.ToString("0.##");
+            return (player.IsPlaying ? "playing" : "stopped") + ":" + player.CurrentTime.ToString("0.##", CultureInfo.InvariantCulture) + ":" + image._color.a.ToString("0.##", CultureInfo.InvariantCulture);
         }
 
         /// <summary>
@@ -136,7 +137,7 @@ namespace Host
                 names[((SFX)channel.Value).source] = (string)channel.Key;
             string[] playing = UnityEngine.Object.FindObjectsOfType<AudioSource>().Where(s => s.isPlaying)
                 .Select(s => (names.TryGetValue(s, out string n) ? n : s.gameObject.name == "AudioPool" ? "OneShot" : s.gameObject.name)
-                    + ":" + (s.clip != null ? s.clip.name : "-") + "@" + s.volume.ToString("0.##"))
+                    + ":" + (s.clip != null ? s.clip.name : "-") + "@" + s.volume.ToString("0.##", CultureInfo.InvariantCulture))
                 .ToArray();
             return playing.Length > 0 ? string.Join("|", playing) : "-";
         }
