@@ -28,10 +28,11 @@ public class BossJobTests
         // The flight toward the receptacle's centre puts the cloak in: 1 becomes 2.
         Assert.Contains(traces, t => t.fields["recs"] == "2111");
         // Each turned lob spends a cloak and takes one health: 4, 3, 2, 1 in the first phase; the
-        // fourth hit begins the second at 4. At health 1 the bird dodges the arrow: no death there.
+        // fourth hit begins the second at 4, and a lob turned in the second takes it to 3. From
+        // health 1 on the bird dodges the arrow and hides from the orbs: no death there.
         var steps = traces.Select(t => (t.fields["phase"], Health(t))).Distinct().ToList();
-        Assert.Equal(new[] { ("0", 4), ("0", 3), ("0", 2), ("0", 1), ("1", 4) }, steps);
-        Assert.DoesNotContain(traces, t => Health(t) == 1 && t.killed == "True");
+        Assert.Equal(new[] { ("0", 4), ("0", 3), ("0", 2), ("0", 1), ("1", 4), ("1", 3) }, steps);
+        Assert.DoesNotContain(traces, t => (t.fields["phase"] != "0" || Health(t) == 1) && t.killed == "True");
         foreach (var step in steps.Skip(1))
             Assert.StartsWith("Hit(", traces.First(t => (t.fields["phase"], Health(t)) == step).fields["boss"]);
     }
