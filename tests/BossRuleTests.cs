@@ -14,18 +14,10 @@ using Xunit;
 public class BossRuleTests : IClassFixture<BossRuleTests.Arena>
 {
     /// <summary>The arena, started once from the title.</summary>
-    public class Arena : IDisposable
+    public class Arena : HostRunner.Started
     {
-        readonly string data = Path.Combine(Path.GetTempPath(), "boss-rules-" + Guid.NewGuid().ToString("N"));
-
-        public Arena()
+        public Arena() : base(Host.BossArena.Name)
         {
-            Assert.Equal(0, Host.Program.Main(new[] { Host.BossArena.Name, HostRunner.Keys("title.keys"), "--frames", "160", "--data", data }));
-        }
-
-        public void Dispose()
-        {
-            Directory.Delete(data, true);
         }
     }
 

@@ -12,18 +12,10 @@ using Xunit;
 [Collection("Engine")]
 public class ControlsRuleTests : IClassFixture<ControlsRuleTests.Level>
 {
-    public class Level : IDisposable
+    public class Level : HostRunner.Started
     {
-        readonly string data = Path.Combine(Path.GetTempPath(), "controls-rules-" + Guid.NewGuid().ToString("N"));
-
-        public Level()
+        public Level() : base(Host.MovementLevel.Name)
         {
-            Assert.Equal(0, Host.Program.Main(new[] { Host.MovementLevel.Name, HostRunner.Keys("title.keys"), "--frames", "160", "--data", data }));
-        }
-
-        public void Dispose()
-        {
-            Directory.Delete(data, true);
         }
     }
 

@@ -135,6 +135,26 @@ public static class HostRunner
 #pragma warning restore SYSLIB0011
     }
 
+    /// <summary>
+    /// A scene started in this process from the title (title.keys, 160 frames) with a data folder of
+    /// its own: the fixture of an in-process rule test class.
+    /// </summary>
+    public class Started : IDisposable
+    {
+        public readonly string Data = Path.Combine(Path.GetTempPath(), "rules-" + Guid.NewGuid().ToString("N"));
+
+        public Started(string scene)
+        {
+            if (Host.Program.Main(new[] { scene, Keys("title.keys"), "--frames", "160", "--data", Data }) != 0)
+                throw new Exception("host did not start " + scene);
+        }
+
+        public void Dispose()
+        {
+            Directory.Delete(Data, true);
+        }
+    }
+
     /// <summary>Runs frames of the engine in this process (the in-process rule tests).</summary>
     public static void Frames(int count)
     {

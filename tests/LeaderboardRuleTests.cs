@@ -15,13 +15,10 @@ using Xunit;
 [Collection("Engine")]
 public class LeaderboardRuleTests : IClassFixture<LeaderboardRuleTests.Game>
 {
-    public class Game : IDisposable
+    public class Game : HostRunner.Started
     {
-        public readonly string Data = Path.Combine(Path.GetTempPath(), "board-rules-" + Guid.NewGuid().ToString("N"));
-
-        public Game()
+        public Game() : base(Host.Management.Name)
         {
-            Assert.Equal(0, Host.Program.Main(new[] { Host.Management.Name, HostRunner.Keys("title.keys"), "--frames", "160", "--data", Data }));
             MasterController.GetPlayer().Teleport(new Coord(Host.Hub.Doors[1], 32), Coord.Zero);
             HostRunner.Frames(5);
             EngineHost.SetHeldKeys(new[] { KeyCode.C });
@@ -29,11 +26,6 @@ public class LeaderboardRuleTests : IClassFixture<LeaderboardRuleTests.Game>
             EngineHost.SetHeldKeys(new KeyCode[0]);
             HostRunner.Frames(120);
             Assert.Equal(Host.FlowLevels.Roots, SceneManager.GetActiveScene().name);
-        }
-
-        public void Dispose()
-        {
-            Directory.Delete(Data, true);
         }
     }
 

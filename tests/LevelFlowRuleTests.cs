@@ -13,18 +13,10 @@ using Xunit;
 [Collection("Engine")]
 public class LevelFlowRuleTests : IClassFixture<LevelFlowRuleTests.Game>
 {
-    public class Game : IDisposable
+    public class Game : HostRunner.Started
     {
-        public readonly string Data = Path.Combine(Path.GetTempPath(), "flow-rules-" + Guid.NewGuid().ToString("N"));
-
-        public Game()
+        public Game() : base(Host.Management.Name)
         {
-            Assert.Equal(0, Host.Program.Main(new[] { Host.Management.Name, HostRunner.Keys("title.keys"), "--frames", "160", "--data", Data }));
-        }
-
-        public void Dispose()
-        {
-            Directory.Delete(Data, true);
         }
     }
 

@@ -14,18 +14,10 @@ using Xunit;
 public class PlayerRuleTests : IClassFixture<PlayerRuleTests.Level>
 {
     /// <summary>The level, started once from the title and played so the bird stands at its start.</summary>
-    public class Level : IDisposable
+    public class Level : HostRunner.Started
     {
-        readonly string data = Path.Combine(Path.GetTempPath(), "player-rules-" + Guid.NewGuid().ToString("N"));
-
-        public Level()
+        public Level() : base(Host.MovementLevel.Name)
         {
-            Assert.Equal(0, Host.Program.Main(new[] { Host.MovementLevel.Name, HostRunner.Keys("title.keys"), "--frames", "160", "--data", data }));
-        }
-
-        public void Dispose()
-        {
-            Directory.Delete(data, true);
         }
     }
 

@@ -11,18 +11,10 @@ using Xunit;
 [Collection("Engine")]
 public class VisualEffectsRuleTests : IClassFixture<VisualEffectsRuleTests.Level>
 {
-    public class Level : IDisposable
+    public class Level : HostRunner.Started
     {
-        readonly string data = Path.Combine(Path.GetTempPath(), "visual-rules-" + Guid.NewGuid().ToString("N"));
-
-        public Level()
+        public Level() : base(Host.VisualsLevel.Name)
         {
-            Assert.Equal(0, Host.Program.Main(new[] { Host.VisualsLevel.Name, HostRunner.Keys("title.keys"), "--frames", "160", "--data", data }));
-        }
-
-        public void Dispose()
-        {
-            Directory.Delete(data, true);
         }
     }
 
