@@ -2,7 +2,6 @@ using System;
 using System.Collections;
 using System.IO;
 using System.Linq;
-using System.Reflection;
 using UnityEngine;
 using Xunit;
 
@@ -31,11 +30,6 @@ public class DreamRuleTests
         return UnityEngine.Object.FindObjectOfType<T>();
     }
 
-    static object Field(object target, string name)
-    {
-        return target.GetType().GetField(name, BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance).GetValue(target);
-    }
-
     static void Press(KeyCode key)
     {
         EngineHost.SetHeldKeys(new[] { key });
@@ -53,25 +47,25 @@ public class DreamRuleTests
 
         cage.Stage = 6;
         HostRunner.Frames(30);
-        Assert.Equal(2500.0, (double)Field(cage, "cageRadius"));
+        Assert.Equal(2500.0, (double)Host.Content.GetPrivate(cage, "cageRadius"));
         Assert.False(ring.activeSelf);
 
         cage.Stage = 7;
         HostRunner.Frames(3);
-        double radius = (double)Field(cage, "cageRadius");
+        double radius = (double)Host.Content.GetPrivate(cage, "cageRadius");
         HostRunner.Frames(30);
         // 30 frames are 20 fixed steps.
-        Assert.Equal(radius - 20 * 3.1, (double)Field(cage, "cageRadius"), 6);
+        Assert.Equal(radius - 20 * 3.1, (double)Host.Content.GetPrivate(cage, "cageRadius"), 6);
         Assert.True(ring.activeSelf);
         Assert.Equal((float)(radius - 20 * 3.1) * 650f / 1600f + 16, ring.transform.localScale.x, 2);
 
         // Smaller than the bird's distance, the ring pulls the bird in from the air.
-        while ((double)Field(cage, "cageRadius") > 200)
+        while ((double)Host.Content.GetPrivate(cage, "cageRadius") > 200)
             HostRunner.Frames(1);
         Bird.Teleport(new Coord(300, 0), new Coord(5, 0));
         HostRunner.Frames(2);
         // Held on the ring as it was before the step's shrink.
-        Assert.InRange(((Coord)Bird.Position).Length, 0, (double)Field(cage, "cageRadius") + 3.1 + 1e-6);
+        Assert.InRange(((Coord)Bird.Position).Length, 0, (double)Host.Content.GetPrivate(cage, "cageRadius") + 3.1 + 1e-6);
     }
 
     [Fact]
@@ -113,17 +107,17 @@ public class DreamRuleTests
     public void ACaughtCopyIsNoLongerHeldInTheBoxAndFallsOut()
     {
         FlyingDreamController flying = Start<FlyingDreamController>(Host.Dreams.Flying);
-        object[] copies = ((IEnumerable)Field(flying, "copies")).Cast<object>().ToArray();
+        object[] copies = ((IEnumerable)Host.Content.GetPrivate(flying, "copies")).Cast<object>().ToArray();
         Func<object, Coord> position = c => (Coord)c.GetType().GetProperty("Position").GetValue(c);
 
         Bird.Teleport(position(copies[0]), Coord.Zero);
         HostRunner.Frames(1);
-        Assert.True((bool)Field(copies[0], "stolen"));
+        Assert.True((bool)Host.Content.GetPrivate(copies[0], "stolen"));
         double lowest = 0;
         for (int i = 0; i < 300; i++)
         {
             HostRunner.Frames(1);
-            lowest = Math.Min(lowest, copies.Skip(1).Where(c => !(bool)Field(c, "stolen")).Min(c => position(c).y));
+            lowest = Math.Min(lowest, copies.Skip(1).Where(c => !(bool)Host.Content.GetPrivate(c, "stolen")).Min(c => position(c).y));
         }
         Assert.True(position(copies[0]).y < -384, "the caught copy leaves the box: " + position(copies[0]));
         Assert.True(lowest >= -384, "the others stay in it: " + lowest);

@@ -114,10 +114,29 @@ namespace Host
             return (SceneReference)reference;
         }
 
-        /// <summary>A private serialised field, set as loading a scene or prefab file sets it.</summary>
+        /// <summary>
+        /// A private serialised field, set as loading a scene or prefab file sets it; it may be
+        /// declared by a base class.
+        /// </summary>
         public static void SetPrivate(object target, string field, object value)
         {
-            target.GetType().GetField(field, BindingFlags.NonPublic | BindingFlags.Instance).SetValue(target, value);
+            FieldOf(target, field).SetValue(target, value);
+        }
+
+        /// <summary>A field's value, public or private, for a trace that shows what the engine would.</summary>
+        public static object GetPrivate(object target, string field)
+        {
+            return FieldOf(target, field).GetValue(target);
+        }
+
+        static FieldInfo FieldOf(object target, string field)
+        {
+            for (Type type = target.GetType(); ; type = type.BaseType)
+            {
+                FieldInfo info = type.GetField(field, BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance | BindingFlags.DeclaredOnly);
+                if (info != null)
+                    return info;
+            }
         }
 
         public static string ScenePath(string name)

@@ -1,5 +1,4 @@
 using System.Linq;
-using System.Reflection;
 using UnityEngine;
 using UnityEngine.UI;
 
@@ -55,27 +54,22 @@ namespace Host
             switch (dream)
             {
                 case CageDreamController cage:
-                    return "stage" + cage.Stage + ",ring" + System.Math.Round(Get<double>(cage, "cageRadius"));
+                    return "stage" + cage.Stage + ",ring" + System.Math.Round((double)Content.GetPrivate(cage, "cageRadius"));
                 case WaterDreamController water:
-                    int found = Get<int>(water, "found");
+                    int found = (int)Content.GetPrivate(water, "found");
                     return found == 0 ? "spots" + water.transform.Find("AntiTransform").Cast<Transform>().Take(16).Count(t => t.gameObject.activeSelf) : "found" + found;
                 case ForestDreamController forest:
-                    int overgrown = Get<int>(forest, "overgrown");
-                    return overgrown == 0 ? "trees" + Get<System.Collections.IList>(forest, "trees").Count + ",grown" + Object.FindObjectsOfType<DreamTreeMaterialSerializer>().Count(t => t.Appear >= 1)
+                    int overgrown = (int)Content.GetPrivate(forest, "overgrown");
+                    return overgrown == 0 ? "trees" + ((System.Collections.IList)Content.GetPrivate(forest, "trees")).Count + ",grown" + Object.FindObjectsOfType<DreamTreeMaterialSerializer>().Count(t => t.Appear >= 1)
                         : "overgrown" + overgrown;
                 case FlyingDreamController flying:
-                    int falling = Get<int>(flying, "falling");
-                    return falling == 0 ? "caught" + Get<System.Collections.IEnumerable>(flying, "copies").Cast<object>().Count(c => Get<bool>(c, "stolen", true)) : "falling" + falling;
+                    int falling = (int)Content.GetPrivate(flying, "falling");
+                    return falling == 0 ? "caught" + ((System.Collections.IEnumerable)Content.GetPrivate(flying, "copies")).Cast<object>().Count(c => (bool)Content.GetPrivate(c, "stolen")) : "falling" + falling;
                 case FinaleDreamController finale:
                     return "phase" + finale.phase;
                 default:
                     return "-";
             }
-        }
-
-        static T Get<T>(object target, string field, bool isPublic = false)
-        {
-            return (T)target.GetType().GetField(field, (isPublic ? BindingFlags.Public : BindingFlags.NonPublic) | BindingFlags.Instance).GetValue(target);
         }
 
         /// <summary>

@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using System.Linq;
-using System.Reflection;
 using UnityEngine;
 
 namespace Host
@@ -28,7 +27,7 @@ namespace Host
         static string Open(System.Func<LeaderBoard, string> show)
         {
             LeaderBoard board = LeaderBoard.Singleton;
-            return board != null && (bool)typeof(LeaderBoard).GetField("visible", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(board) ? show(board) : "-";
+            return board != null && (bool)Content.GetPrivate(board, "visible") ? show(board) : "-";
         }
 
         static string Rows(List<LeaderboardEntryUI> rows)

@@ -262,8 +262,8 @@ namespace Host
             }
             // The category of each row, as the scene file stores the dictionary.
             var categories = menu.mainMenu.AddComponent<FlagCategorizer>().m_categories;
-            SetBase(categories, "keys", rows.ToArray());
-            SetBase(categories, "values", buttons.Select(b => b.categories).ToArray());
+            Content.SetPrivate(categories, "keys", rows.ToArray());
+            Content.SetPrivate(categories, "values", buttons.Select(b => b.categories).ToArray());
         }
 
         /// <summary>
@@ -287,7 +287,7 @@ namespace Host
             Content.Child(options, "GameplayGroup/Options").AddComponent<RectTransform>().gameObject.AddComponent<VerticalLayoutGroupWithContentAlignment>();
             UISelectorLanguage language = Item<UISelectorLanguage>(options, "GameplayGroup/Options/Language", 0, y -= 100);
             Text value = Content.Child(language.gameObject, "Value").AddComponent<Text>();
-            SetBase(language, "m_Text", value);
+            Content.SetPrivate(language, "m_Text", value);
             Content.SetPrivate(language.gameObject.AddComponent<AlignComponent>(), "component", value.gameObject.AddComponent<RectTransform>());
             language.OnLanguageChanged.AddPersistentListener(texts, "SetLanguage");
 
@@ -378,22 +378,8 @@ namespace Host
             UISelectorString selector = Item<UISelectorString>(options, path, 0, y);
             if (values.Length > 0)
                 selector.ValuesToUse = values;
-            SetBase(selector, "m_Text", Content.Child(selector.gameObject, "Value").AddComponent<Text>());
+            Content.SetPrivate(selector, "m_Text", Content.Child(selector.gameObject, "Value").AddComponent<Text>());
             return selector;
-        }
-
-        /// <summary>A private serialised field declared by a base class, set as loading a scene file sets it.</summary>
-        static void SetBase(object target, string field, object value)
-        {
-            for (System.Type type = target.GetType(); type != null; type = type.BaseType)
-            {
-                var info = type.GetField(field, System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.DeclaredOnly);
-                if (info != null)
-                {
-                    info.SetValue(target, value);
-                    return;
-                }
-            }
         }
     }
 }

@@ -78,7 +78,7 @@ namespace Host
             Content.TraceFields.Add(("layers", Layers));
             Content.TraceFields.Add(("bg", () => Find<ParallaxMover>("Main Camera", p =>
                 Number(p.quality) + ":" + UnityEngine.Object.FindObjectsOfType<Camera>().Count(c => c.targetTexture != null))));
-            Content.TraceFields.Add(("sprites", () => Find<AnimatorSimple>("Torch", a => "torch" + GetPrivate(a, "framePointer")) + "," +
+            Content.TraceFields.Add(("sprites", () => Find<AnimatorSimple>("Torch", a => "torch" + Content.GetPrivate(a, "framePointer")) + "," +
                 Find<AnimPlayer>("Banner", a => "banner" + a.Frame)));
             Content.TraceFields.Add(("mesh", () => Find<MeshFilter>("Ring", f => Number(Area(f.sharedMesh)))));
             Content.TraceFields.Add(("flow", () => Find<FlowShaderProcessor>("FlowLayer", f => f.steps + ":" + (f.field != null ? f.field.width + "x" + f.field.height : "-"))));
@@ -241,8 +241,8 @@ namespace Host
             ParallaxMover mover = UnityEngine.Object.FindObjectOfType<ParallaxMover>();
             if (mover == null || GameObject.Find("LayerManager/Hills") == null)
                 return "-";
-            var cameras = (List<Camera>)GetPrivate(mover, "multiCameras");
-            var depths = (List<float>)GetPrivate(mover, "layerDepths");
+            var cameras = (List<Camera>)Content.GetPrivate(mover, "multiCameras");
+            var depths = (List<float>)Content.GetPrivate(mover, "layerDepths");
             return string.Join("|", cameras.Select((c, i) => Number(depths[i]) + ":(" + Number(c.transform.position.x) + "," + Number(c.transform.position.y) + ")"));
         }
 
@@ -252,11 +252,6 @@ namespace Host
             GameObject go = GameObject.Find(path);
             T component = go != null ? go.GetComponent<T>() : null;
             return component != null ? value(component) : "-";
-        }
-
-        static object GetPrivate(object target, string field)
-        {
-            return target.GetType().GetField(field, System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(target);
         }
 
         /// <summary>The area the triangles of a mesh cover.</summary>
