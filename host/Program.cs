@@ -129,7 +129,7 @@ namespace Host
             return "(" + Number(c.x) + "," + Number(c.y) + ")";
         }
 
-        static string Number(double d)
+        internal static string Number(double d)
         {
             return d == 0 ? "0" : d.ToString("0.###", CultureInfo.InvariantCulture);
         }

@@ -132,7 +132,7 @@ namespace Host
             bossObject.AddComponent<BossfightSoundController>();
             BossfightSoundController sound = bossObject.GetComponent<BossfightSoundController>();
             foreach (string clip in new[] { "lobShoot", "lobWindup", "lobConstant", "clap", "clapWindup", "beam", "burnWindup", "burnDo", "snap", "arrowWindup", "arrowShoot" })
-                typeof(BossfightSoundController).GetField(clip).SetValue(sound, new AudioClip { name = clip, length = 0.5f });
+                typeof(BossfightSoundController).GetField(clip).SetValue(sound, Title.Clip(clip, 0.5f));
             GameObject sprite = Content.Child(bossObject, "Sprite");
             sprite.AddComponent<SpriteRenderer>().sharedMaterial = Material("Boss");
             BossfightAnimator animator = sprite.AddComponent<BossfightAnimator>();

@@ -97,11 +97,6 @@ namespace Host
             return dream;
         }
 
-        static AudioClip Clip(string name)
-        {
-            return new AudioClip { name = name };
-        }
-
         static SpriteRenderer Sprite(GameObject parent, string path)
         {
             return Content.Child(parent, path).AddComponent<SpriteRenderer>();
@@ -143,9 +138,9 @@ namespace Host
                 text.AddComponent<Text>();
                 return bubble.AddComponent<NineSliceTextFitter>();
             }).ToArray();
-            cage.setup = Clip("CageSetup");
-            cage.trigger1 = Clip("CageTrigger1");
-            cage.trigger2 = Clip("CageTrigger2");
+            cage.setup = Title.Clip("CageSetup");
+            cage.trigger1 = Title.Clip("CageTrigger1");
+            cage.trigger2 = Title.Clip("CageTrigger2");
             cage.gameObject.AddComponent<StageAnimation>().keys = new[] { 100, 500, 550, 850, 900, 1200, 1250 };
         }
 
@@ -160,10 +155,10 @@ namespace Host
             forest.treeSprites = Enumerable.Range(0, 8).Select(i => new UnityEngine.Sprite { name = "Tree" + i }).ToList();
             forest.overgrowSprite = new UnityEngine.Sprite { name = "Overgrowth" };
             forest.gradient = new Gradient();
-            forest.setup = Clip("ForestSetup");
-            forest.grow1 = Clip("Grow1");
-            forest.grow2 = Clip("Grow2");
-            forest.finalTrigger = Clip("ForestFinalTrigger");
+            forest.setup = Title.Clip("ForestSetup");
+            forest.grow1 = Title.Clip("Grow1");
+            forest.grow2 = Title.Clip("Grow2");
+            forest.finalTrigger = Title.Clip("ForestFinalTrigger");
         }
 
         /// <summary>
@@ -177,16 +172,16 @@ namespace Host
             flying.flyingAnim = Anim<AnimationData>("Fly", 72);
             flying.flyingSlow = Anim<AnimationData>("FlySlow", 72);
             flying.rubbleSprites = Enumerable.Range(0, 3).Select(i => new UnityEngine.Sprite { name = "Rubble" + i }).ToList();
-            flying.setup1 = Clip("FlyingSetup1");
-            flying.setup2 = Clip("FlyingSetup2");
-            flying.layer1 = Clip("Layer1");
-            flying.layer2 = Clip("Layer2");
-            flying.layer3 = Clip("Layer3");
-            flying.kill1 = Clip("Kill1");
-            flying.kill2 = Clip("Kill2");
-            flying.kill3 = Clip("Kill3");
-            flying.kill4 = Clip("Kill4");
-            flying.finalTrigger = Clip("FlyingFinalTrigger");
+            flying.setup1 = Title.Clip("FlyingSetup1");
+            flying.setup2 = Title.Clip("FlyingSetup2");
+            flying.layer1 = Title.Clip("Layer1");
+            flying.layer2 = Title.Clip("Layer2");
+            flying.layer3 = Title.Clip("Layer3");
+            flying.kill1 = Title.Clip("Kill1");
+            flying.kill2 = Title.Clip("Kill2");
+            flying.kill3 = Title.Clip("Kill3");
+            flying.kill4 = Title.Clip("Kill4");
+            flying.finalTrigger = Title.Clip("FlyingFinalTrigger");
         }
 
         /// <summary>
@@ -205,11 +200,11 @@ namespace Host
             water.crack = Crack(water, "Crack");
             water.borders = new[] { Crack(water, "BorderLeft"), Crack(water, "BorderRight") };
             water.crackColor = new Color(0.5f, 0.8f, 1, 1);
-            water.setup = Clip("WaterSetup");
-            water.knowledge1 = Clip("Knowledge1");
-            water.knowledge2 = Clip("Knowledge2");
-            water.knowledge3 = Clip("Knowledge3");
-            water.finalTrigger = Clip("WaterFinalTrigger");
+            water.setup = Title.Clip("WaterSetup");
+            water.knowledge1 = Title.Clip("Knowledge1");
+            water.knowledge2 = Title.Clip("Knowledge2");
+            water.knowledge3 = Title.Clip("Knowledge3");
+            water.finalTrigger = Title.Clip("WaterFinalTrigger");
         }
 
         static DreamCrackMaterialSerializer Crack(DreamController dream, string name)

@@ -38,9 +38,9 @@ namespace Host
             Content.TraceFields.Add(("tint", () => Find<ControllerRebind>(c => Triple(Camera.main.backgroundColor.r, Camera.main.backgroundColor.g, Camera.main.backgroundColor.b))));
             Content.TraceFields.Add(("binds", () => Find<ControllerRebind>(c => string.Join("|", c.buttons.Select(b => b.text)))));
             Content.TraceFields.Add(("padhud", PadHud));
-            Content.TraceFields.Add(("cube", () => Find<CubeRotation>(c => Number(c.transform.localEulerAngles.z) + (c.enabled ? ":on" : ":off"))));
+            Content.TraceFields.Add(("cube", () => Find<CubeRotation>(c => Program.Number(c.transform.localEulerAngles.z) + (c.enabled ? ":on" : ":off"))));
             Content.TraceFields.Add(("mover", () => Find<Movement>(m => Triple(m.transform.position.x, m.transform.position.y, m.transform.position.z))));
-            Content.TraceFields.Add(("oblique", () => Find<ExampleScript>(e => Number(e.GetComponent<Camera>().projectionMatrix[1, 2]))));
+            Content.TraceFields.Add(("oblique", () => Find<ExampleScript>(e => Program.Number(e.GetComponent<Camera>().projectionMatrix[1, 2]))));
             Content.TraceFields.Add(("helpers", Helpers));
         }
 
@@ -50,14 +50,10 @@ namespace Host
             return found != null ? field(found) : "-";
         }
 
-        static string Number(float f)
-        {
-            return f.ToString("0.###", CultureInfo.InvariantCulture);
-        }
 
         static string Triple(float a, float b, float c)
         {
-            return "(" + Number(a) + "," + Number(b) + "," + Number(c) + ")";
+            return "(" + Program.Number(a) + "," + Program.Number(b) + "," + Program.Number(c) + ")";
         }
 
         /// <summary>The pad overlay's parts that show, "none", or "gone" once it has destroyed itself.</summary>
@@ -84,7 +80,7 @@ namespace Host
             if (locked == null)
                 return "-";
             Transform cleared = GameObject.Find("Cleared").transform;
-            return Triple(locked.transform.position.x, locked.transform.position.y, locked.transform.position.z) + "x" + Number(locked.transform.localScale.x) +
+            return Triple(locked.transform.position.x, locked.transform.position.y, locked.transform.position.z) + "x" + Program.Number(locked.transform.localScale.x) +
                 ":" + (locked.GetComponents<LockPosition>().Length + locked.GetComponents<LockScale>().Length) +
                 ";" + GameObject.Find("Hidden").hideFlags + ";" + GameObject.Find("Fixed").hideFlags +
                 ";" + cleared.GetChild(0).gameObject.hideFlags + "," + cleared.GetChild(1).gameObject.hideFlags +

@@ -73,14 +73,14 @@ namespace Host
             Content.TraceFields.Add(("water", () => Find<SpriteRenderer>("Water", r => {
                 MaterialPropertyBlock block = new MaterialPropertyBlock();
                 r.GetPropertyBlock(block);
-                return Number(r.transform.localPosition.x) + ":" + Rgb(block.GetColor("_MainColor"));
+                return Program.Number(r.transform.localPosition.x) + ":" + Rgb(block.GetColor("_MainColor"));
             })));
             Content.TraceFields.Add(("layers", Layers));
             Content.TraceFields.Add(("bg", () => Find<ParallaxMover>("Main Camera", p =>
-                Number(p.quality) + ":" + UnityEngine.Object.FindObjectsOfType<Camera>().Count(c => c.targetTexture != null))));
+                Program.Number(p.quality) + ":" + UnityEngine.Object.FindObjectsOfType<Camera>().Count(c => c.targetTexture != null))));
             Content.TraceFields.Add(("sprites", () => Find<AnimatorSimple>("Torch", a => "torch" + Content.GetPrivate(a, "framePointer")) + "," +
                 Find<AnimPlayer>("Banner", a => "banner" + a.Frame)));
-            Content.TraceFields.Add(("mesh", () => Find<MeshFilter>("Ring", f => Number(Area(f.sharedMesh)))));
+            Content.TraceFields.Add(("mesh", () => Find<MeshFilter>("Ring", f => Program.Number(Area(f.sharedMesh)))));
             Content.TraceFields.Add(("flow", () => Find<FlowShaderProcessor>("FlowLayer", f => f.steps + ":" + (f.field != null ? f.field.width + "x" + f.field.height : "-"))));
         }
 
@@ -243,7 +243,7 @@ namespace Host
                 return "-";
             var cameras = (List<Camera>)Content.GetPrivate(mover, "multiCameras");
             var depths = (List<float>)Content.GetPrivate(mover, "layerDepths");
-            return string.Join("|", cameras.Select((c, i) => Number(depths[i]) + ":(" + Number(c.transform.position.x) + "," + Number(c.transform.position.y) + ")"));
+            return string.Join("|", cameras.Select((c, i) => Program.Number(depths[i]) + ":(" + Program.Number(c.transform.position.x) + "," + Program.Number(c.transform.position.y) + ")"));
         }
 
         /// <summary>The value of a component on the object at a path, or "-" where there is none.</summary>
@@ -268,12 +268,8 @@ namespace Host
 
         static string Rgb(Color c)
         {
-            return "(" + Number(c.r) + "," + Number(c.g) + "," + Number(c.b) + ")";
+            return "(" + Program.Number(c.r) + "," + Program.Number(c.g) + "," + Program.Number(c.b) + ")";
         }
 
-        static string Number(double d)
-        {
-            return Math.Round(d, 3).ToString(CultureInfo.InvariantCulture);
-        }
     }
 }
