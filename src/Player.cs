@@ -641,9 +641,7 @@ public class Player : PhysicsObject, ICollidesWith<DeathZone>, ICollidesWith<Dea
     /// </summary>
     public void SaveCheckpoint(Checkpoint checkpoint)
     {
-        GameObject canvas = GameObject.Find("DDCanvas");
-        ValviRio.KingsBird.UI.PauseMenuSettings options = canvas != null ? canvas.GetComponentInChildren<ValviRio.KingsBird.UI.PauseMenuSettings>() : null;
-        if (options != null && options.DisableCheckpoints)
+        if (GameObject.Find("DDCanvas").GetComponentInChildren<ValviRio.KingsBird.UI.PauseMenuSettings>().DisableCheckpoints)
         {
             return;
         }
