@@ -422,7 +422,7 @@ public class PauseMenu : MonoBehaviour
                 AudioPool.StopAllSounds();
                 var pip = PlayerPip.Instance;
 
-                pip.ResetSave();
+                pip.ResetSave(true);
             }
             else
             {

@@ -172,7 +172,7 @@ public class PlayerPip : MonoBehaviour
         PauseMenu.instance.ConfirmationScreenFadelessAction("Delete Save", "Are you sure you want to delete this save? This cannot be undone.", confirm);
     }
 
-    public void ResetSave()
+    public void ResetSave(bool confirmed = false)
     {
         EventHandler<EventArgs> confirm = delegate (object a, EventArgs b) {
             string candidateSaveName = "Save_0";
@@ -192,6 +192,11 @@ public class PlayerPip : MonoBehaviour
             Save();
             LoadSceneForPlayerSave(true);
         };
+        if (confirmed)
+        {
+            confirm(this, EventArgs.Empty);
+            return;
+        }
         PauseMenu.instance.ConfirmationScreenAction("New Game", "Are you sure you want to create a new save?", confirm);
     }
 

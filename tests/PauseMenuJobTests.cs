@@ -50,7 +50,6 @@ public class PauseMenuJobTests
     [InlineData("restart.keys", Host.FlowLevels.Canopy, Host.FlowLevels.Canopy, -512)]       // the level again from its start
     [InlineData("skip.keys", Host.FlowLevels.Canopy, Host.Hub.Grove, -128)]                  // through the exit to the hub's Canopy door
     [InlineData("hub.keys", Host.Management.Name, Host.Hub.Grove, -128)]                     // to the hub of the save, at the Canopy door
-    [InlineData("reset.keys", Host.Management.Name, Host.Title.Menu, double.NaN)]           // asked to reset, then from the hub to the title
     public void EachButtonOfTheMainPageRunsItsAction(string keys, string scene, string endScene, double endX)
     {
         List<string> lines = HostRunner.Run(scene, HostRunner.Keys(keys), "--trace", "1");
@@ -69,10 +68,33 @@ public class PauseMenuJobTests
             HostRunner.Trace back = traces.First(t => t.frame > asked.Last(a => a.sel == "No").frame && F(t, "menu") == "Main");
             Assert.Equal(asked[0].x, back.x);
         }
-        if (keys == "reset.keys")
-            Assert.Contains(traces, t => F(t, "texts") == "Reset Game Progress|Are you sure you want to reset your current progress?");
         if (keys == "skip.keys")
             Assert.Contains("Log: Totem collected: Totem", lines);
+    }
+
+    [Fact]
+    public void ResetProgressAsksFirstAndYesStartsTheGameFromANewSaveKeptForTheNextStart()
+    {
+        string data = Data();
+        try
+        {
+            List<HostRunner.Trace> traces = Traces(HostRunner.RunIn(data, Host.Management.Name, HostRunner.Keys("reset.keys"), "--trace", "1"));
+            HostRunner.Trace asked = traces.First(t => F(t, "texts") == "Reset Game Progress|Are you sure you want to reset your current progress?");
+            Assert.Equal("Save_0", F(asked, "save"));
+            // Yes: a new save beside the first, and the level tree's start loaded again from it.
+            HostRunner.Trace reset = traces.First(t => F(t, "save") == "Save_1");
+            Assert.True(File.Exists(Path.Combine(data, "Save_1.sav")));
+            Assert.Contains(traces, t => t.frame > reset.frame && !t.hasPlayer);
+            HostRunner.Trace last = traces.Last(t => t.hasPlayer);
+            Assert.Equal((Host.Hub.Grove, -512.0), (last.scene, last.x));
+
+            List<HostRunner.Trace> next = Traces(HostRunner.RunIn(data, Host.Management.Name, HostRunner.Keys("title.keys"), "--trace", "1"));
+            Assert.Equal("Save_1", F(next.Last(), "save"));
+        }
+        finally
+        {
+            Directory.Delete(data, true);
+        }
     }
 
     [Fact]

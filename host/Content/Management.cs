@@ -21,6 +21,11 @@ namespace Host
         public static void Register()
         {
             EngineHost.RegisterScene(Name, Build);
+            // The save the game plays (PlayerPip's active save).
+            Content.TraceFields.Add(("save", () => {
+                PlayerPip pip = Object.FindObjectOfType<PlayerPip>();
+                return pip != null && pip.ActiveSave != null ? pip.ActiveSave.SaveName : "-";
+            }));
         }
 
         static void Build()
