@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using Xunit;
 
@@ -70,11 +71,15 @@ public class EndingJobTests
     }
 
     [Fact]
-    public void ConfirmSkipsTheCreditsOnToTheThanksScreenWhichReturnsToTheMenuAfterTenSeconds()
+    public void DownScrollsTheCreditsOnToBackWhereConfirmSkipsToTheThanksScreenWhichReturnsToTheMenuAfterTenSeconds()
     {
         (int frames, List<string> lines) = Thanks("credits.keys");
 
-        Assert.Contains(HostRunner.Traces(lines), t => t.scene == "Credits" && t.fields["scroll"] == "1");
+        // Down steps the selected scrollbar from its top to its bottom a tenth at a time, then moves on to Back.
+        List<HostRunner.Trace> credits = HostRunner.Traces(lines).Where(t => t.scene == Host.Ending.Credits).ToList();
+        Assert.Equal(Enumerable.Range(0, 11).Select(i => ((10 - i) / 10.0).ToString(CultureInfo.InvariantCulture)), credits.Select(t => t.fields["scroll"]).Distinct());
+        Assert.Equal(new[] { "Scrollbar", "Back" }, credits.Select(t => t.sel).Distinct());
+        Assert.All(credits.SkipWhile(t => t.sel != "Back"), t => Assert.Equal("0", t.fields["scroll"]));
         Assert.Contains("Log: Leave Credits through ToThanks for ThanksForPlaying", lines);
         // Ten seconds of game time at the time scale 0.8, 60 frames a second, then the fade.
         Assert.InRange(frames, 750, 800);

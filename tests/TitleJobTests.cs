@@ -50,8 +50,9 @@ public class TitleJobTests : IClassFixture<TitleJobTests.TimedRun>
         List<string> lines = HostRunner.Run(Host.Title.Menu, HostRunner.Keys("title.keys"), "--trace", "1");
         List<HostRunner.Trace> traces = HostRunner.Traces(lines);
 
-        // The title waits with its music until the key (frame 31), then fades out into the hub.
-        Assert.All(traces.Take(30), t => Assert.Equal("GDCMenu", t.scene));
+        // The title waits with its music and its version number (Application.version) until the key
+        // (frame 31), then fades out into the hub.
+        Assert.All(traces.Take(30), t => Assert.Equal(("GDCMenu", "1.0"), (t.scene, t.fields["version"])));
         Assert.Equal(1, Volume(traces[29], "MenuMusic"));
         Assert.Equal(Host.Hub.Grove, traces.Last().scene);
         Assert.Equal(-512, traces.Last().x);

@@ -42,6 +42,8 @@ namespace Host
             BossArena.Register();
             Management.Register();
             Sandbox.Register();
+            // The title's version number, the last field of the trace.
+            TraceFields.Add(("version", Title.Version));
         }
 
         /// <summary>

@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using UnityEngine;
+using UnityEngine.EventSystems;
 using UnityEngine.UI;
 
 namespace Host
@@ -10,9 +11,10 @@ namespace Host
     /// outer bands x &lt; 192 (peace) and x &gt; 704 (freedom), with its Animator and the two emblems,
     /// whose Animators stand still until the choice; ColorChanges with a second colour ramp (the peace
     /// ending's); and the exit to the credits, which the choice's clip goes through (EndingClip).
-    /// Credits: the credits' vertical Scrollbar (CreditsScrollbar, which ChangeNavIfZero follows), the
-    /// Back button below it, CreditsController, and the exit to ThanksForPlaying far from the bird. Its node is of no type, so
-    /// leaving shows no results.
+    /// Credits: the credits' vertical Scrollbar (CreditsScrollbar, which ChangeNavIfZero follows),
+    /// selected for the menu as they open (CreditsMenu), the Back button below it, CreditsController,
+    /// and the exit to ThanksForPlaying far from the bird. Its node is of no type, so leaving shows no
+    /// results.
     /// </summary>
     public static class Ending
     {
@@ -74,9 +76,33 @@ namespace Host
             GameObject bar = Content.Child(credits, "Scrollbar");
             CreditsScrollbar scrollbar = bar.AddComponent<CreditsScrollbar>();
             scrollbar.back = back;
-            bar.AddComponent<Scrollbar>().onValueChanged.AddPersistentListener(scrollbar, "ChangeNavIfZero");
+            Scrollbar scroll = bar.AddComponent<Scrollbar>();
+            scroll.onValueChanged.AddPersistentListener(scrollbar, "ChangeNavIfZero");
+            credits.AddComponent<CreditsMenu>().first = scroll;
             new GameObject("CreditsController").AddComponent<CreditsController>();
             FlowLevels.Door("Exit", "ToThanks", 1472, "ThanksForPlaying");
+        }
+    }
+
+    /// <summary>
+    /// The credits' menu as the scene opens it: the bird's level start turns the menu's event system
+    /// off (PlayerPip.StartLevel) and the camera removes a scene's own (CameraController.Start), so
+    /// once the level has started this turns the menu's on again and selects the scene's first
+    /// selection, the scrollbar, where the menu's Down then reaches it.
+    /// </summary>
+    public class CreditsMenu : MonoBehaviour
+    {
+        public Selectable first;
+
+        private bool opened;
+
+        void Update()
+        {
+            if (opened || EventSystem.current != null)
+                return;
+            opened = true;
+            MenuInputModuleUpdater.Enabled = true;
+            EventSystem.current.SetSelectedGameObject(first.gameObject);
         }
     }
 

@@ -16,7 +16,8 @@ namespace Host
     /// Where the game starts and ends a run. GDCMenu, the title: DemoInput with the levels its keys
     /// start (nextLevels: the level named on the command line first, then the level tree's first and
     /// the test levels), the menu music, the attract video (a blank placeholder file that plays for
-    /// VideoSeconds) and Canvas/FaderPanel, the fade image of the camera's FadeLoader.
+    /// VideoSeconds), Canvas/FaderPanel, the fade image of the camera's FadeLoader, and Canvas/Version,
+    /// the version number (VersionNumberDisplay).
     /// Kingdom_Test_Run: a room whose music loops on the "Music" channel (BasicLoopPlayer, started on
     /// enable, with a chime by BasicOneShotPlayer) and whose exit leads to ThanksForPlaying, which
     /// returns to the title.
@@ -56,7 +57,10 @@ namespace Host
 
         static void BuildMenu()
         {
-            FadeCamera("FaderPanel");
+            GameObject canvas = FadeCamera("FaderPanel");
+            GameObject version = Content.Child(canvas, "Version");
+            version.AddComponent<Text>();
+            version.AddComponent<VersionNumberDisplay>();
 
             AudioSource music = new GameObject("MenuMusic").AddComponent<AudioSource>();
             music.clip = Clip("MenuMusic");
@@ -82,15 +86,17 @@ namespace Host
             new GameObject("Thanks").AddComponent<ThanksForPlayingScript>();
         }
 
-        /// <summary>The main camera with its FadeLoader, whose fade image is Canvas/&lt;fader&gt;.</summary>
-        static void FadeCamera(string fader)
+        /// <summary>The main camera with its FadeLoader, whose fade image is Canvas/&lt;fader&gt;; gives the Canvas.</summary>
+        static GameObject FadeCamera(string fader)
         {
-            Image fade = Content.Child(new GameObject("Canvas"), fader).AddComponent<Image>();
+            GameObject canvas = new GameObject("Canvas");
+            Image fade = Content.Child(canvas, fader).AddComponent<Image>();
             fade.color = Color.black;
             GameObject camera = new GameObject("Main Camera");
             camera.tag = "MainCamera";
             camera.AddComponent<Camera>();
             camera.AddComponent<FadeLoader>().fader = fade;
+            return canvas;
         }
 
         static void BuildRun()
@@ -140,6 +146,13 @@ namespace Host
                     + ":" + (s.clip != null ? s.clip.name : "-") + "@" + s.volume.ToString("0.##", CultureInfo.InvariantCulture))
                 .ToArray();
             return playing.Length > 0 ? string.Join("|", playing) : "-";
+        }
+
+        /// <summary>The text of the title's version number (VersionNumberDisplay).</summary>
+        public static string Version()
+        {
+            VersionNumberDisplay version = UnityEngine.Object.FindObjectOfType<VersionNumberDisplay>();
+            return version != null ? version.GetComponent<Text>().text : "-";
         }
 
         /// <summary>The timer's texts (best, previous, this run) while they show.</summary>
