@@ -4,9 +4,9 @@ using Xunit;
 
 /// <summary>
 /// The boss fight's jobs through the host's arena King_1_Bossfight and its keys scripts
-/// (host/keys/boss.keys, boss-death.keys). The trace's phase, health, boss and recs fields are the
-/// fight's phase, the boss's health in it, the boss's animation and position, and the cloaks in the
-/// four receptacles.
+/// (host/keys/boss.keys, boss-death.keys, boss-burn.keys). The trace's phase, health, boss, recs and
+/// lit fields are the fight's phase, the boss's health in it, the boss's animation and position, the
+/// cloaks in the four receptacles, and the floor zone's lit lines of all its lines.
 /// </summary>
 public class BossJobTests
 {
@@ -40,6 +40,13 @@ public class BossJobTests
         foreach (var step in steps.Skip(1).Take(8))
             Assert.StartsWith("Hit(", traces.First(t => (t.fields["phase"], Health(t)) == step).fields["boss"]);
         Assert.DoesNotContain(traces, t => t.fields["phase"] == "2" && t.killed == "True");
+        // The burns (phase 0, health 2 and 1) and the arrows that strike the floor in phase 1 light
+        // all its lines, while the bird keeps off it.
+        var lit = traces.Where(t => !t.fields["lit"].StartsWith("0/")).ToList();
+        Assert.Contains(lit, t => (t.fields["phase"], Health(t)) == ("0", 2) && t.fields["boss"].StartsWith("Burn"));
+        Assert.Contains(lit, t => (t.fields["phase"], Health(t)) == ("0", 1) && t.fields["boss"].StartsWith("Burn"));
+        Assert.Contains(lit, t => t.fields["phase"] == "1");
+        Assert.All(lit, t => Assert.Equal(("5/5", "False"), (t.fields["lit"], t.killed)));
         // The final hit: the boss dies where it slammed, on Receptacle1, and the next scene loads.
         Assert.StartsWith("Die(-528,", traces.First(t => t.fields["phase"] == "3").fields["boss"]);
         Assert.Equal("Forest_0_Grove", all[^1].scene);
@@ -59,5 +66,22 @@ public class BossJobTests
         Assert.True(lob > back);
         Assert.Equal("LobA(0,96)", traces[lob].fields["boss"]);
         Assert.Equal("4", traces[lob].fields["health"]);
+    }
+
+    [Fact]
+    public void TheBurnKillsTheBirdOnTheLitFloorAndItComesBackWithTheZoneOut()
+    {
+        var traces = Run("boss-burn.keys");
+
+        int death = traces.FindIndex(t => t.killed == "True");
+        Assert.True(death > 0);
+        Assert.Equal(("0", 2, "5/5"), (traces[death].fields["phase"], Health(traces[death]), traces[death].fields["lit"]));
+        Assert.StartsWith("Burn", traces[death].fields["boss"]);
+        int back = traces.FindIndex(death, t => t.killed == "False");
+        Assert.True(back > death);
+        Assert.Equal((-624, -288), (traces[back].x, traces[back].y));
+        Assert.Equal(("0/5", "Idle(0,96)", 2), (traces[back].fields["lit"], traces[back].fields["boss"], Health(traces[back])));
+        // The rotation starts again from the burn's windup.
+        Assert.Contains(traces.Skip(back), t => t.fields["boss"] == "BurnA(0,96)");
     }
 }

@@ -7,7 +7,8 @@ using Xunit;
 /// <summary>
 /// The rules the boss fight rests on, in the host's arena King_1_Bossfight run in this process:
 /// a receptacle filled and emptied by the cloak's direction, the lob turned back at the boss and
-/// counted as a hit, and a death resetting the boss (and in the last phase the receptacles).
+/// counted as a hit, a death resetting the boss (and in the last phase the receptacles), and the
+/// burn lighting the floor's zone.
 /// Receptacle1..4 stand on the floor at x = -528, -176, 176, 528; the boss starts at (0, 96).
 /// </summary>
 [Collection("Engine")]
@@ -95,6 +96,36 @@ public class BossRuleTests : IClassFixture<BossRuleTests.Arena>
         Assert.Equal((0d, 96d), (Math.Round(Boss.Position.x), Math.Round(Boss.Position.y)));
         Assert.Equal(phase == 2 ? 4 : health, Boss.health);
         Assert.All(Enumerable.Range(1, 4), n => Assert.Equal(count, Receptacle(n).Count));
+    }
+
+    static bool FloorLit => !Host.BossArena.LitLines().StartsWith("0/");
+
+    [Theory]
+    [InlineData(false)]
+    [InlineData(true)]          // held in the air over the floor
+    public void TheBurnLightsTheFloorForItsThirtyStepsKillingABirdOnItAndLoadCheckpointPutsItOut(bool inAir)
+    {
+        // At health 2 of phase 0 the rotation begins with the burn.
+        Set(0, 2, 1);
+        Bird.Teleport(new Coord(-260, -288), Coord.Zero);
+        int frames = 0;
+        for (int f = 0; f < 400 && (frames == 0 || FloorLit); f++)
+        {
+            if (inAir)
+                Bird.Teleport(new Coord(-260, -160), Coord.Zero);
+            HostRunner.Frames(1);
+            if (FloorLit)
+                frames++;
+        }
+        // 30 fixed steps of 0.02 s at the time scale of 0.8: 45 frames of 1/60 s.
+        Assert.InRange(frames, 44, 46);
+        Assert.Equal(!inAir, Bird.Killed);
+
+        FightDeathZone.AllBeginAllOn(30);
+        Assert.True(FloorLit);
+        Checkpoint.LoadCheckpoints(Bird);
+        Assert.False(FloorLit);
+        Assert.False(Bird.Killed);
     }
 }
 

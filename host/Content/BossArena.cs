@@ -14,11 +14,13 @@ namespace Host
     /// -176, 176 and 528, each with its light (ReceptacleAvailableFX), its totem and a SlamPoint
     /// above it; eight FlyPoints; the WindBattery; a camera zone over the room (the boss shrinks it
     /// on a hit) and the ColorChangeManager with the five colour ramps the boss switches between.
-    /// The EndPoint, high out of reach, leads to the hub Forest_0_Grove once the boss is beaten.
+    /// The EndPoint, high out of reach, leads to the hub Forest_0_Grove once the boss is beaten. The
+    /// floor is laid in stretches (FloorStretches) under a FightDeathZone of kind Ground, which lays a
+    /// strip (DeathAssets/DeathAsset) along each stretch and shows it while the stretch is lit.
     /// Resources: Bossfight/ArrowStrike, BeamSweep, ChaseOrb, ClapFX, LobOrb, and AddableObjects/BasicText that
     /// the code loads; Bossfight/GrabParticle and BatteryStream, the prefabs of the lights and the battery.
     /// The trace adds the fight's phase (0..2, 3 for the ending), the boss's health in the phase,
-    /// its animation and position, and the cloaks in the four receptacles.
+    /// its animation and position, the cloaks in the four receptacles and the floor's lit lines.
     /// </summary>
     public static class BossArena
     {
@@ -26,10 +28,17 @@ namespace Host
 
         public static readonly float[] Receptacles = { -528, -176, 176, 528 };
 
+        // The walls, over a bottom below the floor's blocks (Floor).
         static readonly Vector2[] Room = {
-            new Vector2(-896, -448), new Vector2(-896, 640), new Vector2(-832, 640), new Vector2(-832, -320),
-            new Vector2(832, -320), new Vector2(832, 640), new Vector2(896, 640), new Vector2(896, -448)
+            new Vector2(-896, -512), new Vector2(-896, 640), new Vector2(-832, 640), new Vector2(-832, -448),
+            new Vector2(832, -448), new Vector2(832, 640), new Vector2(896, 640), new Vector2(896, -512)
         };
+
+        // The floor at y = -320 in stretches, each the top of a block of its own, as one outline
+        // would merge them into one line: the shelter's, from the left wall to its wall, then a
+        // stretch for each receptacle's part of the open floor. A grounded boss lights only the
+        // stretch it stands on (FightDeathZone).
+        static readonly float[] FloorStretches = { -832, -560, -352, 0, 352, 832 };
 
         // Over the left of Receptacle1, a roof with a wall hanging from its right end to the floor:
         // cover that the chase orbs, which home only on a bird they can see, fly into. The bird
@@ -90,11 +99,37 @@ namespace Host
             });
             EngineHost.RegisterResource("Bossfight/BatteryStream", () => Sprite("BatteryStream").AddComponent<OldFlowParticle>().gameObject);
             EngineHost.RegisterResource("AddableObjects/BasicText", () => new GameObject("BasicText", typeof(TextMesh)));
+            // The strip that a death zone lays along each of its lines.
+            EngineHost.RegisterResource("DeathAssets/DeathAsset", () => {
+                GameObject strip = Sprite("DeathAsset");
+                strip.AddComponent<VectorAssetKey>();
+                return strip;
+            });
             Content.TraceFields.Add(("phase", () => Boss == null ? "-" : Boss.phase.ToString()));
             Content.TraceFields.Add(("health", () => Boss == null ? "-" : Boss.health.ToString()));
             Content.TraceFields.Add(("boss", () => Boss == null ? "-" : Boss.animator.CurrentAnim + "(" + Math.Round(Boss.Position.x) + "," + Math.Round(Boss.Position.y) + ")"));
             Content.TraceFields.Add(("recs", () => Boss == null ? "-" : string.Concat(Receptacles.Select((x, i) =>
                 GameObject.Find("Receptacles/Receptacle" + (i + 1)).GetComponent<FightReceptacle>().Count))));
+            Content.TraceFields.Add(("lit", LitLines));
+        }
+
+        /// <summary>The floor zone's lines that are lit (deadly) and all its lines, as "lit/lines".</summary>
+        public static string LitLines()
+        {
+            FightDeathZone zone = UnityEngine.Object.FindObjectOfType<FightDeathZone>();
+            if (zone == null || zone.transform.childCount == 0)
+                return "-";
+            int lit = 0, lines = 0;
+            foreach (Vector v in MasterController.GetCollisionVectors())
+            {
+                if (zone.Contains(v))
+                {
+                    lines++;
+                    if (zone.CheckVector(v))
+                        lit++;
+                }
+            }
+            return lit + "/" + lines;
         }
 
         static BossfightController Boss
@@ -108,7 +143,7 @@ namespace Host
 
         static void Build()
         {
-            Content.Geometry(("Room", Room), ("Shelter", Shelter));
+            Content.Geometry(new[] { ("Room", Room), ("Shelter", Shelter) }.Concat(Floor()).ToArray());
             List<Gradient> ramps = Enumerable.Range(0, 5).Select(i => new Gradient()).ToList();
             Content.SetPrivate(GameObject.Find("LayerManager").GetComponent<LayerManager>(), "gradients", ramps);
             new GameObject("ColorChanges").AddComponent<ColorChangeManager>();
@@ -124,6 +159,8 @@ namespace Host
 
             CameraZone zone = Content.Box<CameraZone>(new GameObject("ArenaZone"), 0, 0, 5000, 4000);
             zone.multiplier = Coord.Zero;
+            // The floor's zone, whose lines the burn, the arrows and the grounded boss light.
+            Content.Box<FightDeathZone>(new GameObject("FloorDeathZone"), 0, -320, 1664, 64).kind = DeathZone.DeathZoneKind.Ground;
 
             GameObject fight = new GameObject("Bossfight");
             GameObject bossObject = Content.Child(fight, "Boss");
@@ -185,6 +222,15 @@ namespace Host
             door.AddComponent<EndDoor>();
             EndPoint end = Content.Box<EndPoint>(Content.Child(door, "EndingPoint"), 0, 1536, 64, 128);
             end.nextLevel = Content.SceneRef(Hub.Grove);
+        }
+
+        /// <summary>The floor's blocks, one per stretch of FloorStretches, from y = -448 up to the floor.</summary>
+        static IEnumerable<(string, Vector2[])> Floor()
+        {
+            return Enumerable.Range(1, FloorStretches.Length - 1).Select(i => ("Floor" + i, new[] {
+                new Vector2(FloorStretches[i - 1], -448), new Vector2(FloorStretches[i - 1], -320),
+                new Vector2(FloorStretches[i], -320), new Vector2(FloorStretches[i], -448)
+            }));
         }
 
         /// <summary>Blank frames for each animation of an animator's enum.</summary>
