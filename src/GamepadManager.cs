@@ -139,9 +139,9 @@ public class GamepadManager : MonoBehaviour {
         for(int i = 0; i < 12; i++)
         {
             string binding = buttonBindings[controllerType][(GPButtons)i];
-            // Uses > 0, not deadzone, so a lightly pressed analog trigger counts as previously
-            // held.
-            prevButtons[i] = Input.GetAxis(binding) > 0;
+            // Uses the deadzone as GetBool does, so a lightly pressed analog trigger does not count
+            // as previously held.
+            prevButtons[i] = Input.GetAxis(binding) > deadzone;
         }
         for(int i = 0; i < 6; i++)
         {

@@ -282,7 +282,7 @@ public class InputManager : BaseInputManager<InputManager.Key, InputManager.Axis
         {
             index = SchemeInList,
             customScheme = schemes[0] is CustomScheme ? (CustomScheme)schemes[0] : new CustomScheme(currentSetup[CurrentPeripheral]),
-            savedSetup = currentSetup.ToDictionary(x => x.Key, x => schemes.IndexOf(x.Value))
+            savedSetup = currentSetup.ToDictionary(x => x.Key, x => schemes.Contains(x.Value) ? schemes.IndexOf(x.Value) : schemes.IndexOf(defaultSetup[x.Key]))
         };
 
         ValviRio.KingsBird.Save.ISaveExtentions.SaveWithBinaryFormatter(save, "Controls.dat");
@@ -296,13 +296,14 @@ public class InputManager : BaseInputManager<InputManager.Key, InputManager.Axis
             schemes[0] = load.customScheme;
             if (load.savedSetup != null && load.savedSetup.Count > 0)
             {
-                currentSetup = load.savedSetup.ToDictionary(x => x.Key, x => schemes[x.Value]);
+                customSetup = load.savedSetup.ToDictionary(x => x.Key, x => schemes[x.Value]);
+                currentSetup = customSetup;
             }
             else
             {
                 currentSetup = DefaultSetup();
+                SchemeInList = load.index;
             }
-            SchemeInList = load.index;
 			UpdateJoysticks(true);
         }
     }

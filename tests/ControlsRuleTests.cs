@@ -47,6 +47,11 @@ public class ControlsRuleTests : IClassFixture<ControlsRuleTests.Level>
     /// </summary>
     static string Rebind(string name, params KeyCode[] keys)
     {
+        return Rebind(name, () => { foreach (KeyCode key in keys) WhileHeld(() => true, key); });
+    }
+
+    static string Rebind(string name, Action press)
+    {
         PauseMenu.instance.ToggleMenu();
         PauseMenu.instance.SwitchToOptions();
         Transform rows = PauseMenu.instance.optionsMenu.transform.Find("ControlsGroup/Options");
@@ -55,8 +60,7 @@ public class ControlsRuleTests : IClassFixture<ControlsRuleTests.Level>
         Toggle row = rows.Find(name).GetComponent<Toggle>();
         row.isOn = true;
         HostRunner.Frames(2);
-        foreach (KeyCode key in keys)
-            WhileHeld(() => true, key);
+        press();
         Assert.False(row.isOn);
         Assert.True(PauseMenu.IsPaused);
         PauseMenu.instance.ToggleMenu();
@@ -85,6 +89,60 @@ public class ControlsRuleTests : IClassFixture<ControlsRuleTests.Level>
         HostRunner.Frames(2);
         Assert.Equal("S", Rebind("Jump", KeyCode.S));
         Assert.Equal("S", Input.KeyBindingName(InputManager.Key.Jump));
+    }
+
+    /// <summary>Runs body with the Xbox pad plugged and found, then unplugs it.</summary>
+    static void WithPad(Action body)
+    {
+        EngineHost.SetJoystickNames("Controller (Xbox One For Windows)");
+        try
+        {
+            HostRunner.Frames(80);
+            body();
+        }
+        finally
+        {
+            EngineHost.SetJoystickNames();
+            HostRunner.Frames(80);
+        }
+    }
+
+    /// <summary>A new InputManager, which loads Controls.dat.</summary>
+    static void Reload()
+    {
+        UnityEngine.Object.Destroy(Input.gameObject);
+        HostRunner.Frames(2);
+        Assert.NotNull(Input);
+        HostRunner.Frames(2);
+    }
+
+    [Fact]
+    public void JumpRowTakesAnXboxTriggerPressedGradually()
+    {
+        WithPad(() => {
+            Assert.Equal("L Trigger", Rebind("Jump", () => {
+                EngineHost.SetAxis("Axis9", 0.2f);
+                HostRunner.Frames(2);
+                EngineHost.SetAxis("Axis9", 1);
+                HostRunner.Frames(2);
+                EngineHost.SetAxis("Axis9", 0);
+            }));
+        });
+    }
+
+    [Fact]
+    public void EachPeripheralKeepsItsSavedSchemeAfterAReloadAChangeAndACustomBindOnAnother()
+    {
+        WithPad(() => Input.SchemeInList = 3);
+        Reload();
+        Assert.Equal("keyboard: default", Input.CurrentSchemeName());
+        Input.CustomBind(InputManager.Key.Jump, KeyCode.A);
+        WithPad(() => {
+            Assert.Equal("gamepad: dash axis", Input.CurrentSchemeName());
+            Input.CustomBind(InputManager.Key.Jump, button: GPButtons.B);
+        });
+        Reload();
+        WithPad(() => Assert.Equal("B", Input.KeyBindingName(InputManager.Key.Jump)));
     }
 
     [Fact]
