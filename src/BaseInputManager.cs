@@ -346,9 +346,9 @@ public abstract class BaseInputManager<TKey, TAxis, KeyComparer, AxisComparer> :
 
 	protected void InputRestart() {
 		updateReady = true;
-		// The counter restarts at 0 while the buffers are reseeded at 0. The next fixed step
-		// therefore samples at tick 0, alongside the seed entry.
-		timeCount = 0;
+		// The counter restarts at 1 while the buffers are reseeded at 0, as in Awake, so the seed
+		// entry comes strictly before any real input.
+		timeCount = 1;
 
 		foreach (var key in AllKeys) {
 			buttons[(TKey)key].GetBuffer().Clear();

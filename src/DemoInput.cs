@@ -38,9 +38,8 @@ public class DemoInput : MonoBehaviour
     {
         if (Input.GetButton("Button" + button))
         {
-            // Added every held frame, so the list can hold duplicates; Remove drops one at a time,
-            // which can yield several release reports.
-            pressed.Add(button);
+            // Added once while held, so the release is reported once.
+            if (!pressed.Contains(button)) pressed.Add(button);
         }
         else if (pressed.Contains(button))
         {
@@ -181,11 +180,12 @@ public class DemoInput : MonoBehaviour
             else if (idle >= idlePlayVid)
             {
                 // Alpha rises by 0.01 per step, so fade-in takes 100 fixed steps; the listener is
-                // added again every step.
+                // removed before it is added, so it is registered once.
                 img._color = new Color(1, 1, 1, Mathf.Min(1, img._color.a + 0.01f));
                 vid.m_Volume = img._color.a;
                 menuMusic.volume = 1 - img._color.a;
                 vid.Play();
+                vid.Events.RemoveListener(OnVideoEnd);
                 vid.Events.AddListener(OnVideoEnd);
             }
             else if (idle < idlePlayVid)

@@ -53,7 +53,7 @@ public static class MasterController
         {
             // No input manager is created while the scene holding LevelManager is active; null is
             // returned without caching, so later calls check again.
-            if(UnityEngine.SceneManagement.SceneManager.GetActiveScene() == LevelManager.Instance.gameObject.scene)
+            if(LevelManager.Instance != null && UnityEngine.SceneManagement.SceneManager.GetActiveScene() == LevelManager.Instance.gameObject.scene)
             {
                 return null;
             }

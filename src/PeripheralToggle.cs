@@ -8,15 +8,16 @@ public class PeripheralToggle : MonoBehaviour {
 
     public void Detect(Peripheral peripheral) {
         if (peripheral == activateOn) {
-            // The component's own object is skipped, so it stays active and can still take later
+            // Only the direct children are set, so their own inactive children stay so. The
+            // component's own object is skipped, so it stays active and can still take later
             // Detect calls.
-            foreach (Transform transform in GetComponentsInChildren<Transform>(true)) {
+            foreach (Transform transform in this.transform) {
                 if (transform != this.transform) {
                     transform.gameObject.SetActive(true);
                 }
             }
         } else {
-            foreach (Transform transform in GetComponentsInChildren<Transform>(true)) {
+            foreach (Transform transform in this.transform) {
                 if (transform != this.transform) {
                     transform.gameObject.SetActive(false);
                 }

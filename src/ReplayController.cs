@@ -63,9 +63,14 @@ public class ReplayController : MonoBehaviour
         bf.Binder = new ReplayBinder();
         FileStream file = File.Open(replayPath, FileMode.Open);
 
-        ReplayData data = (ReplayData)bf.Deserialize(file);
-        // Skipped if Deserialize throws, which leaves the file handle open.
-        file.Close();
+        ReplayData data;
+        try {
+            data = (ReplayData)bf.Deserialize(file);
+        }
+        finally {
+            // Also runs when Deserialize throws, so the file handle is not left open.
+            file.Close();
+        }
 
         TriggerReplay(data);
         // levelID is used directly as the build index, so it must match the scene order in the

@@ -100,8 +100,9 @@ public struct ReplayData
         }
 
         // An input with no entries writes "3:\n\n", and that blank line would be taken as the
-        // block separator on parsing, so it cannot round-trip.
-        return s + "\n" + a;
+        // block separator on parsing, so it cannot round-trip. With no buttons at all, a newline
+        // stands in for the button block's last one, so the separator is still a blank line.
+        return (s == string.Empty ? "\n" : s) + "\n" + a;
     }
 
 }

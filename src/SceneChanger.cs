@@ -39,6 +39,7 @@ public class SceneChanger : MonoBehaviour
         // event fires, so the two levels are never loaded together.
         if (SceneManager.GetActiveScene() != LevelManager.ManagementScene)
         {
+            SceneManager.sceneUnloaded -= OnUnload;
             SceneManager.sceneUnloaded += OnUnload;
             SceneManager.UnloadSceneAsync(SceneManager.GetActiveScene());
             Resources.UnloadUnusedAssets();
@@ -97,8 +98,8 @@ public class SceneChanger : MonoBehaviour
     private void OnUnload(Scene scene)
     {
         GetComponent<AudioListener>().enabled = true;
-        // Handlers unsubscribe themselves so each switch runs them once; calling ChangeScene again
-        // before they fire subscribes them twice.
+        // Handlers unsubscribe themselves so each switch runs them once; ChangeScene drops a
+        // pending OnUnload before adding it, so calling it again before the unload runs it once.
         SceneManager.sceneUnloaded -= OnUnload;
         SceneManager.sceneLoaded += OnLoadBasic;
 

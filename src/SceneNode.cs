@@ -87,9 +87,10 @@ public class SceneNode : MonoBehaviour
             }
             set
             {
-                foreach (var pair in this)
+                // Over a copy of the keys, since each write changes the dictionary.
+                foreach (var key in Keys.ToArray())
                 {
-                    if (pair.Key.str == str) this[pair.Key] += value;
+                    if (key.str == str) this[key] += value;
                 }
             }
         }
@@ -352,7 +353,7 @@ public class SceneNode : MonoBehaviour
 
             // UpdateTarget is run on every door before the Null check below reads each door's
             // type.
-            if(doors.Count() > 0 && doors.Select(EndDoor.UpdateTarget).Any(x => x == EndDoor.DoorType.Null)) 
+            if(doors.Count() > 0 && doors.Select(EndDoor.UpdateTarget).ToList().Any(x => x == EndDoor.DoorType.Null)) 
             {
                 debugString = Utils.AggregateString(doors.Select(x => x.type == EndDoor.DoorType.Null ? x.name : string.Empty), ", ");
                 if (debugString != string.Empty) Debug.LogWarning("Null Doors in scene " + scene.name + ": " + debugString);

@@ -155,6 +155,17 @@ public class LeaderboardRuleTests : IClassFixture<LeaderboardRuleTests.Game>
         Assert.Single(Finish(503, () => { }));
         Assert.True(MasterController.GetInput().IsReplay);
     }
+
+    [Fact]
+    public void AReplayWithoutButtonInputsParsesBack()
+    {
+        ReplayData recorded = new ReplayData(0);
+        recorded.axisBuffers[0] = new Dictionary<uint, int> { { 0, 0 }, { 5, 1 } };
+        ReplayData parsed = new ReplayData();
+        parsed.StringToBuffer(recorded.BuffersToString());
+        Assert.Empty(parsed.buttonBuffers);
+        Assert.Equal(recorded.axisBuffers, parsed.axisBuffers);
+    }
 }
 
 /// <summary>

@@ -78,6 +78,21 @@ public class LevelFlowRuleTests : IClassFixture<LevelFlowRuleTests.Game>
         Assert.Equal(parent, found.transform.parent.name);
     }
 
+    [Fact]
+    public void ASceneChangeAskedTwiceBeforeTheUnloadLoadsTheSceneOnce()
+    {
+        SceneChanger.Instance.ChangeScene(Host.Hub.Grove);
+        SceneChanger.Instance.ChangeScene(Host.Hub.Grove);
+        HostRunner.Frames(60);
+
+        int groves = 0;
+        for (int i = 0; i < SceneManager.sceneCount; i++)
+            if (SceneManager.GetSceneAt(i).name == Host.Hub.Grove)
+                groves++;
+        Assert.Equal(1, groves);
+        Assert.Equal(Host.Hub.Grove, SceneManager.GetActiveScene().name);
+    }
+
     [Theory]
     [InlineData(4, 4, true)]
     [InlineData(6, 5, false)]
