@@ -376,10 +376,12 @@ public class LeaderBoard : MonoBehaviour {
 	{
 		if (below)
 		{
-			// Asks for scores below the last row of each board. Throws if that board's top10 cache
-			// is null or empty.
-			UpdateScores(true, top10EntriesAny.Last().value - 1);
-			UpdateScores(false, top10Entries100.Last().value - 1);
+			// Asks for scores below the last row of each board. A board whose top10 cache is null
+			// or empty has no page to go on from and is left as it is.
+			if (top10EntriesAny != null && top10EntriesAny.Length > 0)
+				UpdateScores(true, top10EntriesAny.Last().value - 1);
+			if (top10Entries100 != null && top10Entries100.Length > 0)
+				UpdateScores(false, top10Entries100.Last().value - 1);
 			// Keeps the same score selected when it is still on the new page. Otherwise the first
 			// row is selected, which sits next to the older page.
 			var newTop10Entry = top10.FirstOrDefault((x) => x.Entry.HasValue && x.Entry.Value.Equals(score) && !close5.Contains(x));
@@ -401,8 +403,10 @@ public class LeaderBoard : MonoBehaviour {
 			}
 			else
 			{
-				UpdateScores(true, above: top10EntriesAny.First().value + 1);
-				UpdateScores(false, above: top10Entries100.First().value + 1);
+				if (top10EntriesAny != null && top10EntriesAny.Length > 0)
+					UpdateScores(true, above: top10EntriesAny.First().value + 1);
+				if (top10Entries100 != null && top10Entries100.Length > 0)
+					UpdateScores(false, above: top10Entries100.First().value + 1);
 			}
 			var newTop10Entry = top10.FirstOrDefault((x) => x.Entry.HasValue && x.Entry.Value.Equals(score) && !close5.Contains(x));
 			if (newTop10Entry == null)

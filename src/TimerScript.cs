@@ -43,12 +43,12 @@ public class TimerScript : MonoBehaviour {
 
     void OnLoad(Scene scene, LoadSceneMode mode) {
         if (scene.name == "GDCMenu") {
-            score.SetActive(false);
+            if (score != null) score.SetActive(false);
         } else if (scene.name == "ThanksForPlaying") {
             keepTrack = false;
             if (!dontSave) {
                 Debug.Log("You got time " + timeScore);
-                score.SetActive(true);
+                if (score != null) score.SetActive(true);
 
                 scores[0].text = TimerReader.ReadTimes()[0];
                 scores[1].text = TimerReader.ReadTimes()[1];

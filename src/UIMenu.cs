@@ -56,6 +56,9 @@ public class UIMenu : MonoBehaviour {
 	}
 
 	public void SnapHighlightsToPosition () {
+		if (SelectedRect == null) {
+			return;
+		}
 		Vector2 pos = DestinationPos;
 		foreach (RectTransform highlight in highlightPrefabs) {
 			highlight.position = pos;
@@ -64,6 +67,10 @@ public class UIMenu : MonoBehaviour {
 	}
 
 	public void MoveHighlightPositions () {
+		// With nothing selected the highlights stay where they are.
+		if (SelectedRect == null) {
+			return;
+		}
 		// Uses unscaled time so the highlights keep moving while the game is paused.
 		float deltaTime = Time.unscaledDeltaTime * moveSpeed;
 		Vector2 pos = DestinationPos;
@@ -127,9 +134,8 @@ public class UIMenu : MonoBehaviour {
 		SelectionChangedThisFrame (() => {
 			UpdateInterfaces<IUIMenuOnDeselect>(LastSelectedObject, (a) => { a.OnDeselect(this); });
 			UpdateInterfaces<IUIMenuOnSelect>(SelectedObject, (a) => { a.OnSelect(this); });
-			// SelectedObject is dereferenced here, so this relies on SetSelectionIfNeeded having
-			// selected something.
-			ActiveInterfaces = SelectedObject.GetComponents<IUIMenuWhileSelectedUpdate>();
+			// With nothing selected there is nothing to update while selected.
+			ActiveInterfaces = SelectedObject != null ? SelectedObject.GetComponents<IUIMenuWhileSelectedUpdate>() : null;
 		});
 
 		MoveHighlightPositions ();

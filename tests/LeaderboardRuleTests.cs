@@ -40,14 +40,17 @@ public class LeaderboardRuleTests : IClassFixture<LeaderboardRuleTests.Game>
 
     static SceneNode Roots => PlayerPip.Instance.currentNode;
 
+    // The boards that Tables fills: both (paging asks both), unless a test leaves one empty.
+    int[] boards = { AnyTable, AnyTable + 1 };
+
     /// <summary>
-    /// Empties the tables and adds scores of these values to both boards (paging asks both), the
-    /// player's own (by its leaderboard ID) first.
+    /// Empties the tables and adds scores of these values to the boards, the player's own (by its
+    /// leaderboard ID) first.
     /// </summary>
     void Tables(int own, params int[] others)
     {
         File.Delete(Path.Combine(game.Data, "GameJoltScores.json"));
-        foreach (int table in new[] { AnyTable, AnyTable + 1 })
+        foreach (int table in boards)
         {
             if (own > 0)
                 GameJolt.API.Scores.Add(own, Utils.FormatFrameTime(own), ScoreManager.GetLeaderboardID(), table, "own~~1", x => { });
@@ -95,9 +98,13 @@ public class LeaderboardRuleTests : IClassFixture<LeaderboardRuleTests.Game>
         Assert.Equal("", Rows(Open().close5));
     }
 
-    [Fact]
-    public void PagingGoesTenRowsOnFromTheLastOrFirstRowAndPastTheLastRowKeepsIt()
+    [Theory]
+    [InlineData(true)]
+    [InlineData(false)]   // the full-completion board has no scores: only the any% board pages
+    public void PagingGoesTenRowsOnFromTheLastOrFirstRowAndPastTheLastRowKeepsIt(bool full)
     {
+        if (!full)
+            boards = new[] { AnyTable };
         Tables(10, Enumerable.Range(2, 11).Select(i => i * 10).ToArray());
         LeaderBoard board = Open();
         Assert.Equal(string.Join(" ", Enumerable.Range(1, 10).Select(i => i + ":" + i * 10)), Rows(board.top10));

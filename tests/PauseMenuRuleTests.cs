@@ -1,7 +1,9 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using UnityEngine;
+using UnityEngine.EventSystems;
 using UnityEngine.UI;
 using Xunit;
 
@@ -73,6 +75,27 @@ public class PauseMenuRuleTests : IDisposable
         Assert.True(GameplayObject.paused);
         Assert.Equal(position, Bird.Position);
         Assert.Equal(Host.FlowLevels.Canopy, UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);
+    }
+
+    [Fact]
+    public void WithItsRowsHiddenAndNothingSelectedTheMenuRunsOnAndSelectsTheFirstRowOnceTheyShow()
+    {
+        Start(Host.FlowLevels.Canopy);
+        PauseMenu.instance.ToggleMenu();
+        HostRunner.Frames(2);
+        var errors = new List<string>();
+        Action<string, string> sink = (kind, message) => { if (kind == "Error") errors.Add(message); };
+        EngineHost.LogSink += sink;
+
+        PauseMenu.instance.mainMenu.SetActive(false);
+        EventSystem.current.SetSelectedGameObject(null);
+        HostRunner.Frames(2);
+        PauseMenu.instance.mainMenu.SetActive(true);
+        HostRunner.Frames(2);
+        EngineHost.LogSink -= sink;
+
+        Assert.Empty(errors);
+        Assert.Equal("Resume", EventSystem.current.currentSelectedGameObject.name);
     }
 
     [Theory]

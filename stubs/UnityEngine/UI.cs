@@ -231,6 +231,7 @@ namespace UnityEngine.EventSystems {
   public interface ISelectHandler : IEventSystemHandler { void OnSelect(BaseEventData e); }
   public interface IDeselectHandler : IEventSystemHandler { void OnDeselect(BaseEventData e); }
   public interface IMoveHandler : IEventSystemHandler { void OnMove(AxisEventData e); }
+  public interface IInitializePotentialDragHandler : IEventSystemHandler { void OnInitializePotentialDrag(PointerEventData e); }
 
   public static class ExecuteEvents {
     public delegate void EventFunction<T1>(T1 handler, BaseEventData eventData);

@@ -103,8 +103,9 @@ namespace ValviRio.KingsBird.UI
 
         private void SetIdxIfChild( Transform value )
         {
-            // Objects that are not direct children are ignored and the selection stays.
-            if(value.transform.parent.GetInstanceID() == transform.GetInstanceID())
+            // Objects that are not direct children (none found, or a root) are ignored and the
+            // selection stays.
+            if(value != null && value.transform.parent != null && value.transform.parent.GetInstanceID() == transform.GetInstanceID())
             {
                 ActiveIndex = value.transform.GetSiblingIndex();
             }

@@ -18,7 +18,7 @@ namespace ValviRio.KingsBird.UI
     /// Base for widgets that step through a list of values with two buttons, arrow keys or a pad.
     /// </summary>
     [RequireComponent( typeof( RectTransform ) )]
-    public abstract class UILeftRightSelector<T> : Selectable, ICanvasElement, ISelectHandler, IDeselectHandler
+    public abstract class UILeftRightSelector<T> : Selectable, ICanvasElement, ISelectHandler, IDeselectHandler, IInitializePotentialDragHandler
     {
         [SerializeField]
         private RectTransform m_ButtonA = null;
@@ -353,8 +353,8 @@ namespace ValviRio.KingsBird.UI
             Action left;
             Action right;
 
-            // When reversed, moving left or up presses button B, so the keys follow the on-screen
-            // order.
+            // When reversed, moving left or down presses button B, so the keys follow the
+            // on-screen order (button A sits left, or at the bottom, unless reversed).
             if ( !reverseValue )
             {
                 left = OnButtonA;
@@ -384,13 +384,13 @@ namespace ValviRio.KingsBird.UI
                     break;
                 case MoveDirection.Up:
                     if ( axis == Axis.Vertical && FindSelectableOnUp() == null )
-                        left();
+                        right();
                     else
                         base.OnMove( eventData );
                     break;
                 case MoveDirection.Down:
                     if ( axis == Axis.Vertical && FindSelectableOnDown() == null )
-                        right();
+                        left();
                     else
                         base.OnMove( eventData );
                     break;

@@ -27,6 +27,9 @@ namespace ValviRio.KingsBird.UI
                 // The width stays within the child's minimum and either the full width or its
                 // preferred width if it cannot grow.
                 var childWidth = Mathf.Clamp( contentWidth, minWidth, flexibleSize > 0 ? width : preferredWidth );
+                // With the option set, no child is wider than the parent's content area.
+                if ( m_ChildLimitWidthToParent )
+                    childWidth = Mathf.Min( childWidth, contentWidth );
                 var startOffset = GetStartOffset( 0, childWidth );
 
                 IAlignmentBar align = child.GetComponent<IAlignmentBar>();
