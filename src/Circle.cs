@@ -49,13 +49,13 @@ public struct Circle : IShape {
 
 	/// <summary>
 	/// For a point-like edge, the point is widened along Nonzero into a short segment, and the
-	/// radius is subtracted. For a real segment, the raw centre distance is returned.
+	/// radius is subtracted, as it is for a real segment.
 	/// </summary>
 	public double DistanceOverVector(Vector v) {
 		if(v.IsPoint) {
 			return Calc.PointSurface(center, v.Start - v.Nonzero, v.End + v.Nonzero) - radius;
 		}
-		return Calc.PointSurface(Center, v.Start, v.End);
+		return Calc.PointSurface(Center, v.Start, v.End) - radius;
 	}
 
 	public double PositionOnVector(Vector v) {

@@ -18,8 +18,8 @@ public class GenericColorMaterialSerializer : MaterialSerializer<GenericColorMat
         public void SetBlock(Material block)
         {
             // SetBlock only refreshes keys already present and adds none from the material.
-            foreach (var pair in this)
-                this[pair.Key] = block.GetColor(pair.Key);
+            foreach (string key in new System.Collections.Generic.List<string>(Keys))
+                this[key] = block.GetColor(key);
         }
     }
     public void SetValue(string name, Color value)

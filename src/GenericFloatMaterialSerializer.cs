@@ -18,8 +18,8 @@ public class GenericFloatMaterialSerializer : MaterialSerializer<GenericFloatMat
         public void SetBlock(Material block)
         {
             // Only existing keys are read back from the material.
-            foreach (var pair in this)
-                this[pair.Key] = block.GetFloat(pair.Key);
+            foreach (string key in new System.Collections.Generic.List<string>(Keys))
+                this[key] = block.GetFloat(key);
         }
     }
     public void SetValue(string name, float value)

@@ -23,8 +23,8 @@ public abstract class GenericMaterialSerializer<T> : MaterialSerializer<GenericM
 
         public void SetBlock(Material block)
         {
-            foreach (var pair in this)
-                this[pair.Key] = GetBlock(block, pair.Key);
+            foreach (string key in new System.Collections.Generic.List<string>(Keys))
+                this[key] = GetBlock(block, key);
         }
     }
     public void SetValue(string name, T value)

@@ -472,8 +472,7 @@ public class LayerManager : MonoBehaviour
 			Transform layerTransform = t.GetChild(i);
 
 			Transform polyTransform = layerTransform.Find("Polygons");
-			// Find returns null when a child lacks "Polygons" or "Art", and ResetPosition reads
-			// localPosition without a null check.
+			// Find returns null when a child lacks "Polygons" or "Art", which ResetPosition leaves.
 			if (ResetPosition(polyTransform))
 			{
 				dirty = true;
@@ -497,7 +496,7 @@ public class LayerManager : MonoBehaviour
 		// Moves the parent back to zero and shifts each direct child by the old offset, so world
 		// positions do not change. Example: parent (2,0,0) with child (1,0,0) becomes parent 0 and
 		// child (3,0,0). This holds only while the parent has no rotation or scale.
-		Vector3 pos = t.localPosition;
+		Vector3 pos = t != null ? t.localPosition : Vector3.zero;
 		if (pos == Vector3.zero)
 		{
 			return false;

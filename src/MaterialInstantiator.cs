@@ -31,7 +31,7 @@ public static class MaterialInstantiator {
 
         foreach (Renderer itt in search) {
             // Only materials that already have a copy are swapped; nothing new is made here.
-            if (instances.ContainsKey(itt.sharedMaterial)) {
+            if (itt.sharedMaterial != null && instances.ContainsKey(itt.sharedMaterial)) {
                 itt.sharedMaterial = instances[itt.sharedMaterial];
             }
         }
@@ -48,7 +48,7 @@ public static class MaterialInstantiator {
         target.GetComponentsInChildren(true, search);
 
         foreach (Renderer itt in search) {
-            if (instances.ContainsKey(itt.sharedMaterial)) {
+            if (itt.sharedMaterial != null && instances.ContainsKey(itt.sharedMaterial)) {
                 itt.sharedMaterial = instances[itt.sharedMaterial];
             }
         }

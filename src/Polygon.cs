@@ -674,7 +674,7 @@ public class Polygon : MonoBehaviour
 		foreach (Vector v in vectors)
 			newPoly.AddVector(v);
 
-		Layer parentLayerComp = LayerManager.CurrentLayer;
+		Layer parentLayerComp = parentLayer == null ? LayerManager.CurrentLayer : parentLayer;
 		newPoly.UpdateMaterial();
 
 		// Reset local position only after parenting, because SetParent kept the local values of
@@ -692,7 +692,7 @@ public class Polygon : MonoBehaviour
 		{
 			PolygonCollider2D myCollider = newPoly.gameObject.GetComponent<PolygonCollider2D>();
 			List<Collider2D> overlaps = new List<Collider2D>();
-			bool holeFound = false;
+			bool holeFound = false, adopted = false;
 			foreach (Polygon p in AllPolygons())
 			{
 				if (p == newPoly || p.Layer.name != parentLayerComp.name)
@@ -720,6 +720,7 @@ public class Polygon : MonoBehaviour
 
 					if (holeFound)
 						p.transform.SetParent(newPoly.transform);
+					adopted |= holeFound;
 				}
 
 				// Is our polygon collider completely inside one of their clockwise polys?
@@ -747,9 +748,8 @@ public class Polygon : MonoBehaviour
 					}
 				}
 			}
-			// holeFound only says whether the last polygon checked became a child; earlier
-			// children are still rebuilt in through the transform children.
-			if (clockwise && holeFound)
+			// Every adopted hole is rebuilt in through the transform children.
+			if (clockwise && adopted)
 			{
 				// We only remake our own collider on creation because the other collider starts deactivated so they never call RemakeVectorCorners.
 				newPoly.RebuildMesh();

@@ -31,8 +31,9 @@ public static class SaveManager
 		needParallaxReset = true;
 		LayerManager.Manager.LoadData();
 		GameObject control = GameObject.Find("Controller");
-		// Throws if no "Controller" object exists, even though IgnoreErrors allows that case.
-		control.GetComponent<EditorManager>().CheckRequiredObjects();
+		// A scene without a "Controller" object, which IgnoreErrors allows, has nothing to check.
+		if (control != null)
+			control.GetComponent<EditorManager>().CheckRequiredObjects();
 	}
 
 	public static bool HasPolygonChildren(Transform polygon)

@@ -292,7 +292,7 @@ public static class Utils
 
 	/// <summary>
 	/// Does nothing when the runtime types differ. Copies only public, writable instance fields and
-	/// read-write properties.
+	/// read-write properties, leaving those of Component and Object (name, tag) to the destination.
 	/// </summary>
 	public static void CopyOver(Component source, Component destination)
 	{
@@ -307,7 +307,7 @@ public static class Utils
 		}
 		PropertyInfo[] pI = destination.GetType().GetProperties();
 		foreach (var p in pI) {
-			if (p.CanWrite && p.CanRead) {
+			if (p.CanWrite && p.CanRead && p.DeclaringType != typeof(Component) && p.DeclaringType != typeof(UnityEngine.Object)) {
 				p.SetValue(destination, p.GetValue(source, null), null);
 			}
 		}

@@ -143,7 +143,7 @@ public struct Vector
 	//=================
 	//Object Methods
 	public override bool Equals(object obj) { if (Calc.PreCheckEquals(this, obj)) return this == (Vector)obj; else return false; }
-	public override int GetHashCode() { return index.GetHashCode() ^ Data.GetHashCode(); }
+	public override int GetHashCode() { return index.GetHashCode() ^ (Data == null ? 0 : Data.GetHashCode()); }
 	public override string ToString() { return base.ToString() + "( " + index + "," + dictKey + ")"; }
 
 	//=================
@@ -239,8 +239,9 @@ public struct Vector
 		{
 			if (a == null || b == null)
 				return Null;
-			// Merge needs a mutual link. If the arguments arrive tail-first they are swapped.
-			if (b.GetTail(data) == a && a.GetHead(data) == b)
+			// Merge needs a mutual link. If the arguments arrive tail-first they are swapped; two
+			// segments linked both ways round are merged as they come.
+			if (b.GetTail(data) == a && a.GetHead(data) == b && a.GetTail(data) != b)
 				return Merge(b, a);
 			else if (a.GetTail(data) == b && b.GetHead(data) == a)
 			{
@@ -301,7 +302,7 @@ public struct Vector
 			index++;
 			if (v.IsPoint)
 			{
-				if (v.GetTail(data).Angle(data) - v.Angle(data) < -90)
+				if (v.Head != -1 && v.Tail != -1 && v.GetTail(data).Angle(data) - v.Angle(data) < -90)
 					ProcessVertex(v, v.GetTail(data));
 			}
 			else

@@ -68,11 +68,11 @@ public class VectorAssets : MonoBehaviour
 			return;
 		}
 
-		if (vectorSprites == null || vectorSprites.Count == 0)
-			FillList (vectorSprites);
-
 		if (themes == null || themes.Count == 0)
 			FillThemes ();
+
+		if (vectorSprites == null || vectorSprites.Count == 0)
+			FillList (vectorSprites);
 
 		// An edge that already has a key matching this vector is left alone, so repeated calls do
 		// not stack decorations.
@@ -170,20 +170,23 @@ public class VectorAssets : MonoBehaviour
 
 	static void SetSmallSprite(GameObject va)
 	{
-		// The int overload of Random.Range excludes its upper bound, so with Count - 1 the last
-		// sprite of the list is never picked.
-		int i = UnityEngine.Random.Range (0, vectorSprites [GetThemePlacement ()] [0].Count - 1);
-		va.GetComponent<SpriteRenderer> ().sprite = vectorSprites [GetThemePlacement ()] [0] [i];
+		// The int overload of Random.Range excludes its upper bound, so any sprite of the list can
+		// be picked; an empty list leaves the piece's sprite as it is.
+		int i = UnityEngine.Random.Range (0, vectorSprites [GetThemePlacement ()] [0].Count);
+		if (vectorSprites [GetThemePlacement ()] [0].Count > 0)
+			va.GetComponent<SpriteRenderer> ().sprite = vectorSprites [GetThemePlacement ()] [0] [i];
 	}
 	static void SetMedSprite(GameObject va)
 	{
-		int i = UnityEngine.Random.Range (0, vectorSprites [GetThemePlacement ()] [1].Count - 1);
-		va.GetComponent<SpriteRenderer> ().sprite = vectorSprites [GetThemePlacement ()] [1] [i];
+		int i = UnityEngine.Random.Range (0, vectorSprites [GetThemePlacement ()] [1].Count);
+		if (vectorSprites [GetThemePlacement ()] [1].Count > 0)
+			va.GetComponent<SpriteRenderer> ().sprite = vectorSprites [GetThemePlacement ()] [1] [i];
 	}
 	static void SetLargeSprite(GameObject va)
 	{
-		int i = UnityEngine.Random.Range (0, vectorSprites [GetThemePlacement ()] [2].Count - 1);
-		va.GetComponent<SpriteRenderer> ().sprite = vectorSprites [GetThemePlacement ()] [2] [i];
+		int i = UnityEngine.Random.Range (0, vectorSprites [GetThemePlacement ()] [2].Count);
+		if (vectorSprites [GetThemePlacement ()] [2].Count > 0)
+			va.GetComponent<SpriteRenderer> ().sprite = vectorSprites [GetThemePlacement ()] [2] [i];
 	}
 
 

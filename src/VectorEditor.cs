@@ -33,10 +33,10 @@ public class VectorEditor : GameEditor {
 	public void SetTool(Type newToolType) {
 		EndAnyTool(ref tool);
 
-		if (newToolType == typeof(FreeAddVector)) tool = new FreeAddVector();
-		else if (newToolType == typeof(OpenAddVector)) tool = new OpenAddVector();
-		else if (newToolType == typeof(SnapAddVector)) tool = new SnapAddVector();
-		else if (newToolType == typeof(DeleteVector)) tool = new DeleteVector();
+		if (newToolType == typeof(FreeAddVector)) tool = new FreeAddVector().ConvertFrom(this);
+		else if (newToolType == typeof(OpenAddVector)) tool = new OpenAddVector().ConvertFrom(this);
+		else if (newToolType == typeof(SnapAddVector)) tool = new SnapAddVector().ConvertFrom(this);
+		else if (newToolType == typeof(DeleteVector)) tool = new DeleteVector().ConvertFrom(this);
 	}
 
 	public static float GetScale() {
@@ -215,7 +215,7 @@ public class VectorEditor : GameEditor {
 			} else {
 				Vector v = vm.CollisionCircle(m, CIRCLE_RADIUS);
 				// Circle mode only adds to the selection, and mouseSelect follows the latest pick.
-				if(!selectedVectors.Contains(v)) {
+				if(v.Exists && !selectedVectors.Contains(v)) {
 					selectedVectors.Add(v);
 					mouseSelect = m;
 				}
@@ -582,6 +582,7 @@ public class VectorEditor : GameEditor {
 			point = next;
 			second = true;
 			base.Step();
+			second = false;
 			return true;
 		}
 
@@ -945,9 +946,7 @@ public class VectorEditor : GameEditor {
 			max = new Coord(Math.Max(max.x, v.Start.x), Math.Max(max.y, v.Start.y));
 			max = new Coord(Math.Max(max.x, v.End.x), Math.Max(max.y, v.End.y));
 		}
-		// The extent is passed where Bounds takes a size, so the box is half the span of the
-		// segments.
-		return new Bounds((Vector2)((min + max) * 0.5), (Vector2)((min - max).Abs * 0.5));
+		return new Bounds((Vector2)((min + max) * 0.5), (Vector2)(min - max).Abs);
 	}
 
 	/// <summary>

@@ -67,6 +67,25 @@ public class GeometryRuleTests
         Assert.Equal(-1.0, Calc.Sweep(Box(41, 96), new Coord(0, -64), peak, true, 0.0));
     }
 
+    [Fact]
+    public void CircleDistanceOverAnEdgeIsFromItsSurface()
+    {
+        Assert.Equal(7, new Circle(5, 10, 3).DistanceOverVector(Segment(0, 0, 100, 0)), 9);
+    }
+
+    [Fact]
+    public void ASegmentDrawnBackOverTheLastMergesToAPointAndTheNullHandleHashes()
+    {
+        // The two segments link both ways round, and their merge has no length.
+        Vector.VectorManager manager = new Vector.VectorManager();
+        manager.Add(0, 0, 64, 0);
+        Vector back = manager.Add(64, 0, 0, 0);
+
+        Assert.True(back.IsPoint);
+        Assert.Equal(new Coord(64, 0), back.Start);
+        Assert.Contains(Vector.Null, new System.Collections.Generic.HashSet<Vector> { Vector.Null });
+    }
+
     [Theory]
     [InlineData(5, 5, 10, 0, 0.0)]       // starts inside
     [InlineData(-10, 5, 40, 0, 0.25)]    // enters a quarter of the way

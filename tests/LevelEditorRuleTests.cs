@@ -65,3 +65,23 @@ public class LevelEditorRuleTests
         Assert.Equal(new[] { "(1200,0) (1264,0) Ground", "(1264,0) (1264,64) Right", "(1264,64) (1328,64) Ground selected" }, EditorRun.Drawn(steps, "drag 0 1340 50"));
     }
 }
+
+/// <summary>The vector editor's bounds, on the geometry level started in this process.</summary>
+[Collection("Engine")]
+public class LevelEditorBoundsRuleTests : IClassFixture<LevelEditorBoundsRuleTests.Level>
+{
+    public class Level : HostRunner.Started
+    {
+        public Level() : base(Host.TestLevel.Name)
+        {
+        }
+    }
+
+    [Fact]
+    public void BoundsCoverAllTheSegmentsOfTheCurrentLayer()
+    {
+        // The room's outlines run from (-384,-192) to (384,256).
+        UnityEngine.Bounds bounds = UnityEngine.GameObject.Find("Controller").GetComponent<VectorEditor>().GetBounds();
+        Assert.Equal(new UnityEngine.Bounds(new UnityEngine.Vector3(0, 32, 0), new UnityEngine.Vector3(768, 448, 0)), bounds);
+    }
+}

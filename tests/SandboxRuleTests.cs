@@ -27,6 +27,22 @@ public class SandboxRuleTests
         Assert.Equal(new uint[] { 10, 9, 8, 8, 7, 6, 5, 5, 4, 3 }, table);
     }
 
+    class Names : Fire.Types.UnityDict<string, int>
+    {
+        public Names() { dict = new Dictionary<string, int>(); }
+    }
+
+    [Fact]
+    public void AUnityDictEmptiedAfterASaveSavesItEmpty()
+    {
+        var names = new Names { ["a"] = 1 };
+        names.OnBeforeSerialize();
+        names.Remove("a");
+        names.OnBeforeSerialize();
+        names.OnAfterDeserialize();
+        Assert.Empty(names);
+    }
+
     [Fact]
     public void PortingStringsAreKeptAcrossARestartWithTheSameData()
     {

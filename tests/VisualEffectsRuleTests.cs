@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Linq;
 using UnityEngine;
 using Xunit;
 
@@ -94,6 +95,63 @@ public class VisualEffectsRuleTests : IClassFixture<VisualEffectsRuleTests.Level
             Assert.Equal(x, piece.position.x, 0.01f);
             Assert.Equal("path" + (piece.name == "vectorLarge_Leaves" ? 128 : 64) + "_Leaves", piece.GetComponent<SpriteRenderer>().sprite.name);
             x += piece.name == "vectorLarge_Leaves" ? 128 : 64;
+        }
+    }
+
+    [Fact]
+    public void EdgeDecorationsPickAmongAllTheSpritesOfASize()
+    {
+        // A second large sprite for the theme, and an edge of twenty large pieces.
+        var large = VectorAssets.vectorSprites[VectorAssets.themes.IndexOf("Leaves")][2];
+        large.Add(new Sprite { name = "path128_Leaves2" });
+        Polygon polygon = new GameObject("Decorated").AddComponent<Polygon>();
+        polygon.vectors = new System.Collections.Generic.List<Vector>();
+        try
+        {
+            VectorAssets.currentTheme = "Leaves";
+            VectorAssets.AddVectorAssets(polygon.gameObject, new Vector.VectorManager().Add(0, 2000, 2560, 2000));
+            Assert.Equal(new[] { "path128_Leaves", "path128_Leaves2" },
+                polygon.GetComponentsInChildren<SpriteRenderer>().Select(r => r.sprite.name).Distinct().OrderBy(n => n));
+        }
+        finally
+        {
+            VectorAssets.currentTheme = VectorAssets.NO_THEME;
+            large.RemoveAt(1);
+            UnityEngine.Object.Destroy(polygon.gameObject);
+        }
+    }
+
+    [Fact]
+    public void SweepingMaterialsSwapsTheCopiesPastARendererWithoutAMaterial()
+    {
+        GameObject root = new GameObject("Swept");
+        new GameObject("Bare", typeof(SpriteRenderer)).transform.SetParent(root.transform);
+        SpriteRenderer used = new GameObject("Used", typeof(SpriteRenderer)).GetComponent<SpriteRenderer>();
+        used.transform.SetParent(root.transform);
+        Material source = new Material((Shader)null) { name = "Swept" }, copy = source;
+        used.sharedMaterial = source;
+        MaterialInstantiator.InstantiateMaterial(new GameObject("Elsewhere").transform, ref copy);
+
+        root.SweepMaterials();
+        Assert.Same(copy, used.sharedMaterial);
+        used.sharedMaterial = source;
+        root.transform.SweepMaterials();
+        Assert.Same(copy, used.sharedMaterial);
+        UnityEngine.Object.Destroy(root);
+    }
+
+    [Fact]
+    public void ResettingLayerPositionsPassesAChildWithoutPolygonsOrArt()
+    {
+        GameObject loose = new GameObject("Loose");
+        loose.transform.SetParent(LayerManager.Manager.transform);
+        try
+        {
+            LayerManager.Manager.ResetLayerPositions();
+        }
+        finally
+        {
+            UnityEngine.Object.DestroyImmediate(loose);
         }
     }
 

@@ -29,9 +29,8 @@ namespace Fire.Types {
 			values = null;
 		}
 		public void OnBeforeSerialize() {
-			// An empty or null dict leaves the arrays unchanged, so clearing every entry does not
-			// clear the saved data.
-			if (dict == null || dict.Keys.Count == 0) {
+			// A null dict (not deserialized yet) leaves the arrays unchanged; an empty one empties them.
+			if (dict == null) {
 				return;
 			}
 			keys = dict.Keys.Cast<K> ().ToArray ();
