@@ -53,7 +53,7 @@ public class BossfightAnimator : BaseAnimator<BossfightAnimator.Anims, Bossfight
         behaviors.Add(Anims.BurnA, BurnA);
         behaviors.Add(Anims.BurnB, BurnB);
         behaviors.Add(Anims.Slam, Slam);
-        behaviors.Add(Anims.SlamBig, Slam);
+        behaviors.Add(Anims.SlamBig, SlamBig);
         behaviors.Add(Anims.LobA, LobA);
         behaviors.Add(Anims.LobB, LobB);
         behaviors.Add(Anims.Hit, IdleAfter);
@@ -107,7 +107,7 @@ public class BossfightAnimator : BaseAnimator<BossfightAnimator.Anims, Bossfight
     }
     void ArrowA()
     {
-        Increment(2, next: Anims.ArrowB);
+        Increment(state.speed, next: Anims.ArrowB);
     }
     void ArrowB()
     {
@@ -230,8 +230,7 @@ public class BossfightAnimator : BaseAnimator<BossfightAnimator.Anims, Bossfight
     }
     public void WindupArrow(float windupTime)
     {
-        // This passes the ratio as the start frame rather than the speed; speed is left as it was.
-        Set(anim: Anims.ArrowA, frame: FramesIn(Anims.ArrowA) / windupTime);
+        Set(anim: Anims.ArrowA, speed: FramesIn(Anims.ArrowA) / windupTime);
     }
     public void WindupBurn(float windupTime)
     {

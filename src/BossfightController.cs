@@ -1157,7 +1157,13 @@ public class BossfightController : PhysicsObject, ICollidesWith<DeadlyParticle> 
 			// and are decremented in this same pass. Timers.Clear from inside an action shrinks
 			// Count, so the loop then stops early.
 			for (int i = 0; i < Count; i++) {
-				this[i] += -1;
+				Timer timer = this[i];
+				Timer next = timer + -1;
+				// An action that cleared the list has left another timer at i, or none: the spent
+				// one is then not written back.
+				if (i < Count && this[i].Equals(timer)) {
+					this[i] = next;
+				}
 			}
 			Verify();
 		}

@@ -256,29 +256,30 @@ public class CameraZone : StitchableBox
         {
             other = this;
             // A return of 0 with other set to this zone means no blend. Outside every area other
-            // ends null; callers only reach this while CollisionCondition holds.
+            // ends the down neighbour or null; callers only reach this while CollisionCondition
+            // holds.
             return 0.0;
         }
         /* Check all the sides. */
         other = GetChecked(Side.Right) as CameraZone;
-        if (other != null)
+        if (other != null && SideContains(source, Side.Right))
         {
-            // The returned value is the fraction of the way across the joining area, from this
-            // zone's edge toward the neighbour.
+            // The returned value is the fraction of the way across the joining area that holds
+            // the point, from this zone's edge toward the neighbour.
             return GetOrtho              (source, Side.Right, other);
         }
         other = GetChecked(Side.Up)    as CameraZone;
-        if (other != null)
+        if (other != null && SideContains(source, Side.Up))
         {
             return GetOrtho              (source, Side.Up,    other);
         }
         other = GetChecked(Side.Left)  as CameraZone;
-        if (other != null)
+        if (other != null && SideContains(source, Side.Left))
         {
             return GetOrtho              (source, Side.Left,  other);
         }
         other = GetChecked(Side.Down)  as CameraZone;
-        if (other != null)
+        if (other != null && SideContains(source, Side.Down))
         {
             return GetOrtho              (source, Side.Down,  other);
         }

@@ -143,11 +143,11 @@ public class Checkpoint : BoxObject, ICollidesWith<Player>
 		{
 			passed = true;
 		}
-		// Only unpassed checkpoints are touched: this one gets its flame lit, the others have it
-		// put out, and any with lower priority are closed for good.
+		// Only this and the unpassed checkpoints are touched: this one gets its flame lit, the
+		// others have it put out, and any with lower priority are closed for good.
 		foreach (Checkpoint @object in MasterController.GetObjects().GetObjects<Checkpoint>())
 		{
-			if (!@object.passed)
+			if (!@object.passed || @object == this)
 			{
 				if (@object.FlameObject != null)
 				{

@@ -135,12 +135,12 @@ public class DeathZone : BoxObject, ICollisionCondition<Player>
 	}
 
 	/// <summary>
-	/// The cloned material is static and shared, so destroying one zone drops it for all and the
+	/// The cloned material is static and shared, so only the last zone to go destroys it, and the
 	/// next access clones again.
 	/// </summary>
 	protected override void OnDestroyExtra()
 	{
-		if (Application.isPlaying && deathMaterial != null)
+		if (Application.isPlaying && deathMaterial != null && MasterController.GetObjects().ObjectCount<DeathZone>() <= 1)
 		{
 			UnityEngine.Object.Destroy(deathMaterial);
 		}
@@ -174,6 +174,9 @@ public class DeathZone : BoxObject, ICollisionCondition<Player>
 		}
 		foreach (GameObject item2 in list)
 		{
+			// Unparented at once, as Destroy waits for the frame's end: the next Find of
+			// AntiTransform must not return the old child.
+			item2.transform.SetParent(null);
 			UnityEngine.Object.Destroy(item2);
 		}
 	}

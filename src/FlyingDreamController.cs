@@ -275,8 +275,9 @@ public class FlyingDreamController : DreamController
             this.rubble.Remove(rend);
             GameObject.Destroy(rend.gameObject);
         }
-        // Random.value can return 1, which would index one past the end of the list.
-        rend = Utils.MakeSpriteGameObject(rubbleSprites[(int)(rubbleSprites.Count * UnityEngine.Random.value)]);
+        // Random.value can return 1, which would index one past the end of the list, so the index
+        // is held to the last sprite.
+        rend = Utils.MakeSpriteGameObject(rubbleSprites[Mathf.Min((int)(rubbleSprites.Count * UnityEngine.Random.value), rubbleSprites.Count - 1)]);
         rend.sharedMaterial = LayerManager.Manager.PlayerLayer.Material;
         rend.transform.position = new Vector3((float)Calc.Lerp(UnityEngine.Random.value, GridHitbox.A.x, GridHitbox.B.x), (float)(GridHitbox.Dimensions.y * 1));
         rend.transform.rotation = Quaternion.Euler(0, 0, UnityEngine.Random.value * 360);

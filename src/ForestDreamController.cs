@@ -88,7 +88,7 @@ public class ForestDreamController : DreamController
 		for (int i = 0; i < spriteCopies.Length; i++) 
 		{
 			lineCopies [i] = Instantiate (player.Modules.fx.cloakTrail.GetComponentInChildren<LineRenderer> ()) as LineRenderer;
-			Destroy (spriteCopies [i].GetComponent<FlowTrail> ());
+			Destroy (lineCopies [i].GetComponent<FlowTrail> ());
 			lineCopies [i].transform.SetParent (Utils.GetOrMakeAntiTransform (transform));
 			lineCopies [i].useWorldSpace = false;
 			lineCopies [i].enabled = true;
@@ -248,6 +248,7 @@ public class ForestDreamController : DreamController
 		spriteCopies [0].transform.rotation = original.transform.rotation;
 		spriteCopies [0].sharedMaterial = player.Modules.anim.Renderer.sharedMaterial;
 
+		lineCopies [0].positionCount = positions.Length;
 		lineCopies [0].SetPositions (positions);
 		// The trail keeps its local positions; offsetting the copy's transform by the wrapped
 		// distance shifts the whole trail to the copy.
@@ -265,6 +266,7 @@ public class ForestDreamController : DreamController
 		spriteCopies [1].transform.rotation = original.transform.rotation;
 		spriteCopies [1].sharedMaterial = player.Modules.anim.Renderer.sharedMaterial;
 
+		lineCopies [1].positionCount = positions.Length;
 		lineCopies [1].SetPositions (positions);
 		lineCopies [1].transform.position = Vector3.right * ( px - original.transform.position.x );
 		lineCopies [1].colorGradient = originalTrail.colorGradient;
@@ -341,8 +343,8 @@ public class ForestDreamController : DreamController
 		else
 		{
 			// Picks a random index in [0, treeSprites.Count); Random.value can return 1, which
-			// would make the index equal to Count.
-			var i = (int)(treeSprites.Count * UnityEngine.Random.value);
+			// would make the index equal to Count, so it is held to the last sprite.
+			var i = Mathf.Min ((int)(treeSprites.Count * UnityEngine.Random.value), treeSprites.Count - 1);
 			if (i == 5 || i == 6)
 			{
 				t.transform.localScale = new Vector3 (1f, 1f, 1f);

@@ -4,6 +4,12 @@ public abstract class GameplayObject : MonoBehaviour
 {
     private static bool realPaused = false;
 
+    // Counts the applied changes of paused; each object handles every change once, not only the
+    // first object to reach LateUpdate.
+    private static int pauseChanges;
+
+    private int pauseChangesHandled = pauseChanges;
+
     public static bool paused;
 
     public static void PauseImmediately()
@@ -57,10 +63,16 @@ public abstract class GameplayObject : MonoBehaviour
             OnLateUpdate();
         }
         // A change to paused is only applied at the end of LateUpdate, so a frame in progress is
-        // never cut short. OnPause or OnUnpause runs once for each change.
+        // never cut short. OnPause or OnUnpause runs once on each object for each change.
         if (paused != realPaused)
         {
-            if (paused)
+            realPaused = paused;
+            pauseChanges++;
+        }
+        if (pauseChangesHandled != pauseChanges)
+        {
+            pauseChangesHandled = pauseChanges;
+            if (realPaused)
             {
                 OnPause();
             }
@@ -68,7 +80,6 @@ public abstract class GameplayObject : MonoBehaviour
             {
                 OnUnpause();
             }
-            realPaused = paused;
         }
     }
 }

@@ -42,7 +42,7 @@ public class PlayerAnimController : AnimPlayer
 
         if (sr.color.a != 1)//checking for material; this should only run at the very beginning!
         {
-            if (LayerManager.Manager.PlayerLayer.ArtParent.childCount >= 1)
+            if (LayerManager.Manager.PlayerLayer.PolygonParent.childCount >= 1)
             {
                 sr.sharedMaterial = LayerManager.Manager.PlayerLayer.PolygonParent.GetChild(0).GetComponent<MeshRenderer>().sharedMaterial;
                 sr.color = Color.white;

@@ -15,10 +15,10 @@ public class ReplacePlayerWithActorAction : CutsceneAction
         StartTimers();
         SpriteAnimController replacement = player.Refs.replacement;
 
-        // The replacement object, its Animator and the player sprites all follow the same
-        // showPlayer flag.
-        replacement.gameObject.SetActive(showPlayer);
-        replacement.GetComponent<Animator>().enabled = showPlayer;
+        // The replacement object and its Animator take the place of the player sprites: they show
+        // only while the player is hidden.
+        replacement.gameObject.SetActive(!showPlayer);
+        replacement.GetComponent<Animator>().enabled = !showPlayer;
         player.TogglePlayerSprites(showPlayer);
         Complete();
     }

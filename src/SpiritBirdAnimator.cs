@@ -91,8 +91,7 @@ public class SpiritBirdAnimator : BaseAnimator<SpiritBirdAnimator.Anims, SpiritB
             return;
         }
         // Velocity angle in degrees is rounded to the nearest 45-degree sector, e.g. 100 degrees
-        // gives 2 (Up). A sector of 4 (pointing near 180 degrees from the other side) matches no
-        // case, so the current clip is kept.
+        // gives 2 (Up). Near 180 degrees the sector is 4 or -4, both flying left.
         int sector = (int)System.Math.Round((double)new Angle(vel) / 45);
         switch(sector)
         {
@@ -117,6 +116,7 @@ public class SpiritBirdAnimator : BaseAnimator<SpiritBirdAnimator.Anims, SpiritB
             case -3 :
                 Set(Anims.Descend, false);
                 break;
+            case 4 :
             case -4 :
                 Set(Anims.Forward, false);
                 break;

@@ -178,9 +178,8 @@ public class WaterDreamController : DreamController
 
 			if (found >= 240)
 			{
-				// The integer division makes the fraction 0 until found reaches 340, so the alpha
-				// drops straight from 0.5 to 0 there.
-				CrackColorLerp = crackColor.NewAlpha (0.5f - 0.5f * Mathf.Clamp01 ((float)((found - 240) / 100)));
+				// The fraction runs from 0 at 240 to 1 at 340, so the alpha fades from 0.5 to 0.
+				CrackColorLerp = crackColor.NewAlpha (0.5f - 0.5f * Mathf.Clamp01 ((found - 240) / 100f));
 				if (found == 240)
 					ColorChangeManager.instance.ActivateWithTimer (3, 1f);
 

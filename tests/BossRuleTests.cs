@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using UnityEngine;
 using Xunit;
 
@@ -96,6 +97,43 @@ public class BossRuleTests : IClassFixture<BossRuleTests.Arena>
         Assert.Equal((0d, 96d), (Math.Round(Boss.Position.x), Math.Round(Boss.Position.y)));
         Assert.Equal(phase == 2 ? 4 : health, Boss.health);
         Assert.All(Enumerable.Range(1, 4), n => Assert.Equal(count, Receptacle(n).Count));
+    }
+
+    static void Animate(int updates)
+    {
+        for (int i = 0; i < updates; i++)
+            Boss.animator.FrameUpdate();
+    }
+
+    [Fact]
+    public void TheBigSlamHoldsTillItsEndTheArrowWindupTakesItsTimeAndTheFloorsNewStripsStay()
+    {
+        Set(0, 4, 1);
+        BossfightAnimator animator = Boss.animator;
+        // 98 windup frames in 68 updates, then held just under frame 150 ...
+        animator.WindupBigSlam(68);
+        Animate(300);
+        Assert.Equal(BossfightAnimator.Anims.SlamBig, animator.CurrentAnim);
+        Assert.InRange(animator.CurrentFrame, 148, 149);
+        // ... till the end jumps to 161 and plays the rest of the 200 four times as fast.
+        animator.EndBigSlam();
+        Animate(7);
+        Assert.NotEqual(BossfightAnimator.Anims.SlamBig, animator.CurrentAnim);
+
+        // The arrow's 72 windup frames take the 72 updates given.
+        animator.WindupArrow(72);
+        Animate(71);
+        Assert.Equal(BossfightAnimator.Anims.ArrowA, animator.CurrentAnim);
+        Animate(1);
+        Assert.Equal(BossfightAnimator.Anims.ArrowB, animator.CurrentAnim);
+
+        // Laid again over the old ones, the floor's five strips stay.
+        FightDeathZone zone = UnityEngine.Object.FindObjectOfType<FightDeathZone>();
+        FightDeathZone.AllBeginAllOn(30);
+        typeof(DeathZone).GetMethod("GenerateAssets", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(zone, new object[] { true });
+        HostRunner.Frames(1);
+        Assert.Equal(5, zone.GetComponentsInChildren<VectorAssetKey>(true).Length);
+        Checkpoint.LoadCheckpoints(Bird);
     }
 
     static bool FloorLit => !Host.BossArena.LitLines().StartsWith("0/");

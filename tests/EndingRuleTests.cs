@@ -123,6 +123,17 @@ public class CutsceneRuleTests : IClassFixture<CutsceneRuleTests.Level>
         }
     }
 
+    [Fact]
+    public void TheStandInShowsOnlyWhileTheBirdIsHidden()
+    {
+        SpriteAnimController standIn = EndingRuleScene.Bird.Refs.replacement;
+        foreach (var (action, shown) in new[] { ("StandIn", true), ("StandInOff", false) })
+        {
+            GameObject.Find("Cutscene/" + action).GetComponent<ReplacePlayerWithActorAction>().StartAction();
+            Assert.Equal((shown, !shown), (standIn.gameObject.activeSelf, EndingRuleScene.Bird.Modules.anim.Renderer.enabled));
+        }
+    }
+
     /// <summary>A new last child of the cutscene.</summary>
     static GameObject Content(GameObject child)
     {

@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using UnityEngine;
 using Xunit;
 
@@ -115,5 +116,78 @@ public class PlayerRuleTests : IClassFixture<PlayerRuleTests.Level>
 
         Assert.Equal(cleared, debris == null);
         Assert.Equal(!cleared, MasterController.GetObjects().GetObjects<ClearOnLoadCheckpoint>().Contains(debris));
+    }
+
+    class PauseCounter : GameplayObject
+    {
+        public int pauses, unpauses;
+
+        protected override void OnPause() => pauses++;
+
+        protected override void OnUnpause() => unpauses++;
+    }
+
+    [Fact]
+    public void EveryGameplayObjectIsToldOfAPauseAndItsEnd()
+    {
+        PauseCounter[] counters = { new GameObject("A").AddComponent<PauseCounter>(), new GameObject("B").AddComponent<PauseCounter>() };
+        try
+        {
+            GameplayObject.paused = true;
+            HostRunner.Frames(1);
+            GameplayObject.paused = false;
+            HostRunner.Frames(1);
+            Assert.All(counters, c => Assert.Equal((1, 1), (c.pauses, c.unpauses)));
+        }
+        finally
+        {
+            GameplayObject.paused = false;
+            foreach (PauseCounter c in counters)
+                UnityEngine.Object.DestroyImmediate(c.gameObject);
+        }
+    }
+
+    [Fact]
+    public void ACameraZoneBlendsWithTheNeighbourWhoseJoiningAreaHoldsThePoint()
+    {
+        // Boxes of 192 round, far above the level: one, one to its right and one above it.
+        GameObject zones = new GameObject("Joined");
+        CameraZone Zone(string name, float x, float y) => Host.Content.Box<CameraZone>(Host.Content.Child(zones, name), x, y, 192, 192);
+        CameraZone main = Zone("Main", 0, 2000), right = Zone("Right", 384, 2000), up = Zone("Up", 0, 2400);
+        try
+        {
+            main.Set(StitchableBox.Side.Right, right);
+            main.Set(StitchableBox.Side.Up, up);
+            // Halfway across the joining area above, 2096 .. 2304.
+            object[] args = { new Coord(0, 2200), null };
+            double what = (double)typeof(CameraZone).GetMethod("Lerp", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(main, args);
+            Assert.Same(up, args[1]);
+            Assert.Equal(0.5, what, 6);
+        }
+        finally
+        {
+            UnityEngine.Object.DestroyImmediate(zones);
+        }
+    }
+
+    [Fact]
+    public void ASpiritBirdFlyingFastLeftShowsItsForwardClip()
+    {
+        GameObject spirit = new GameObject("Spirit");
+        Collectibird bird = Host.Content.Box<Collectibird>(spirit, 0, 2000, 32, 32);
+        Host.Content.Child(spirit, "Sprite").AddComponent<SpriteRenderer>();
+        SpiritBirdAnimator animator = spirit.transform.Find("Sprite").gameObject.AddComponent<SpiritBirdAnimator>();
+        try
+        {
+            HostRunner.Frames(2);
+            // 500 right of its place and a little below: back at a heading of about 178 degrees.
+            bird.transform.position = new Vector3(500, 1980, 0);
+            HostRunner.Frames(3);
+            Assert.Equal(SpiritBirdAnimator.Anims.Forward, animator.CurrentAnim);
+        }
+        finally
+        {
+            UnityEngine.Object.DestroyImmediate(spirit);
+        }
     }
 }

@@ -63,10 +63,10 @@ namespace Host
             cutscene.AddComponent<CutsceneLegacy>().movePlayerBeforeStarting = true;
             Trigger(cutscene, "Again", -256, replacement, true, true);
             Trigger(cutscene, "Once", 256, replacement, false, false);
-            Content.Child(cutscene, "StandIn").AddComponent<ReplacePlayerWithActorAction>().showPlayer = true;
+            Content.Child(cutscene, "StandIn").AddComponent<ReplacePlayerWithActorAction>().showPlayer = false;
             Content.Child(cutscene, "HideBird").AddComponent<TogglePlayerVisibilityAction>().showPlayer = false;
             Content.Child(cutscene, "MoveToQuill").AddComponent<MovePlayerToActorAction>();
-            Content.Child(cutscene, "StandInOff").AddComponent<ReplacePlayerWithActorAction>().showPlayer = false;
+            Content.Child(cutscene, "StandInOff").AddComponent<ReplacePlayerWithActorAction>().showPlayer = true;
             Content.Child(cutscene, "ShowBird").AddComponent<TogglePlayerVisibilityAction>().showPlayer = true;
 
             FlowLevels.Door("Exit", "ToGrove", 1472, Hub.Grove);
