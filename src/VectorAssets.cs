@@ -172,21 +172,24 @@ public class VectorAssets : MonoBehaviour
 	{
 		// The int overload of Random.Range excludes its upper bound, so any sprite of the list can
 		// be picked; an empty list leaves the piece's sprite as it is.
-		int i = UnityEngine.Random.Range (0, vectorSprites [GetThemePlacement ()] [0].Count);
-		if (vectorSprites [GetThemePlacement ()] [0].Count > 0)
-			va.GetComponent<SpriteRenderer> ().sprite = vectorSprites [GetThemePlacement ()] [0] [i];
+		List<Sprite> sprites = vectorSprites [GetThemePlacement ()] [0];
+		int i = UnityEngine.Random.Range (0, sprites.Count);
+		if (sprites.Count > 0)
+			va.GetComponent<SpriteRenderer> ().sprite = sprites [i];
 	}
 	static void SetMedSprite(GameObject va)
 	{
-		int i = UnityEngine.Random.Range (0, vectorSprites [GetThemePlacement ()] [1].Count);
-		if (vectorSprites [GetThemePlacement ()] [1].Count > 0)
-			va.GetComponent<SpriteRenderer> ().sprite = vectorSprites [GetThemePlacement ()] [1] [i];
+		List<Sprite> sprites = vectorSprites [GetThemePlacement ()] [1];
+		int i = UnityEngine.Random.Range (0, sprites.Count);
+		if (sprites.Count > 0)
+			va.GetComponent<SpriteRenderer> ().sprite = sprites [i];
 	}
 	static void SetLargeSprite(GameObject va)
 	{
-		int i = UnityEngine.Random.Range (0, vectorSprites [GetThemePlacement ()] [2].Count);
-		if (vectorSprites [GetThemePlacement ()] [2].Count > 0)
-			va.GetComponent<SpriteRenderer> ().sprite = vectorSprites [GetThemePlacement ()] [2] [i];
+		List<Sprite> sprites = vectorSprites [GetThemePlacement ()] [2];
+		int i = UnityEngine.Random.Range (0, sprites.Count);
+		if (sprites.Count > 0)
+			va.GetComponent<SpriteRenderer> ().sprite = sprites [i];
 	}
 
 
