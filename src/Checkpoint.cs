@@ -59,20 +59,19 @@ public class Checkpoint : BoxObject, ICollidesWith<Player>
 	{
 		get
 		{
-			Transform transform = base.transform;
-			Transform transform2 = transform.Find("AntiTransform");
-			if (transform2 == null)
+			Transform antiTransform = transform.Find("AntiTransform");
+			if (antiTransform == null)
 			{
 				return null;
 			}
-			Transform transform3 = transform2.Find("Lantern");
-			if (transform3 == null)
+			Transform lantern = antiTransform.Find("Lantern");
+			if (lantern == null)
 			{
 				return null;
 			}
-			if (Utils.HasComponent<SpriteRenderer>(transform3.gameObject))
+			if (Utils.HasComponent<SpriteRenderer>(lantern.gameObject))
 			{
-				return transform3.GetComponent<SpriteRenderer>();
+				return lantern.GetComponent<SpriteRenderer>();
 			}
 			return null;
 		}
@@ -105,30 +104,30 @@ public class Checkpoint : BoxObject, ICollidesWith<Player>
 		// hand-placed checkpoint still gets visuals.
 		if (visualLantern == null || visualClosed == null || flamePrefab == null)
 		{
-			Checkpoint component = Resources.Load<GameObject>("AddableObjects/Checkpoint").GetComponent<Checkpoint>();
-			visualLantern = component.visualLantern;
-			visualClosed = component.visualClosed;
-			flamePrefab = component.flamePrefab;
+			Checkpoint stock = Resources.Load<GameObject>("AddableObjects/Checkpoint").GetComponent<Checkpoint>();
+			visualLantern = stock.visualLantern;
+			visualClosed = stock.visualClosed;
+			flamePrefab = stock.flamePrefab;
 		}
-		GameObject gameObject = new GameObject("Lantern", typeof(SpriteRenderer));
-		SpriteRenderer component2 = gameObject.GetComponent<SpriteRenderer>();
-		component2.transform.SetParent(Utils.GetOrMakeAntiTransform(base.transform));
-		component2.sortingOrder = 1;
+		GameObject lantern = new GameObject("Lantern", typeof(SpriteRenderer));
+		SpriteRenderer lanternRenderer = lantern.GetComponent<SpriteRenderer>();
+		lanternRenderer.transform.SetParent(Utils.GetOrMakeAntiTransform(base.transform));
+		lanternRenderer.sortingOrder = 1;
 		// Casts at least 1000 units straight down from the spawn point so the lantern sits on the
 		// floor below it; with no hit it stays at the spawn point.
-		Vector vector = MasterController.GetCollisionVectors().CollisionRay(FinalSpawnPosition, FinalSpawnPosition + new Coord(0f, 0f - Mathf.Max(1000f, base.transform.localScale.y)));
+		Vector floor = MasterController.GetCollisionVectors().CollisionRay(FinalSpawnPosition, FinalSpawnPosition + new Coord(0f, 0f - Mathf.Max(1000f, base.transform.localScale.y)));
 		Coord point;
-		if (vector.Exists)
+		if (floor.Exists)
 		{
-			Calc.PointOfIntersection(FinalSpawnPosition, FinalSpawnPosition + new Coord(0f, 0f - Mathf.Max(1000f, base.transform.localScale.y)), vector.Start, vector.End, out point);
+			Calc.PointOfIntersection(FinalSpawnPosition, FinalSpawnPosition + new Coord(0f, 0f - Mathf.Max(1000f, base.transform.localScale.y)), floor.Start, floor.End, out point);
 		}
 		else
 		{
 			point = FinalSpawnPosition;
 		}
-		component2.transform.position = point.V3;
-		component2.sharedMaterial = LayerManager.Manager.PlayerLayer.Material;
-		component2.sprite = visualLantern;
+		lanternRenderer.transform.position = point.V3;
+		lanternRenderer.sharedMaterial = LayerManager.Manager.PlayerLayer.Material;
+		lanternRenderer.sprite = visualLantern;
 	}
 
 	public void CollisionAction(Player other)
@@ -145,17 +144,17 @@ public class Checkpoint : BoxObject, ICollidesWith<Player>
 		}
 		// Only this and the unpassed checkpoints are touched: this one gets its flame lit, the
 		// others have it put out, and any with lower priority are closed for good.
-		foreach (Checkpoint @object in MasterController.GetObjects().GetObjects<Checkpoint>())
+		foreach (Checkpoint checkpoint in MasterController.GetObjects().GetObjects<Checkpoint>())
 		{
-			if (!@object.passed || @object == this)
+			if (!checkpoint.passed || checkpoint == this)
 			{
-				if (@object.FlameObject != null)
+				if (checkpoint.FlameObject != null)
 				{
-					@object.FlameObject.SetActive(@object == this);
+					checkpoint.FlameObject.SetActive(checkpoint == this);
 				}
-				if (@object.priority < priority)
+				if (checkpoint.priority < priority)
 				{
-					@object.RemoveCheckpoint();
+					checkpoint.RemoveCheckpoint();
 				}
 			}
 		}
@@ -183,9 +182,9 @@ public class Checkpoint : BoxObject, ICollidesWith<Player>
 	public static void SaveCheckpoints(Checkpoint point, Player other)
 	{
 		other.SaveCheckpoint(point);
-		foreach (PlayObject @object in MasterController.GetObjects().GetObjects<PlayObject>())
+		foreach (PlayObject playObject in MasterController.GetObjects().GetObjects<PlayObject>())
 		{
-			if (@object is ICheckpointReceiver checkpointReceiver)
+			if (playObject is ICheckpointReceiver checkpointReceiver)
 			{
 				checkpointReceiver.SaveCheckpoint(point, other);
 			}
@@ -195,9 +194,9 @@ public class Checkpoint : BoxObject, ICollidesWith<Player>
 	public static void LoadCheckpoints(Player other)
 	{
 		other.LoadCheckpoint();
-		foreach (PlayObject @object in MasterController.GetObjects().GetObjects<PlayObject>())
+		foreach (PlayObject playObject in MasterController.GetObjects().GetObjects<PlayObject>())
 		{
-			if (@object is ICheckpointReceiver checkpointReceiver)
+			if (playObject is ICheckpointReceiver checkpointReceiver)
 			{
 				checkpointReceiver.LoadCheckpoint();
 			}
@@ -211,23 +210,23 @@ public class Checkpoint : BoxObject, ICollidesWith<Player>
 	public static void FullResetCheckpoints(Player other)
 	{
 		other.Restart();
-		foreach (PlayObject @object in MasterController.GetObjects().GetObjects<PlayObject>())
+		foreach (PlayObject playObject in MasterController.GetObjects().GetObjects<PlayObject>())
 		{
-			if (@object is ICheckpointReceiver checkpointReceiver)
+			if (playObject is ICheckpointReceiver checkpointReceiver)
 			{
 				checkpointReceiver.Restart();
 			}
 		}
-		foreach (Checkpoint object2 in MasterController.GetObjects().GetObjects<Checkpoint>())
+		foreach (Checkpoint checkpoint in MasterController.GetObjects().GetObjects<Checkpoint>())
 		{
-			object2.passed = false;
-			if (object2.FlameObject != null)
+			checkpoint.passed = false;
+			if (checkpoint.FlameObject != null)
 			{
-				object2.FlameObject.SetActive(value: false);
+				checkpoint.FlameObject.SetActive(value: false);
 			}
-			if (object2.LanternSprite != null)
+			if (checkpoint.LanternSprite != null)
 			{
-				object2.LanternSprite.sprite = object2.visualLantern;
+				checkpoint.LanternSprite.sprite = checkpoint.visualLantern;
 			}
 		}
 		MasterController.GetInput().Restart();
