@@ -166,18 +166,18 @@ public class DeathZone : BoxObject, ICollisionCondition<Player>
 
 	private void ClearAssets()
 	{
-		List<GameObject> list = new List<GameObject>();
+		List<GameObject> children = new List<GameObject>();
 		// Children are gathered first so the transform list is not changed while being walked.
-		foreach (Transform item in base.transform)
+		foreach (Transform child in base.transform)
 		{
-			list.Add(item.gameObject);
+			children.Add(child.gameObject);
 		}
-		foreach (GameObject item2 in list)
+		foreach (GameObject child in children)
 		{
 			// Unparented at once, as Destroy waits for the frame's end: the next Find of
 			// AntiTransform must not return the old child.
-			item2.transform.SetParent(null);
-			UnityEngine.Object.Destroy(item2);
+			child.transform.SetParent(null);
+			UnityEngine.Object.Destroy(child);
 		}
 	}
 
@@ -196,27 +196,27 @@ public class DeathZone : BoxObject, ICollisionCondition<Player>
 
 	private void AddAsset(DeathLine line)
 	{
-		Vector2 vector = line.start;
-		Vector2 vector2 = line.end;
-		Transform transform = base.transform.Find("AntiTransform");
-		if (transform == null)
+		Vector2 start = line.start;
+		Vector2 end = line.end;
+		Transform antiTransform = base.transform.Find("AntiTransform");
+		if (antiTransform == null)
 		{
-			transform = new GameObject("AntiTransform").transform;
-			transform.SetParent(base.transform);
+			antiTransform = new GameObject("AntiTransform").transform;
+			antiTransform.SetParent(base.transform);
 		}
 		if (deathAsset == null)
 		{
 			deathAsset = Resources.Load<GameObject>("DeathAssets/DeathAsset");
 		}
-		SpriteRenderer component = UnityEngine.Object.Instantiate(deathAsset).GetComponent<SpriteRenderer>();
+		SpriteRenderer asset = UnityEngine.Object.Instantiate(deathAsset).GetComponent<SpriteRenderer>();
 		// Subtracting -2 stretches the sprite two units past the segment, and it is shifted one
 		// unit back so the extra reaches both ends.
-		component.size = new Vector2((vector - vector2).magnitude - -2f, component.size.y);
-		Quaternion quaternion = Quaternion.Euler(0f, 0f, (float)(double)new Angle((Coord)(vector2 - vector)));
-		component.transform.position = (Vector3)vector + quaternion * Vector3.right * -1f;
-		component.transform.rotation = quaternion;
-		component.transform.SetParent(transform);
-		component.GetComponent<VectorAssetKey>().Set(line.vector);
+		asset.size = new Vector2((start - end).magnitude - -2f, asset.size.y);
+		Quaternion rotation = Quaternion.Euler(0f, 0f, (float)(double)new Angle((Coord)(end - start)));
+		asset.transform.position = (Vector3)start + rotation * Vector3.right * -1f;
+		asset.transform.rotation = rotation;
+		asset.transform.SetParent(antiTransform);
+		asset.GetComponent<VectorAssetKey>().Set(line.vector);
 	}
 
 	public void FillLines()
@@ -265,40 +265,40 @@ public class DeathZone : BoxObject, ICollisionCondition<Player>
 		double lower = LowerRange(v, GridHitbox);
 		if (!(lower >= HigherRange(v, GridHitbox)))
 		{
-			DeathLine item = default(DeathLine);
+			DeathLine line = default(DeathLine);
 			// Lines sit 7 units out along the surface's right-hand normal, so they are drawn just
 			// off the surface.
-			Coord coord = v.Normalized.TurnRight * 7.0;
+			Coord offset = v.Normalized.TurnRight * 7.0;
 			// At a real corner the start is joined by intersecting this offset line with the
 			// previous edge's, so adjacent strips meet without gap or overlap; parallel or
 			// reversed edges are skipped.
 			if (lower <= 0.0 && v.Prev.Exists && v.Prev.Angle - v.Angle != (Angle)0.0 && (v.Prev.Angle - v.Angle).Flip != (Angle)0.0)
 			{
-				Coord point = v.Start + coord;
-				Coord point2 = v.End + coord;
-				Coord coord2 = v.Prev.Normalized.TurnRight * 7.0;
-				Calc.PointOfIntersection(point, point2, v.Prev.Start + coord2, v.Prev.End + coord2, out Coord point3);
+				Coord start = v.Start + offset;
+				Coord end = v.End + offset;
+				Coord prevOffset = v.Prev.Normalized.TurnRight * 7.0;
+				Calc.PointOfIntersection(start, end, v.Prev.Start + prevOffset, v.Prev.End + prevOffset, out Coord corner);
 				// Pushed 0.1 toward the camera so the strip draws in front of the surface.
-				item.start = point3.V3 - Vector3.forward * 0.1f;
+				line.start = corner.V3 - Vector3.forward * 0.1f;
 			}
 			else
 			{
-				item.start = (v.Position(LowerRange(v, GridHitbox)) + coord).V3 - Vector3.forward * 0.1f;
+				line.start = (v.Position(LowerRange(v, GridHitbox)) + offset).V3 - Vector3.forward * 0.1f;
 			}
 			if (HigherRange(v, GridHitbox) >= 1.0 && v.Next.Exists && v.Next.Angle - v.Angle != (Angle)0.0 && (v.Next.Angle - v.Angle).Flip != (Angle)0.0)
 			{
-				Coord point4 = v.Start + coord;
-				Coord point5 = v.End + coord;
-				Coord coord3 = v.Next.Normalized.TurnRight * 7.0;
-				Calc.PointOfIntersection(point4, point5, v.Next.Start + coord3, v.Next.End + coord3, out Coord point6);
-				item.end = point6.V3 - Vector3.forward * 0.1f;
+				Coord start = v.Start + offset;
+				Coord end = v.End + offset;
+				Coord nextOffset = v.Next.Normalized.TurnRight * 7.0;
+				Calc.PointOfIntersection(start, end, v.Next.Start + nextOffset, v.Next.End + nextOffset, out Coord corner);
+				line.end = corner.V3 - Vector3.forward * 0.1f;
 			}
 			else
 			{
-				item.end = (v.Position(HigherRange(v, GridHitbox)) + coord).V3 - Vector3.forward * 0.1f;
+				line.end = (v.Position(HigherRange(v, GridHitbox)) + offset).V3 - Vector3.forward * 0.1f;
 			}
-			item.vector = v;
-			lines.Add(item);
+			line.vector = v;
+			lines.Add(line);
 		}
 	}
 
@@ -319,9 +319,9 @@ public class DeathZone : BoxObject, ICollisionCondition<Player>
 		// Contact with a valid corner kills before the base condition or kinds are checked.
 		if (other.MultiContact.Count > 0)
 		{
-			foreach (Vector item in other.MultiContact)
+			foreach (Vector contact in other.MultiContact)
 			{
-				if (item.IsPoint && CheckVector(item))
+				if (contact.IsPoint && CheckVector(contact))
 				{
 					return true;
 				}
@@ -341,9 +341,9 @@ public class DeathZone : BoxObject, ICollisionCondition<Player>
 		}
 		if (other.MultiContact.Count > 0)
 		{
-			foreach (Vector item2 in other.MultiContact)
+			foreach (Vector contact in other.MultiContact)
 			{
-				if (CheckOneVector(item2, other.Hitbox.Bounds))
+				if (CheckOneVector(contact, other.Hitbox.Bounds))
 				{
 					return true;
 				}
@@ -370,28 +370,28 @@ public class DeathZone : BoxObject, ICollisionCondition<Player>
 		Rectangle gridHitbox = GridHitbox;
 		// Each hitbox corner is projected onto the contact and clamped to the segment, then the
 		// side or corner facing the surface per quadrant is tested against the zone.
-		Coord x1y1 = contact.Position(Calc.Clamp(Calc.PointProject(new Coord(hitbox.X1, hitbox.Y1), contact.Start, contact.End), 0.0, 1.0));
-		Coord x2y1 = contact.Position(Calc.Clamp(Calc.PointProject(new Coord(hitbox.X2, hitbox.Y1), contact.Start, contact.End), 0.0, 1.0));
-		Coord x1y2 = contact.Position(Calc.Clamp(Calc.PointProject(new Coord(hitbox.X1, hitbox.Y2), contact.Start, contact.End), 0.0, 1.0));
-		Coord x2y2 = contact.Position(Calc.Clamp(Calc.PointProject(new Coord(hitbox.X2, hitbox.Y2), contact.Start, contact.End), 0.0, 1.0));
+		Coord lowerLeft = contact.Position(Calc.Clamp(Calc.PointProject(new Coord(hitbox.X1, hitbox.Y1), contact.Start, contact.End), 0.0, 1.0));
+		Coord lowerRight = contact.Position(Calc.Clamp(Calc.PointProject(new Coord(hitbox.X2, hitbox.Y1), contact.Start, contact.End), 0.0, 1.0));
+		Coord upperLeft = contact.Position(Calc.Clamp(Calc.PointProject(new Coord(hitbox.X1, hitbox.Y2), contact.Start, contact.End), 0.0, 1.0));
+		Coord upperRight = contact.Position(Calc.Clamp(Calc.PointProject(new Coord(hitbox.X2, hitbox.Y2), contact.Start, contact.End), 0.0, 1.0));
 		switch (contact.Angle.Quadrant)
 		{
 		case Angle.Q.Right:
-			return Calc.SegBox(x1y1, x2y1, gridHitbox.A, gridHitbox.B);
+			return Calc.SegBox(lowerLeft, lowerRight, gridHitbox.A, gridHitbox.B);
 		case Angle.Q.UpRight:
-			return Calc.PointBox(x2y1, gridHitbox.A, gridHitbox.B, true);
+			return Calc.PointBox(lowerRight, gridHitbox.A, gridHitbox.B, true);
 		case Angle.Q.Up:
-			return Calc.SegBox(x2y1, x2y2, gridHitbox.A, gridHitbox.B);
+			return Calc.SegBox(lowerRight, upperRight, gridHitbox.A, gridHitbox.B);
 		case Angle.Q.UpLeft:
-			return Calc.PointBox(x2y2, gridHitbox.A, gridHitbox.B, true);
+			return Calc.PointBox(upperRight, gridHitbox.A, gridHitbox.B, true);
 		case Angle.Q.Left:
-			return Calc.SegBox(x2y2, x1y2, gridHitbox.A, gridHitbox.B);
+			return Calc.SegBox(upperRight, upperLeft, gridHitbox.A, gridHitbox.B);
 		case Angle.Q.DownLeft:
-			return Calc.PointBox(x1y2, gridHitbox.A, gridHitbox.B, true);
+			return Calc.PointBox(upperLeft, gridHitbox.A, gridHitbox.B, true);
 		case Angle.Q.Down:
-			return Calc.SegBox(x1y2, x2y1, gridHitbox.A, gridHitbox.B);
+			return Calc.SegBox(upperLeft, lowerRight, gridHitbox.A, gridHitbox.B);
 		case Angle.Q.DownRight:
-			return Calc.PointBox(x1y1, gridHitbox.A, gridHitbox.B, true);
+			return Calc.PointBox(lowerLeft, gridHitbox.A, gridHitbox.B, true);
 		default:
 			return false;
 		}
