@@ -35,8 +35,8 @@ public class CameraZone : StitchableBox
                     {
                         CameraZone    other;
 
-                        float         what  = (float)zone.Lerp(player.Position, out other);
-                        float         force = Mathf.LerpUnclamped(zone.strength, other.strength, what);
+                        float         blend = (float)zone.Lerp(player.Position, out other);
+                        float         force = Mathf.LerpUnclamped(zone.strength, other.strength, blend);
 
                         position = Coord.Lerp
                         (
@@ -114,15 +114,15 @@ public class CameraZone : StitchableBox
                     {
                         CameraZone other;
 
-                        float what  = (float)zone.Lerp(player.Position, out other);
-                        float force = Mathf.LerpUnclamped(zone.strength, other.strength, what);
+                        float blend = (float)zone.Lerp(player.Position, out other);
+                        float force = Mathf.LerpUnclamped(zone.strength, other.strength, blend);
                         // Strength and zoom are blended between this zone and the adjoining one.
                         // The blend is 0 inside the zone's own box, where other is this zone.
-                        float zNum  = Mathf.LerpUnclamped(zone.maxZoom,  other.maxZoom,  what);
+                        float blendedZoom = Mathf.LerpUnclamped(zone.maxZoom,  other.maxZoom,  blend);
 
                         var old     = state;
 
-                        state.AreaZoom = zNum;
+                        state.AreaZoom = blendedZoom;
 
                         // Containment follows the flag of whichever box or joining area holds the
                         // player, not only this zone's flag.
@@ -215,7 +215,7 @@ public class CameraZone : StitchableBox
         // fraction of the Offset rectangle.
         if (Calc.PointBox(source, GridHitbox.A, GridHitbox.B))
         {
-            Coord    proto = new Coord
+            Coord    fraction = new Coord
             (
                 Calc.Along(source.x, GridHitbox.X1, GridHitbox.X2),
                 Calc.Along(source.y, GridHitbox.Y1, GridHitbox.Y2)
@@ -223,8 +223,8 @@ public class CameraZone : StitchableBox
             Rectangle other = Offset;
             return new Coord
             (
-                Calc.Lerp(proto.x, other.X1, other.X2),
-                Calc.Lerp(proto.y, other.Y1, other.Y2)
+                Calc.Lerp(fraction.x, other.X1, other.X2),
+                Calc.Lerp(fraction.y, other.Y1, other.Y2)
             );
         }
         // Sides are tried in the order Right, Up, Left, Down; the first joining area that holds
@@ -398,8 +398,8 @@ public class CameraZone : StitchableBox
         // the source is left untouched.
         if (!Calc.Outside(ortho, 0.0, 1.0) && !Calc.Outside(lerped, 0.0, 1.0))
         {
-            Rectangle old   = Offset;
-            Rectangle inner = other.Offset;
+            Rectangle own       = Offset;
+            Rectangle neighbour = other.Offset;
 
             switch (side)
             {
@@ -407,9 +407,9 @@ public class CameraZone : StitchableBox
                 {
                     source = new Coord
                     (
-                        Calc.Lerp(ortho,  old.X2, inner.X1), 
-                        Calc.Lerp(lerped, Calc.Lerp(ortho, old.Y1, inner.Y1),
-                                          Calc.Lerp(ortho, old.Y2, inner.Y2))
+                        Calc.Lerp(ortho,  own.X2, neighbour.X1), 
+                        Calc.Lerp(lerped, Calc.Lerp(ortho, own.Y1, neighbour.Y1),
+                                          Calc.Lerp(ortho, own.Y2, neighbour.Y2))
                     );
                     return true;
                 }
@@ -417,9 +417,9 @@ public class CameraZone : StitchableBox
                 {
                     source = new Coord
                     (
-                        Calc.Lerp(lerped, Calc.Lerp(ortho, old.X1, inner.X1), 
-                                          Calc.Lerp(ortho, old.X2, inner.X2)),
-                        Calc.Lerp(ortho,  old.Y2, inner.Y1)
+                        Calc.Lerp(lerped, Calc.Lerp(ortho, own.X1, neighbour.X1), 
+                                          Calc.Lerp(ortho, own.X2, neighbour.X2)),
+                        Calc.Lerp(ortho,  own.Y2, neighbour.Y1)
                     );
                     return true;
                 }
@@ -427,9 +427,9 @@ public class CameraZone : StitchableBox
                 {
                     source = new Coord
                     (
-                        Calc.Lerp(ortho,  old.X1, inner.X2), 
-                        Calc.Lerp(lerped, Calc.Lerp(ortho, old.Y1, inner.Y1),
-                                          Calc.Lerp(ortho, old.Y2, inner.Y2))
+                        Calc.Lerp(ortho,  own.X1, neighbour.X2), 
+                        Calc.Lerp(lerped, Calc.Lerp(ortho, own.Y1, neighbour.Y1),
+                                          Calc.Lerp(ortho, own.Y2, neighbour.Y2))
                     );
                     return true;
                 }
@@ -437,9 +437,9 @@ public class CameraZone : StitchableBox
                 {
                     source = new Coord
                     (
-                        Calc.Lerp(lerped, Calc.Lerp(ortho, old.X1, inner.X1), 
-                                          Calc.Lerp(ortho, old.X2, inner.X2)),
-                        Calc.Lerp(ortho,  old.Y1, inner.Y2)
+                        Calc.Lerp(lerped, Calc.Lerp(ortho, own.X1, neighbour.X1), 
+                                          Calc.Lerp(ortho, own.X2, neighbour.X2)),
+                        Calc.Lerp(ortho,  own.Y1, neighbour.Y2)
                     );
                     return true;
                 }
@@ -555,7 +555,7 @@ public class CameraZone : StitchableBox
 
     Coord                 SideParallelRaycast          (Coord source, Side side)
     {
-        double    number = -1.0;
+        double    fraction = -1.0;
 
         CameraZone other = (CameraZone)GetUnsafe(side);
 
@@ -564,23 +564,23 @@ public class CameraZone : StitchableBox
             case Side.Right:
             case Side.Left:
             {
-                number = Calc.Along(source.y, other.GridHitbox.Y1, other.GridHitbox.Y2);
+                fraction = Calc.Along(source.y, other.GridHitbox.Y1, other.GridHitbox.Y2);
                 break;
             }
             case Side.Up:
             case Side.Down:
             {
-                number = Calc.Along(source.x, other.GridHitbox.X1, other.GridHitbox.X2);
+                fraction = Calc.Along(source.x, other.GridHitbox.X1, other.GridHitbox.X2);
                 break;
             }
         }
         // Inside the neighbour's span, the cast continues in the neighbour's box. Past either end,
         // it stops where it meets the slanted line joining the two zones' corners.
-        if (!Calc.Outside(number, 0.0, 1.0))
+        if (!Calc.Outside(fraction, 0.0, 1.0))
         {
             return other.BoxRaycast(source, side);
         }
-        else if (number <= 0.0)
+        else if (fraction <= 0.0)
         {
             Coord corner    = source;
             switch (side)
@@ -616,7 +616,7 @@ public class CameraZone : StitchableBox
             }
             return corner;
         }
-        else if (number >= 1.0)
+        else if (fraction >= 1.0)
         {
             Coord corner = source;
             switch (side)
@@ -719,8 +719,8 @@ public class CameraZone : StitchableBox
                               player = player
                           };
             preModifier = new CameraPreModifier();
-            MasterController.GetCamera().AddModifier((CameraController.CameraModifier)modifier);
-            MasterController.GetCamera().AddModifier((CameraController.CameraPreModifier)preModifier);
+            MasterController.GetCamera().AddModifier(modifier);
+            MasterController.GetCamera().AddModifier(preModifier);
         }
 
         if (zone == null)
