@@ -419,11 +419,10 @@ public abstract class PhysicsObject : GameplayObject
         hitbox.RecenterSelf(Position + Velocity);
         double distance = hitbox.DistanceOverVector(v);
         hitbox.RecenterSelf(center);
-        Coord currentVelocity = Velocity;
         // True when the velocity pushes into the surface, the body is touching it within epsilon,
         // and it stays within the span of the surface or slides toward a vertex joined at a
         // concave angle. The extension widens (+1) or narrows (-1) the span by epsilon.
-        return (currentVelocity.Dot(v.Angle.TurnRight) > -Calc.epsilon && distance < Calc.epsilon && (hitbox.PositionOnVector(v) > -Calc.epsilon * extension || (!v.Head.Exists || Velocity.IsZero || ((new Angle(Velocity) - v.HeadVertexNormal.Flip) > 0 || (double)v.HeadAngle > 0))) && (hitbox.PositionOnVector(v) < 1 + Calc.epsilon * extension || (!v.Tail.Exists || Velocity.IsZero || ((new Angle(Velocity) - v.TailVertexNormal.Flip) < 0 || (double)v.TailAngle > 0))));
+        return (Velocity.Dot(v.Angle.TurnRight) > -Calc.epsilon && distance < Calc.epsilon && (hitbox.PositionOnVector(v) > -Calc.epsilon * extension || (!v.Head.Exists || Velocity.IsZero || ((new Angle(Velocity) - v.HeadVertexNormal.Flip) > 0 || v.HeadAngle > 0))) && (hitbox.PositionOnVector(v) < 1 + Calc.epsilon * extension || (!v.Tail.Exists || Velocity.IsZero || ((new Angle(Velocity) - v.TailVertexNormal.Flip) < 0 || v.TailAngle > 0))));
     }
 
     private bool PreCollision(double frame)
@@ -439,7 +438,7 @@ public abstract class PhysicsObject : GameplayObject
         {
             bool allStaying = true;
             bool anyNonParallel = false;
-            Vector vector = multiContact[0];
+            Vector first = multiContact[0];
             Vector contact = Contact;
             if (!Velocity.IsZero)
             {
@@ -459,7 +458,7 @@ public abstract class PhysicsObject : GameplayObject
                 {
                     allStaying = false;
                 }
-                if (!existing.IsParallel(vector, 0))
+                if (!existing.IsParallel(first, 0))
                 {
                     anyNonParallel = true;
                 }
@@ -613,12 +612,12 @@ public abstract class PhysicsObject : GameplayObject
         VectorCollision tailCollision = MakeCollision(v.Tail, Velocity * frame);
         // A neighbouring surface joined at a positive vertex angle, hit earlier in the step than
         // the current best, takes over. Small negative percents count as already touching.
-        if (headCollision.percent > (double)(-Calc.epsilon) && headCollision.percent < col.percent && (double)v.HeadAngle > 0)
+        if (headCollision.percent > -Calc.epsilon && headCollision.percent < col.percent && v.HeadAngle > 0)
         {
             col = headCollision;
             result = true;
         }
-        if (tailCollision.percent > (double)(-Calc.epsilon) && tailCollision.percent < col.percent && (double)v.TailAngle > 0)
+        if (tailCollision.percent > -Calc.epsilon && tailCollision.percent < col.percent && v.TailAngle > 0)
         {
             col = tailCollision;
             result = true;
@@ -630,8 +629,7 @@ public abstract class PhysicsObject : GameplayObject
     {
         return delegate (Vector x)
         {
-            Coord currentVelocity = Velocity;
-            return currentVelocity.Dot(x.Angle.TurnRight) > Calc.epsilon && !list.Contains(x) && (!x.Head.Exists || !list.Contains(x.Head)) && (!x.Tail.Exists || !list.Contains(x.Tail));
+            return Velocity.Dot(x.Angle.TurnRight) > Calc.epsilon && !list.Contains(x) && (!x.Head.Exists || !list.Contains(x.Head)) && (!x.Tail.Exists || !list.Contains(x.Tail));
         };
     }
 
@@ -639,15 +637,13 @@ public abstract class PhysicsObject : GameplayObject
     {
         if (multiContact.Count == 0)
         {
-            Coord currentVelocity = Velocity;
             // While grounded, the sweep ignores the current contact and the surfaces next to it;
             // otherwise the body would hit its own floor again.
-            return currentVelocity.Dot(v.Angle.TurnRight) > Calc.epsilon && v != Contact && (!v.Head.Exists || v.Head != Contact) && (!v.Tail.Exists || v.Tail != Contact);
+            return Velocity.Dot(v.Angle.TurnRight) > Calc.epsilon && v != Contact && (!v.Head.Exists || v.Head != Contact) && (!v.Tail.Exists || v.Tail != Contact);
         }
         foreach (Vector existing in multiContact)
         {
-            Coord currentVelocity = Velocity;
-            if (currentVelocity.Dot(v.Angle.TurnRight) > Calc.epsilon && v != existing && (!v.Head.Exists || v.Head != existing) && (!v.Tail.Exists || v.Tail != existing))
+            if (Velocity.Dot(v.Angle.TurnRight) > Calc.epsilon && v != existing && (!v.Head.Exists || v.Head != existing) && (!v.Tail.Exists || v.Tail != existing))
             {
                 continue;
             }
@@ -658,9 +654,8 @@ public abstract class PhysicsObject : GameplayObject
 
     private bool SingleExclusion(Vector v)
     {
-        Coord currentVelocity = Velocity;
         // Airborne bodies only hit surfaces that they are moving into.
-        return currentVelocity.Dot(v.Nonzero.TurnRight) > Calc.epsilon;
+        return Velocity.Dot(v.Nonzero.TurnRight) > Calc.epsilon;
     }
 
     private bool SpecialBehaviors(ref double frame, double percent)
@@ -684,7 +679,7 @@ public abstract class PhysicsObject : GameplayObject
                     Position += Velocity * frame * percent;
                     Settle(contact);
                     frame *= 1 - percent;
-                    if (contact.Head.Exists && (double)contact.HeadAngle < 0)
+                    if (contact.Head.Exists && contact.HeadAngle < 0)
                     {
                         // At a convex edge the body follows onto the next surface if the contact
                         // is a point that is still held or the subclass wants it to; otherwise it
@@ -703,7 +698,7 @@ public abstract class PhysicsObject : GameplayObject
                     Position += Velocity * frame * percent;
                     Settle(contact);
                     frame *= 1 - percent;
-                    if (contact.Tail.Exists && (double)contact.TailAngle < 0)
+                    if (contact.Tail.Exists && contact.TailAngle < 0)
                     {
                         if ((contact.IsPoint && IsStaying(contact.Tail, 1)) || OnOffEdge(positionOnVector, frame))
                         {
@@ -772,7 +767,7 @@ public abstract class PhysicsObject : GameplayObject
         prevPosition = position;
         if (frame <= 0)
         {
-            Debug.LogError((object)("too much frame: " + frame));
+            Debug.LogError("too much frame: " + frame);
         }
         else if (count == 0)
         {
