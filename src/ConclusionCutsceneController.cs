@@ -37,9 +37,9 @@ public class ConclusionCutsceneController : BoxObject
 		Vector2 size = new Vector2((float)(GridHitbox.Dimensions.x * (1.0 - inner) * 0.5), (float)GridHitbox.Dimensions.y);
 		// Each gizmo covers one outer band: width (1-inner)/2 of the box, centred (1+inner)/4 of
 		// the width from the centre.
-		Vector2 vector = new Vector2((float)(GridHitbox.Dimensions.x * (0.25 + 0.25 * inner)), 0f);
-		Gizmos.DrawCube((Vector2)GridHitbox.Center + vector, size);
-		Gizmos.DrawCube((Vector2)GridHitbox.Center - vector, size);
+		Vector2 offset = new Vector2((float)(GridHitbox.Dimensions.x * (0.25 + 0.25 * inner)), 0f);
+		Gizmos.DrawCube((Vector2)GridHitbox.Center + offset, size);
+		Gizmos.DrawCube((Vector2)GridHitbox.Center - offset, size);
 	}
 
 	public void SetSpeeds()
@@ -73,16 +73,16 @@ public class ConclusionCutsceneController : BoxObject
 	{
 		base.OnFixedUpdate();
 		Player player = MasterController.GetPlayer();
-		bool flag = CollisionCondition(player);
-		int num = (flag ? Math.Sign(player.Position.x - GridHitbox.Center.x) : 0);
+		bool inBand = CollisionCondition(player);
+		int side = (inBand ? Math.Sign(player.Position.x - GridHitbox.Center.x) : 0);
 		// The choice needs Interact held while the player is standing still.
-		bool flag2 = flag && MasterController.GetInput().IsPressed(InputManager.Key.Interact, 0) && player.Velocity.IsZero;
-		cutscene.SetInteger("Side", num);
-		cutscene.SetBool("Left", num < 0 && flag2);
-		cutscene.SetBool("Right", num > 0 && flag2);
-		if (num < 0)
+		bool choosing = inBand && MasterController.GetInput().IsPressed(InputManager.Key.Interact, 0) && player.Velocity.IsZero;
+		cutscene.SetInteger("Side", side);
+		cutscene.SetBool("Left", side < 0 && choosing);
+		cutscene.SetBool("Right", side > 0 && choosing);
+		if (side < 0)
 		{
-			if (flag2)
+			if (choosing)
 			{
 				leftEmblem.SlowBurst();
 				leftEmblem.ToCompleted();
@@ -94,7 +94,7 @@ public class ConclusionCutsceneController : BoxObject
 				leftEmblem.ToReady();
 			}
 		}
-		else if (!flag2)
+		else if (!choosing)
 		{
 			leftEmblem.ToSpecial();
 		}
@@ -102,9 +102,9 @@ public class ConclusionCutsceneController : BoxObject
 		{
 			leftEmblem.ToDefault();
 		}
-		if (num > 0)
+		if (side > 0)
 		{
-			if (flag2)
+			if (choosing)
 			{
 				rightEmblem.SlowBurst();
 				rightEmblem.ToCompleted();
@@ -116,7 +116,7 @@ public class ConclusionCutsceneController : BoxObject
 				rightEmblem.ToReady();
 			}
 		}
-		else if (!flag2)
+		else if (!choosing)
 		{
 			rightEmblem.ToSpecial();
 		}
