@@ -25,11 +25,11 @@ public class ComponentLerper : MonoBehaviour {
         }
 
         destination.Clear();
-        foreach (Component cooponent in components) {
+        foreach (Component component in components) {
             // The lerper itself is left out so its own time field is never captured.
-            if (cooponent.GetType() != typeof(ComponentLerper)) {
+            if (component.GetType() != typeof(ComponentLerper)) {
                 List<float> snapshot = new List<float>();
-                SnapComponent(snapshot, cooponent);
+                SnapComponent(snapshot, component);
 
                 destination.Add(snapshot);
             }
@@ -37,14 +37,14 @@ public class ComponentLerper : MonoBehaviour {
     }
 
     public void SnapComponent(List<float> destination, Component component) {
-        FieldInfo[] FIarr = component.GetType().GetFields();
+        FieldInfo[] fields = component.GetType().GetFields();
 
         if (destination == null) {
             destination = new List<float>();
         }
         destination.Clear();
 
-        foreach (FieldInfo finfo in FIarr) {
+        foreach (FieldInfo finfo in fields) {
             // Only public, serializable instance floats are read.
             if (!finfo.IsStatic && !finfo.IsNotSerialized && finfo.IsPublic && finfo.FieldType == typeof(float)) {
                 destination.Add((float)(finfo.GetValue(component)));
