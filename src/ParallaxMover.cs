@@ -76,8 +76,8 @@ public class ParallaxMover : MonoBehaviour
 		MainCamera.farClipPlane = perspectiveLength - 0.2f;
 
 		// Calculate camera field of view for perspective so that the important stuff is still visible
-		float tmp = Mathf.Atan(ortho.GetComponent<Camera>().orthographicSize / perspectiveLength);
-		MainCamera.fieldOfView = tmp * 2 * Mathf.Rad2Deg;
+		float halfAngle = Mathf.Atan(ortho.GetComponent<Camera>().orthographicSize / perspectiveLength);
+		MainCamera.fieldOfView = halfAngle * 2 * Mathf.Rad2Deg;
 	}
 	
 	void Start()
@@ -105,11 +105,11 @@ public class ParallaxMover : MonoBehaviour
 	
 	void CreateTexture()
 	{
-		RenderTexture tmp = new RenderTexture(CorrectWidth, CorrectHeight, 16, RenderTextureFormat.ARGBFloat) { antiAliasing = 2, name = "Background_" + gameObject.name };
-		tmp.Create();
+		RenderTexture texture = new RenderTexture(CorrectWidth, CorrectHeight, 16, RenderTextureFormat.ARGBFloat) { antiAliasing = 2, name = "Background_" + gameObject.name };
+		texture.Create();
 
 		if (bgTexture != null) Destroy(bgTexture);
-		bgTexture = tmp;
+		bgTexture = texture;
 
 		if (quality == 1)
 		{
@@ -317,15 +317,15 @@ public class ParallaxMover : MonoBehaviour
 			
 		if (quad != null)
 		{
-			float mod_half_width, mod_half_height;
+			float quadWidth, quadHeight;
 			
 			// The quad is sized to the view frustum at the camera's distance from z=0, with the
 			// width widened by the aspect ratio.
-			mod_half_width = 2 * Mathf.Tan(Mathf.PI / 360 * MainCamera.fieldOfView) * -MainCamera.transform.position.z
+			quadWidth = 2 * Mathf.Tan(Mathf.PI / 360 * MainCamera.fieldOfView) * -MainCamera.transform.position.z
 							* MainCamera.pixelWidth / MainCamera.pixelHeight;
-			mod_half_height = 2 * Mathf.Tan(Mathf.PI / 360 * MainCamera.fieldOfView) * -MainCamera.transform.position.z;
+			quadHeight = 2 * Mathf.Tan(Mathf.PI / 360 * MainCamera.fieldOfView) * -MainCamera.transform.position.z;
 
-			quad.transform.localScale = new Vector3(mod_half_width, mod_half_height, 1);
+			quad.transform.localScale = new Vector3(quadWidth, quadHeight, 1);
 		}
 	}
 	
@@ -348,8 +348,8 @@ public class ParallaxMover : MonoBehaviour
 
 			// The follow fraction is 1 at orthoStart and 0 at orthoBack. Example: start 10, back
 			// 110, depth 60 gives 0.5, so the camera follows half of the main camera's x and y.
-			float t_pc = 1f - ((d - orthoStart) / (orthoBack - orthoStart));
-			t.position = new Vector3(layerPos.x * t_pc, layerPos.y * t_pc, t.position.z);
+			float followFraction = 1f - ((d - orthoStart) / (orthoBack - orthoStart));
+			t.position = new Vector3(layerPos.x * followFraction, layerPos.y * followFraction, t.position.z);
 		}
 	}
 	
