@@ -40,13 +40,13 @@ public class CameraSurrogate : MonoBehaviour {
 
     public static float MaxWidth {
         get {
-            return 1080 * 2.4f / HDMul;
+            return screen * maxres / HDMul;
         }
     }
 
     public static float MaxHeight {
         get {
-            return 1080 * 1.5f / HDMul;
+            return screen * multiplier / HDMul;
         }
     }
 
@@ -62,14 +62,13 @@ public class CameraSurrogate : MonoBehaviour {
 
         // Maps the inverse aspect ratio onto the 5:4 to 12:5 span, so the multiplier falls from
         // 1.5 at 5:4 to 1.0 at 12:5.
-        float val = Calc.Along(
+        float fraction = Calc.Along(
             1.0f / ratio,
             1.0f / minres,
             1.0f / maxres
         );
 
-        float value = Mathf.Lerp(low, high, val);
-        return value;
+        return Mathf.Lerp(low, high, fraction);
     }
 
     public static float RawZoomFromAspect(float ratio) {
