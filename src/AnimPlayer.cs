@@ -131,10 +131,10 @@ public class AnimPlayer : MonoBehaviour
         {
             // Replaces the first queued entry of that type, or the first entry that isn't a
             // StateAnimation; if none matches, nothing is queued.
-            int qa = GetQueueOf(overrideAnim);
-            if (qa > -1)
+            int queued = GetQueueOf(overrideAnim);
+            if (queued > -1)
             {
-                animQueue[qa] = anim;
+                animQueue[queued] = anim;
             }
         }
         else

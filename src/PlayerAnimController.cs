@@ -57,20 +57,20 @@ public class PlayerAnimController : AnimPlayer
         float angle = 0;
         // Rotation ease rate: 5 on floors, 15 on walls, 30 when dashing on a wall; only floor
         // contact keeps the surface angle.
-        float t = 5;
+        float easeRate = 5;
         if (p.Contact.Exists)
         {
             angle = (float)(double)p.Contact.Angle;
             if (p.Contact.GetKind == Vector.Kind.Ground)
             {
-                t = 5;
+                easeRate = 5;
             }
             else if(onWall && AnimIs("Dashing")){
-                t = 30;
+                easeRate = 30;
             }
             else if (onWall)
             {
-                t = 15;
+                easeRate = 15;
                 angle = 0;
             }
             else
@@ -78,7 +78,7 @@ public class PlayerAnimController : AnimPlayer
                 angle = 0;
             }
         }
-        transform.localRotation = Quaternion.Lerp(transform.localRotation, Quaternion.Euler(transform.localEulerAngles.x, transform.localEulerAngles.y, angle), Time.deltaTime * t);
+        transform.localRotation = Quaternion.Lerp(transform.localRotation, Quaternion.Euler(transform.localEulerAngles.x, transform.localEulerAngles.y, angle), Time.deltaTime * easeRate);
 
         if (isCloaking)
         {

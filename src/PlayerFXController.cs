@@ -112,15 +112,15 @@ public class PlayerFXController : PlayerModule
             if (overrideFollow == null)
             {
                 var anim = player.Modules.anim.CurrentAnimData as PlayerAnimation;
-                Vector3 fin = Vector3.zero;
+                Vector3 cloakPoint = Vector3.zero;
                 // With non-PlayerAnimation data the cloak point falls back to the sprite origin.
                 if(anim != null)
-                    fin = (Vector2)anim.cloakPoint[player.Modules.anim.CurrentFrame];
+                    cloakPoint = (Vector2)anim.cloakPoint[player.Modules.anim.CurrentFrame];
                 if (player.Modules.anim.Renderer.flipX)
-                    fin = new Vector3(-fin.x, fin.y);
+                    cloakPoint = new Vector3(-cloakPoint.x, cloakPoint.y);
                 // The world offset from the player transform is re-based onto player.Position,
                 // which can differ from the transform.
-                cloakTrail.Step(player.Modules.anim.Renderer.transform.TransformPoint(fin) - player.transform.position + (Vector3)(Vector2)player.Position, multiplier: multiplier, sputter: sputter);
+                cloakTrail.Step(player.Modules.anim.Renderer.transform.TransformPoint(cloakPoint) - player.transform.position + (Vector3)(Vector2)player.Position, multiplier: multiplier, sputter: sputter);
                 cloakTrail.facingRight = player.facingRight;
             }
             else
