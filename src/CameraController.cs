@@ -326,7 +326,7 @@ public class CameraController : GameplayObject {
 
         public float AspectRatio {
             get {
-                return (float)PixelWidth / (float)PixelHeight;
+                return (float)PixelWidth / PixelHeight;
             }
         }
     }

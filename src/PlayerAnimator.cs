@@ -656,7 +656,7 @@ public class PlayerAnimator : BaseAnimator<PlayerAnimator.Anims, PlayerAnimator.
 					}
 					break;
 				case Vector.Kind.Left:		case Vector.Kind.Right:
-					Set(Anim.Fly, (int) (CurrentFrame));
+					Set(Anim.Fly, CurrentFrame);
 					break;
 				case Vector.Kind.Ceiling:
 					if (CurrentAnim != Anim.SlideG) {
@@ -666,7 +666,7 @@ public class PlayerAnimator : BaseAnimator<PlayerAnimator.Anims, PlayerAnimator.
 			}
 		}
 		else {
-			Set(Anim.Fly, (int) CurrentFrame);
+			Set(Anim.Fly, CurrentFrame);
 		}
 		if (CurrentAnim == Anim.SlideC || CurrentAnim == Anim.SlideG) {
 			Increment();
