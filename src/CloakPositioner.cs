@@ -32,7 +32,7 @@ public class CloakPositioner : MonoBehaviour
 		}
 	}
 
-	Vector2 Get
+	Vector2 CloakPoint
 	{
 		get
 		{
@@ -116,6 +116,6 @@ public class CloakPositioner : MonoBehaviour
 		// The trail is shown only while the sprite matches a known frame.
 		trail.gameObject.SetActive(Valid);
 		if (Valid)
-			trail.Step(Get, multiplier);
+			trail.Step(CloakPoint, multiplier);
 	}
 }
