@@ -113,12 +113,12 @@ public abstract class BaseAnimator<T, TData, TComparer> : RootAnimator
         GameObject preloaded = new GameObject("Preloaded sprites of " + name);
         // Each animation's first frame is instantiated under an inactive object so its sprite is
         // loaded ahead of play.
-        foreach (AnimationData a in anims) {
-            if (a == null) {
+        foreach (AnimationData anim in anims) {
+            if (anim == null) {
                 continue;
             }
 
-            Utils.MakeSpriteGameObject(a.frames[0], preloaded.transform, a.name);
+            Utils.MakeSpriteGameObject(anim.frames[0], preloaded.transform, anim.name);
         }
 
         preloaded.SetActive(false);
