@@ -16,14 +16,14 @@ public class CompletedLevelInvoker : PlayObject
 	/// </summary>
 	public static void DoEvents()
 	{
-		foreach (CompletedLevelInvoker cli in MasterController.GetObjects().GetObjects<CompletedLevelInvoker>())
+		foreach (CompletedLevelInvoker invoker in MasterController.GetObjects().GetObjects<CompletedLevelInvoker>())
 		{
 			PlayerPip.LevelData data = null;
 
 			// Get the data for the given scene
-			if (cli.scene.IsValid)
+			if (invoker.scene.IsValid)
 			{
-				data = PlayerPip.Instance.data.perLevelData[cli.scene];
+				data = PlayerPip.Instance.data.perLevelData[invoker.scene];
 			}
 			else
 			{
@@ -35,11 +35,11 @@ public class CompletedLevelInvoker : PlayObject
 			{
 				if (data.completed)
 				{
-					cli.completed.Invoke();
+					invoker.completed.Invoke();
 				}
 				else
 				{
-					cli.nonCompleted.Invoke();
+					invoker.nonCompleted.Invoke();
 				}
 			}
 
