@@ -164,10 +164,10 @@ public class AnimPlayer : MonoBehaviour
 
         return -1;
     }
-    public void SetFrame(AnimationData anim, int f, bool triggerPause = true)
+    public void SetFrame(AnimationData anim, int index, bool triggerPause = true)
     {
         // Out-of-range indices are ignored, but negative ones are not checked.
-        if(f > anim.frames.Count - 1)
+        if(index > anim.frames.Count - 1)
         {
             return;
         }
@@ -179,7 +179,7 @@ public class AnimPlayer : MonoBehaviour
             }
         }
         currentAnim = anim;
-        frame = f;
+        frame = index;
         sr.sprite = anim.frames[frame];
     }
 

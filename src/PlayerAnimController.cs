@@ -91,8 +91,8 @@ public class PlayerAnimController : AnimPlayer
         // Heading in 0..360. Each 10 degrees is one CloakFast frame and the remainder is applied
         // as rotation; e.g. 127 degrees gives frame 12 turned 7 degrees.
         float angle = (Mathf.Atan2((float)p.Velocity.y, (float)p.Velocity.x) * Mathf.Rad2Deg + 360) % 360;
-        int f = Mathf.FloorToInt(angle / 10);
-        SetFrame(anims["CloakFast"], f, true);
+        int frameIndex = Mathf.FloorToInt(angle / 10);
+        SetFrame(anims["CloakFast"], frameIndex, true);
 
         float euler = angle % 10f;
         transform.localEulerAngles = new Vector3(transform.localEulerAngles.x, transform.localEulerAngles.y, euler);
