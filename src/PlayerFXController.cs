@@ -139,9 +139,9 @@ public class PlayerFXController : PlayerModule
         // On Left and Right contacts the effect shifts 64 units against the intent along the
         // normal, and on other kinds it does not.
         Coord change = contact.Normalized * (((contact.GetKind == Vector.Kind.Left || contact.GetKind == Vector.Kind.Right) ? -intent * 64 : 0));
-        Coord flip = contact.Normalized.TurnLeft;
+        Coord normal = contact.Normalized.TurnLeft;
         // Mirroring happens only for positive intent.
-        return SpawnDash((Vector2)(hbPos + fadeout * 32 + change), (Vector2)(-fadeout * 8 + flip * 2), intent > 0);
+        return SpawnDash((Vector2)(hbPos + fadeout * 32 + change), (Vector2)(-fadeout * 8 + normal * 2), intent > 0);
     }
     public void LandFX()
     {
