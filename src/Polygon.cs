@@ -234,12 +234,12 @@ public class Polygon : MonoBehaviour
 		// clockwise.
 		for (int i = 0; i < polyPoints.Count; i++)
 		{
-			Vector3 a = (Vector3)polyPoints[i];
+			Vector3 a = polyPoints[i];
 			Vector3 b;
 			if (i == polyPoints.Count - 1)
-				b = (Vector3)polyPoints[0];
+				b = polyPoints[0];
 			else
-				b = (Vector3)polyPoints[i + 1];
+				b = polyPoints[i + 1];
 
 			float x = b.x - a.x;
 			float y = b.y + a.y;
@@ -352,7 +352,7 @@ public class Polygon : MonoBehaviour
 			points = PointList();
 
 		// Try to link holes.
-		for (int numINNERTRIES = innerVerts.Count, offset = 0; offset < numINNERTRIES; offset++)
+		for (int holeCount = innerVerts.Count, offset = 0; offset < holeCount; offset++)
 		{
 			for (int hole = 0; hole < innerVerts.Count; hole++)
 			{
@@ -631,9 +631,9 @@ public class Polygon : MonoBehaviour
 
 	public static GameObject CreatePolygon(Vector vector, bool checkForHole = true, Layer layer = null)
 	{
-		List<Vector2> polyPoints_g = new List<Vector2>();
-		List<Vector> vectors_g = CrawlLoop(vector, polyPoints_g);
-		return CreatePolygon(polyPoints_g, vectors_g, checkForHole, layer);
+		List<Vector2> loopPoints = new List<Vector2>();
+		List<Vector> loopVectors = CrawlLoop(vector, loopPoints);
+		return CreatePolygon(loopPoints, loopVectors, checkForHole, layer);
 	}
 
 	public static void CopyPolygon(Transform source, Transform target)
@@ -809,7 +809,7 @@ public class Polygon : MonoBehaviour
 				Vector2 o1 = outerPoints[i];
 				Vector2 o2 = outerPoints[(i + 1) % numOuterPoints];
 
-				if (Calc.SegSeg((Coord)o1, (Coord)o2, (Coord)outerPoints[outerIndex], (Coord)innerPoints[pick][innerIndex], false))
+				if (Calc.SegSeg(o1, o2, outerPoints[outerIndex], innerPoints[pick][innerIndex], false))
 				{
 					crossed = true;
 					break;
@@ -831,7 +831,7 @@ public class Polygon : MonoBehaviour
 						Vector2 o1 = innerPoints[i][j];
 						Vector2 o2 = innerPoints[i][(j+1) % innerPoints[i].Count];
 
-						if (Calc.SegSeg((Coord)o1, (Coord)o2, (Coord)outerPoints[outerIndex], (Coord)innerPoints[pick][innerIndex], false))
+						if (Calc.SegSeg(o1, o2, outerPoints[outerIndex], innerPoints[pick][innerIndex], false))
 						{
 							crossed = true;
 							break;
