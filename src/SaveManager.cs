@@ -126,22 +126,22 @@ public static class SaveManager
 
 			// With no mesh, the points come from the collider's first path; otherwise they come
 			// from the mesh vertices.
-			bool deleteCollider = flatPoly.GetComponent<MeshFilter>().sharedMesh == null;
+			bool noMesh = flatPoly.GetComponent<MeshFilter>().sharedMesh == null;
 
 			Vector2[] points;
 
-			if (deleteCollider)
+			if (noMesh)
 			{
 				PolygonCollider2D col = polygon.GetComponent<PolygonCollider2D>();
 				points = col.GetPath(0);
 			}
 			else
 			{
-				Vector3[] triangles = polygon.GetComponent<MeshFilter>().sharedMesh.vertices;
-				points = new Vector2[triangles.Length];
+				Vector3[] vertices = polygon.GetComponent<MeshFilter>().sharedMesh.vertices;
+				points = new Vector2[vertices.Length];
 				for (int i = 0; i < points.Length; i++)
 				{
-					points[i] = triangles[i];
+					points[i] = vertices[i];
 				}
 			}
 
@@ -157,7 +157,7 @@ public static class SaveManager
 			}
 
 			// Start at local zero as if it wasn't actually some scaled or offset object
-			Coord lastKeypoint = (Coord)Vector2.zero;
+			Coord lastKeypoint = Vector2.zero;
 			Vector vector;
 			Vector2 lastPoint = Vector2.zero;
 			List<Vector> vectors = new List<Vector>();
@@ -169,7 +169,7 @@ public static class SaveManager
 				newPoint += (Vector2)polygon.position;
 				if (dirty && snapPolygons && noParallax)
 				{
-					newPoint -= VectorEditor.GetSnapOffset((Coord)newPoint);
+					newPoint -= VectorEditor.GetSnapOffset(newPoint);
 				}
 				newPoints.Add(newPoint);
 
@@ -193,7 +193,7 @@ public static class SaveManager
 				else
 				{
 					firstKeypoint = newPoint;
-					lastKeypoint = (Coord)newPoint;
+					lastKeypoint = newPoint;
 				}
 			}
 
@@ -215,7 +215,7 @@ public static class SaveManager
 
 				if (snapPolygons && noParallax)
 				{
-					Vector2 snapOffset = VectorEditor.GetSnapOffset((Coord)polygon.position);
+					Vector2 snapOffset = VectorEditor.GetSnapOffset(polygon.position);
 					polygon.position -= (Vector3)snapOffset;
 				}
 			}
@@ -263,7 +263,7 @@ public static class SaveManager
 		Coord end = vector.End;
 		// A coordinate counts as aligned only if rounding to 16 leaves it unchanged, for example
 		// 32 passes and 33 does not.
-		if (start.Round(16d) != start || end.Round(16d) != end)
+		if (start.Round(VectorEditor.GRID_SIZE) != start || end.Round(VectorEditor.GRID_SIZE) != end)
 		{
 			Debug.LogWarning("Warning: Vector not aligned to grid.");
 		}
