@@ -88,8 +88,8 @@ public class SerializableDictionary<TKey, TValue> : ISerializationCallbackReceiv
 		return dictionary.ContainsKey(key);
 	}
 
-	public bool ContainsValue(TValue key) {
-		return dictionary.ContainsValue(key);
+	public bool ContainsValue(TValue value) {
+		return dictionary.ContainsValue(value);
 	}
 
 	public bool Remove(TKey key) {
