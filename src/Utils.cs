@@ -305,8 +305,8 @@ public static class Utils
 				f.SetValue(destination, f.GetValue(source));
 			}
 		}
-		PropertyInfo[] pI = destination.GetType().GetProperties();
-		foreach (var p in pI) {
+		PropertyInfo[] properties = destination.GetType().GetProperties();
+		foreach (var p in properties) {
 			if (p.CanWrite && p.CanRead && p.DeclaringType != typeof(Component) && p.DeclaringType != typeof(UnityEngine.Object)) {
 				p.SetValue(destination, p.GetValue(source, null), null);
 			}
@@ -342,8 +342,7 @@ public static class Utils
 	    public static implicit operator UpdateLerping<T>(T value) {
 	        // Filling both slots makes a freshly assigned value interpolate to itself rather than
 	        // from default.
-	        var self = new UpdateLerping<T> { previous = value, current = value };
-	        return self;
+	        return new UpdateLerping<T> { previous = value, current = value };
 	    }
 
 	    /// <summary>
