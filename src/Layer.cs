@@ -277,14 +277,12 @@ public class Layer : MonoBehaviour
     public void TogglePolygonVisibility(bool show)
     {
         showPolygons = show;
-        Transform t = PolygonParent;
-        ToggleVisibility(show, true, t);
+        ToggleVisibility(show, true, PolygonParent);
     }
     public void ToggleArtVisibility(bool show)
     {
         this.showArt = show;
-        Transform t = ArtParent;
-        ToggleVisibility(show, false, t);
+        ToggleVisibility(show, false, ArtParent);
     }
 
     void ToggleVisibility(bool show, bool checkMesh, Transform t)
