@@ -43,7 +43,7 @@ public abstract class BoxObject : PlayObject, ICollisionCondition<Player>
         {
             // Snaps the hitbox outward to the 16-unit grid: the min corner is floored and the max
             // corner is ceiled, so the grid box always contains the raw box.
-            return new Rectangle(RawHitbox.A.Floor(16), RawHitbox.B.Ceiling(16));
+            return new Rectangle(RawHitbox.A.Floor(VectorEditor.GRID_SIZE), RawHitbox.B.Ceiling(VectorEditor.GRID_SIZE));
         }
     }
 
