@@ -80,16 +80,16 @@ public struct Vector
 	{
 		get
 		{
-			Angle AMod = this.Angle;
+			Angle angle = this.Angle;
 			// Boundaries: -60 counts as Left, 60 as Right, and both -135 and 135 and beyond are
 			// Ceiling.
-			if (AMod <= -135)
+			if (angle <= -135)
 				return Kind.Ceiling;
-			else if (AMod <= -60)
+			else if (angle <= -60)
 				return Kind.Left;
-			else if (AMod < 60)
+			else if (angle < 60)
 				return Kind.Ground;
-			else if (AMod < 135)
+			else if (angle < 135)
 				return Kind.Right;
 			else
 				return Kind.Ceiling;
@@ -502,17 +502,17 @@ public struct Vector
 			// and ties keep the earlier segment. With no hit the returned handle does not exist.
 			double t = 1;
 			double tMod;
-			VectorData c = null;
+			VectorData nearest = null;
 			foreach (KeyValuePair<int, VectorData> KVP in data)
 			{
 				tMod = Calc.PointPSeg(start, end, KVP.Value.Start, KVP.Value.End, false, true);
 				if (tMod >= 0 && tMod < t)
 				{
-					c = KVP.Value;
+					nearest = KVP.Value;
 					t = tMod;
 				}
 			}
-			return new Vector(c, data, this.id);
+			return new Vector(nearest, data, this.id);
 		}
 
 		/// <summary>
@@ -533,7 +533,7 @@ public struct Vector
 		{
 			double t = 1;
 			double tMod;
-			VectorData b = null;
+			VectorData nearest = null;
 			foreach (KeyValuePair<int, VectorData> KVP in data)
 			{
 				if (!constraint(new Vector(KVP.Value, data, this.id)))
@@ -541,18 +541,18 @@ public struct Vector
 				tMod = Calc.PointPSeg(start, end, KVP.Value.Start, KVP.Value.End, false, true);
 				if (tMod >= 0 && tMod < t)
 				{
-					b = KVP.Value;
+					nearest = KVP.Value;
 					t = tMod;
 				}
 			}
-			return new Vector(b, data, this.id);
+			return new Vector(nearest, data, this.id);
 		}
 
 		public Vector CollisionShapeSweep(IShape shape, Coord delta, Func<Vector, bool> constraint, double from = 0, double epsilon = 0)
 		{
 			double t = 1;
 			double tMod;
-			VectorData b = null;
+			VectorData nearest = null;
 			Vector h;
 
 			// Broad phase: the shape's bounds stretched along delta. For example, bounds
@@ -577,11 +577,11 @@ public struct Vector
 				// Hits earlier than from are ignored. The smallest t in [from, 1) wins.
 				if (tMod >= from && tMod < t)
 				{
-					b = KVP.Value;
+					nearest = KVP.Value;
 					t = tMod;
 				}
 			}
-			return new Vector(b, data, this.id);
+			return new Vector(nearest, data, this.id);
 		}
 
 		//=================
@@ -632,14 +632,13 @@ public struct Vector
 				{
 					Vector v = lists[i][j];
 					// Handles are structs, so each one is rebuilt and stored back into the list.
-					Vector k =
+					lists[i][j] =
 						new Vector()
 						{
 							data = v.data,
 							index = v.index,
 							dictKey = this.id
 						};
-					lists[i][j] = k;
 				}
 			return true;
 		}
