@@ -50,11 +50,11 @@ public class EditorManager : MonoBehaviour
         // This complicated method ignores immediate GameObjects that haven't had their displays loaded in from the editor yet
         for (int i = 0; i < parent.childCount; i++)
         {
-            Transform v = parent.GetChild(i);
+            Transform child = parent.GetChild(i);
 
             // Each direct child is searched through the project's GetComponentsInChildrenAlternate
             // extension rather than Unity's GetComponentsInChildren.
-            MeshRenderer[] renderers = v.GetComponentsInChildrenAlternate<MeshRenderer>();
+            MeshRenderer[] renderers = child.GetComponentsInChildrenAlternate<MeshRenderer>();
             foreach (var r in renderers)
             {
                 r.enabled = false;
@@ -109,11 +109,11 @@ public class EditorManager : MonoBehaviour
     {
         // GetOrAddComponent can return an existing GameEditor of a different subtype, which is
         // checked below.
-        editor = (GameEditor) gameObject.GetOrAddComponent<T>();
+        editor = gameObject.GetOrAddComponent<T>();
         if (editor.GetType() != typeof(T))
         {
             DestroyImmediate(editor);
-            editor = (GameEditor) gameObject.AddComponent<T>();
+            editor = gameObject.AddComponent<T>();
             // ExitGUI throws to abort the current IMGUI pass after the component swap, so the
             // events below are populated on a later call.
             GUIUtility.ExitGUI();
