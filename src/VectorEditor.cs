@@ -330,10 +330,10 @@ public class VectorEditor : GameEditor {
 					// instead of continuing this one.
 					ed.EndTools();
 
-					int failed = 0;
-					int badLength = 0;
-					int badAlign = 0;
-					poly.GetComponent<Polygon>().RemakeVectorCorners(false, ref failed, ref badLength, ref badAlign);
+					int destroyed = 0;
+					int cornersAdded = 0;
+					int semiCorners = 0;
+					poly.GetComponent<Polygon>().RemakeVectorCorners(false, ref destroyed, ref cornersAdded, ref semiCorners);
 					return true;
 				}
 
@@ -480,16 +480,14 @@ public class VectorEditor : GameEditor {
 			Vector hover = man.CollisionCircle(ed.mouse, CIRCLE_RADIUS);
 			if(!hover.Exists)
 				return false;
-			// The names rise and run are swapped against the usual meaning: rise holds the x
-			// change and run the y change.
-			double rise = hover.End.x - hover.Start.x;
-			double run = hover.End.y - hover.Start.y;
+			double dx = hover.End.x - hover.Start.x;
+			double dy = hover.End.y - hover.Start.y;
 			// Dividing the segment by the GCD of its lengths in grid cells gives the grid points
 			// that lie exactly on it. Example: a segment 64 by 32 is 4 by 2 cells, GCD 2, so there
 			// are 3 points spaced (32, 16).
-			int gcd = Calc.GCD(Math.Abs(rise / GRID_SIZE), Math.Abs(run / GRID_SIZE));
-			double xStep = rise/gcd;
-			double yStep = run/gcd;
+			int gcd = Calc.GCD(Math.Abs(dx / GRID_SIZE), Math.Abs(dy / GRID_SIZE));
+			double xStep = dx/gcd;
+			double yStep = dy/gcd;
 			bool first = true;
 			float smallest = 0;
 			Coord best = new Coord(), after = new Coord();
@@ -514,11 +512,11 @@ public class VectorEditor : GameEditor {
 							} else {
 								hover = hover.Tail;
 							}
-							rise = hover.End.x - hover.Start.x;
-							run = hover.End.y - hover.Start.y;
-							gcd = Calc.GCD(Math.Abs(rise / GRID_SIZE), Math.Abs(run / GRID_SIZE));
-							xStep = rise/gcd;
-							yStep = run/gcd;
+							dx = hover.End.x - hover.Start.x;
+							dy = hover.End.y - hover.Start.y;
+							gcd = Calc.GCD(Math.Abs(dx / GRID_SIZE), Math.Abs(dy / GRID_SIZE));
+							xStep = dx/gcd;
+							yStep = dy/gcd;
 						}
 					}
 					after = new Coord(best.x + xStep, best.y + yStep);
@@ -786,7 +784,7 @@ public class VectorEditor : GameEditor {
 			if(tool == null || tool.DrawGizmos(parallaxOffset)) {
 				if(scene != null) {
 					int imod = (int)editorGridSize;
-					Vector3 mod = (Vector2)LayerManager.CurrentLayer.GetParallaxOffset();
+					Vector3 mod = LayerManager.CurrentLayer.GetParallaxOffset();
 					// offset grid by parallax - modulo distance
 					mod = new Vector2(mod.x % imod, mod.y % imod);
 					Gizmos.color = new Color(1, 1, 1, 0.1f);
@@ -813,7 +811,7 @@ public class VectorEditor : GameEditor {
 					// smart options and the selection are not drawn.
 					if(vectorMan == null)
 						return;
-					Coord layerOffset = (Coord) l.GetParallaxOffset();
+					Coord layerOffset = l.GetParallaxOffset();
 					if(deleteBadVectors) {
 						DrawAndDeleteBads(vectorMan);
 					} else {
@@ -831,7 +829,7 @@ public class VectorEditor : GameEditor {
 		}
 		if(tool == null) {
 			Gizmos.color = new Color(1.0f, 1.0f, 1.0f, 1.0f);
-			Gizmos.DrawWireSphere((Vector2)GetMouse() + LayerManager.CurrentLayer.GetParallaxOffset(), 8 * (float) GetScale());
+			Gizmos.DrawWireSphere((Vector2)GetMouse() + LayerManager.CurrentLayer.GetParallaxOffset(), 8 * GetScale());
 		}
 		// Asset visibility changes only when the flag flips, so assets are found and hidden once
 		// and not on every pass.
@@ -845,7 +843,7 @@ public class VectorEditor : GameEditor {
 		if(color == new Color())
 			Gizmos.color = new Color(1.0f, 1.0f, 1.0f, 1.0f);
 		else Gizmos.color = color;
-		Gizmos.DrawWireSphere((Vector2)coord, 4 * (float) GetScale());
+		Gizmos.DrawWireSphere((Vector2)coord, 4 * GetScale());
 	}
 
 	private void DrawVector(Vector v, Color? color = null, Coord offset = new Coord()) {
@@ -853,7 +851,7 @@ public class VectorEditor : GameEditor {
 			if(LayerManager.CurrentLayer.name == Layer.PLAYER_LAYER) {
 				// On the player layer, segments with an endpoint off the GRID_SIZE grid are drawn
 				// red.
-				if((Coord)v.Start.Round(VectorEditor.GRID_SIZE) != v.Start || (Coord)v.End.Round(VectorEditor.GRID_SIZE) != v.End) {
+				if(v.Start.Round(VectorEditor.GRID_SIZE) != v.Start || v.End.Round(VectorEditor.GRID_SIZE) != v.End) {
 					Gizmos.color = new Color(1.0f, 0.0f, 0.0f, 1.0f);
 				} else {
 					Gizmos.color = new Color(1.0f, 1.0f, 1.0f, 1.0f);
@@ -873,19 +871,19 @@ public class VectorEditor : GameEditor {
 			// back.
 			if(!v.Head.Exists) {
 				Gizmos.color = new Color(1.0f, 0.0f, 0.0f, 1.0f);
-				Gizmos.DrawWireSphere((Vector2)(v.Start + offset), 4 * (float) GetScale());
+				Gizmos.DrawWireSphere((Vector2)(v.Start + offset), 4 * GetScale());
 			} else if(v.Head.Tail == v) {
 				Gizmos.DrawWireSphere((Vector2)(v.Start + offset), 2);
 			} else {
 				Gizmos.color = new Color(1.0f, 0.0f, 0.0f, 1.0f);
-				Gizmos.DrawWireCube((Vector2)(v.Start + offset), Vector3.one * 16 * (float) GetScale());
+				Gizmos.DrawWireCube((Vector2)(v.Start + offset), Vector3.one * 16 * GetScale());
 			}
 			if(!v.Tail.Exists) {
 				Gizmos.color = new Color(0.0f, 1.0f, 0.0f, 1.0f);
-				Gizmos.DrawWireSphere((Vector2)(v.End + offset), 4 * (float) GetScale());
+				Gizmos.DrawWireSphere((Vector2)(v.End + offset), 4 * GetScale());
 			} else if(v.Tail.Head != v) {
 				Gizmos.color = new Color(1.0f, 0.0f, 0.0f, 1.0f);
-				Gizmos.DrawWireCube((Vector2)(v.End + offset), Vector3.one * 16 * (float) GetScale());
+				Gizmos.DrawWireCube((Vector2)(v.End + offset), Vector3.one * 16 * GetScale());
 			}
 		}
 	}
