@@ -43,9 +43,9 @@ public class VectorAssets : MonoBehaviour
 
 		var animators = Resources.LoadAll<AnimatorSimple>("VectorAssets");
 
-		foreach (AnimatorSimple sprite in animators) 
+		foreach (AnimatorSimple animator in animators) 
 		{
-			themes.Add(sprite.name);
+			themes.Add(animator.name);
 		}
 	}
 
@@ -161,10 +161,10 @@ public class VectorAssets : MonoBehaviour
 				ok = false;
 			}
 
-			int x = 0; int y = 0; int z = 0;
+			int destroyed = 0; int added = 0; int semi = 0;
 			// Corners are rebuilt after new pieces are added; the ref counters are not read
 			// afterwards.
-			polygon.GetComponent<Polygon> ().RemakeVectorCorners (false, ref x, ref y, ref z);
+			polygon.GetComponent<Polygon> ().RemakeVectorCorners (false, ref destroyed, ref added, ref semi);
 		}
 	}
 
