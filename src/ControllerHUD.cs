@@ -35,20 +35,20 @@ public class ControllerHUD : MonoBehaviour
     void Update()
     {
         // X is negated so the arrow angle below matches screen direction.
-        float tox = Input.GetAxis("Axis1")*-1;
-        float toy = Input.GetAxis("Axis2");
-        thumbTextX.text = tox.ToString();
-        thumbTextX2.text = tox.ToString();
-        thumbTextY.text = toy.ToString();
-        thumbTextY2.text = toy.ToString();
+        float stickX = Input.GetAxis("Axis1")*-1;
+        float stickY = Input.GetAxis("Axis2");
+        thumbTextX.text = stickX.ToString();
+        thumbTextX2.text = stickX.ToString();
+        thumbTextY.text = stickY.ToString();
+        thumbTextY2.text = stickY.ToString();
 
         float deadzone = 0.1f;
 
         // The arrow is hidden while both axes are within 0.1, so a resting stick shows nothing.
-        thumbstick.SetActive((Math.Abs(tox) > deadzone || Math.Abs(toy) > deadzone));
+        thumbstick.SetActive((Math.Abs(stickX) > deadzone || Math.Abs(stickY) > deadzone));
         // Atan2 gives 0 degrees for stick right; adding 90 turns the sprite. Example: stick up (0,
         // 1) gives 90 + 90 = 180.
-        float angle = Mathf.Atan2(toy, tox) * Mathf.Rad2Deg + 90;
+        float angle = Mathf.Atan2(stickY, stickX) * Mathf.Rad2Deg + 90;
         thumbstick.transform.rotation = Quaternion.Euler(0, 0, angle);
 
         HUD_jump.SetActive(Input.GetButton("Button0"));
@@ -59,9 +59,9 @@ public class ControllerHUD : MonoBehaviour
 
         // Triggers are read as axes, not buttons, and count as pressed past the same 0.1
         // threshold.
-        float temp = Input.GetAxis("Axis10");
-        HUD_rt.SetActive(temp > deadzone);
-        temp = Input.GetAxis("Axis9");
-        HUD_lt.SetActive(temp > deadzone);
+        float trigger = Input.GetAxis("Axis10");
+        HUD_rt.SetActive(trigger > deadzone);
+        trigger = Input.GetAxis("Axis9");
+        HUD_lt.SetActive(trigger > deadzone);
     }
 }
