@@ -7,8 +7,8 @@ public class FPSCounter : MonoBehaviour
 
     float lastUpdate;
     int fixedCount;
-    int numCount;
-    float averageNumber;
+    int frameCount;
+    float fpsSum;
     float updateRate = 1;
 
     void FixedUpdate()
@@ -20,15 +20,15 @@ public class FPSCounter : MonoBehaviour
     {
         // Averages instantaneous frame rate over about one second, e.g. 60 frames at 0.016 s shows
         // about 62.50.
-        averageNumber += (1.0f / Time.deltaTime);
-        numCount++;
+        fpsSum += (1.0f / Time.deltaTime);
+        frameCount++;
 
         if (Time.time - lastUpdate > updateRate)
         {
             lastUpdate = Time.time;
-            box.text = (averageNumber / numCount).ToString("F2") + " ; " + fixedCount;
-            averageNumber = 0;
-            numCount = 0;
+            box.text = (fpsSum / frameCount).ToString("F2") + " ; " + fixedCount;
+            fpsSum = 0;
+            frameCount = 0;
         }
         // Reset every frame, so the number shown is the FixedUpdate steps since the previous
         // frame, not per second.
