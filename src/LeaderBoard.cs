@@ -65,9 +65,9 @@ public class LeaderBoard : MonoBehaviour {
 
 		rectTransform = GetComponent<RectTransform>();
 
-		var llwidth = rectTransform.sizeDelta.x / 2;
-		visibleX = -llwidth;
-		hiddenX = llwidth;
+		var halfWidth = rectTransform.sizeDelta.x / 2;
+		visibleX = -halfWidth;
+		hiddenX = halfWidth;
 
 		XPosition = hiddenX;
 		visible = false;
