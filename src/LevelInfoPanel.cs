@@ -64,38 +64,38 @@ public class LevelInfoPanel : MonoBehaviour
             selectButton(xboxButtons, selection);
             selectButton(ps4Buttons, selection);
         };
-        GameObject p = null;
+        GameObject shownButtons = null;
 
         InputManager input = MasterController.GetInput();
         switch (input.DisplayPeripheral)
         {
             case Peripheral.Keyboard:
                 {
-                    p = keyboardButtons;
+                    shownButtons = keyboardButtons;
                 }
                 break;
             case Peripheral.XBox:
                 {
-                    p = xboxButtons;
+                    shownButtons = xboxButtons;
                 }
                 break;
             case Peripheral.PS4:
                 {
-                    p = ps4Buttons;
+                    shownButtons = ps4Buttons;
                 }
                 break;
         }
-        selectPeripheralButtons(p);
+        selectPeripheralButtons(shownButtons);
 
         if (replay)
         {
-            p.transform.Find("Enter/text").gameObject.SetActive(false);
-            p.transform.Find("Enter/replay").gameObject.SetActive(true);
+            shownButtons.transform.Find("Enter/text").gameObject.SetActive(false);
+            shownButtons.transform.Find("Enter/replay").gameObject.SetActive(true);
         }
         else
         {
-            p.transform.Find("Enter/text").gameObject.SetActive(true);
-            p.transform.Find("Enter/replay").gameObject.SetActive(false);
+            shownButtons.transform.Find("Enter/text").gameObject.SetActive(true);
+            shownButtons.transform.Find("Enter/replay").gameObject.SetActive(false);
         }
     }
 
