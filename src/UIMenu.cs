@@ -49,8 +49,7 @@ public class UIMenu : MonoBehaviour {
 		if (target == null) {
 			return;
 		}
-		GameObject gameTarget = target.gameObject;
-		SelectedObject = gameTarget;
+		SelectedObject = target.gameObject;
 		// Snaps instead of lerping so the highlights do not slide in from an old position.
 		SnapHighlightsToPosition ();
 	}
@@ -119,8 +118,7 @@ public class UIMenu : MonoBehaviour {
 		get {
 			// Example: preferred width 100 gives 100 * 1.25 + 174.1 = 299.1, and the result is
 			// capped at maxHighlightWidth, 500.
-			float x = Mathf.Min( maxHighlightWidth, ((LayoutUtility.GetPreferredWidth(SelectedRect) * multiplier + minHighlightWidth) ) );
-			return x;
+			return Mathf.Min( maxHighlightWidth, ((LayoutUtility.GetPreferredWidth(SelectedRect) * multiplier + minHighlightWidth) ) );
 		}
 	}
 
