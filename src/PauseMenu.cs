@@ -102,22 +102,21 @@ public class PauseMenu : MonoBehaviour
 
             var manager = MasterController.GetObjects();
 
-            var curTotems = manager.ObjectCount<Totem>();
+            var totalTotems = manager.ObjectCount<Totem>();
 
-            if (curTotems == 0)
+            if (totalTotems == 0)
             {
                 totems.SetActive(false);
             }
             else
             {
                 totems.SetActive(true);
-                int score2 = 0;
-                var totemObects = manager.GetObjects<Totem>();
-                foreach (Totem t in totemObects)
+                int collectedTotems = 0;
+                foreach (Totem t in manager.GetObjects<Totem>())
                 {
-                    if (t.collected) score2++;
+                    if (t.collected) collectedTotems++;
                 }
-                totems.GetComponentInChildren<UnityEngine.UI.Text>().text = score2 + "/" + curTotems;
+                totems.GetComponentInChildren<UnityEngine.UI.Text>().text = collectedTotems + "/" + totalTotems;
             }
 
         }
@@ -233,22 +232,21 @@ public class PauseMenu : MonoBehaviour
 
             var manager = MasterController.GetObjects();
 
-            var curTotems = manager.ObjectCount<Totem>();
+            var totalTotems = manager.ObjectCount<Totem>();
 
-            if (curTotems == 0)
+            if (totalTotems == 0)
             {
                 totemCounter.SetActive(false);
             }
             else
             {
                 totemCounter.SetActive(true);
-                int score2 = 0;
-                var totemObects = manager.GetObjects<Totem>();
-                foreach (Totem t in totemObects)
+                int collectedTotems = 0;
+                foreach (Totem t in manager.GetObjects<Totem>())
                 {
-                    if (t.collected) score2++;
+                    if (t.collected) collectedTotems++;
                 }
-                totemCounter.GetComponentInChildren<UnityEngine.UI.Text>().text = score2 + "/" + curTotems;
+                totemCounter.GetComponentInChildren<UnityEngine.UI.Text>().text = collectedTotems + "/" + totalTotems;
             }
         }
         else
