@@ -18,8 +18,7 @@ namespace ValviRio.KingsBird.UI
         {
             DistinctResolutions = Screen.resolutions.Distinct ().OrderBy (res => res.width).ToArray ();
 
-            var tmp = UnityEngine.GameObject.Find ("DDCanvas/PauseMenu/Menu/Options/VideoGroup/Options/Resolution").GetComponent<UISelectorString> ();
-            tmp.ValuesToUse = DistinctResolutions.Select (x => x.width + " x " + x.height).ToList ();
+            UnityEngine.GameObject.Find ("DDCanvas/PauseMenu/Menu/Options/VideoGroup/Options/Resolution").GetComponent<UISelectorString> ().ValuesToUse = DistinctResolutions.Select (x => x.width + " x " + x.height).ToList ();
 
             Load ();
         }
@@ -196,9 +195,9 @@ namespace ValviRio.KingsBird.UI
         {
             set
             {
-                foreach (var S in FlowShaderProcessor.AllFlows)
+                foreach (var flow in FlowShaderProcessor.AllFlows)
                 {
-                    S.gameObject.SetActive (!value);
+                    flow.gameObject.SetActive (!value);
                 }
             }
         }
@@ -207,9 +206,9 @@ namespace ValviRio.KingsBird.UI
         {
             set
             {
-                foreach (var S in FlowShaderProcessor.AllFlows)
+                foreach (var flow in FlowShaderProcessor.AllFlows)
                 {
-                    S.skipCount = System.Math.Max (1, value);
+                    flow.skipCount = System.Math.Max (1, value);
                 }
             }
         }
