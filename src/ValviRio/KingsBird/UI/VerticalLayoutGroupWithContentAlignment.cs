@@ -16,7 +16,7 @@ namespace ValviRio.KingsBird.UI
 
             for ( int i = 0; i < rectChildren.Count; i++ )
             {
-                RectTransform child = rectChildren[ i ] as RectTransform;
+                RectTransform child = rectChildren[ i ];
 
                 var minWidth = LayoutUtility.GetMinSize( child, 0 );
                 var preferredWidth = LayoutUtility.GetPreferredSize( child, 0 );
