@@ -39,11 +39,9 @@ public class GameJoltController : ILeaderboardController
 
 	public void LoadOwnScore(int tableId, Action<LeaderboardEntry> callback)
 	{
-		string guid = ScoreManager.GetLeaderboardID();
-
 		// Looks up this player's single score by leaderboard ID; with none found an empty entry is
 		// passed on without a rank.
-		GameJolt.API.Scores.Get(guid, (scores) =>
+		GameJolt.API.Scores.Get(ScoreManager.GetLeaderboardID(), (scores) =>
 		{
 			if (scores == null || scores.Length == 0)
 			{
@@ -136,7 +134,7 @@ public class GameJoltController : ILeaderboardController
 	{
 		string extraData = score.Extra;
 
-		var entry = new LeaderboardEntry()
+		return new LeaderboardEntry()
 		{
 			playerName = ScoreManager.GetPlayerName(extraData),
 			value = score.Value,
@@ -144,7 +142,5 @@ public class GameJoltController : ILeaderboardController
 			replay = ScoreManager.GetDelimitedString(extraData, 1),
 			version = ScoreManager.GetVersionString(extraData)
 		};
-
-		return entry;
 	}
 }
