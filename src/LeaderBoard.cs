@@ -149,8 +149,7 @@ public class LeaderBoard : MonoBehaviour {
 		{
 			// Takes the last aboveToAdd results. With above = 4 and aboveToAdd = 3, indices 1..3
 			// are used.
-			var entry = scoresAbove[i + (above - aboveToAdd)];
-			entries.Add(entry);
+			entries.Add(scoresAbove[i + (above - aboveToAdd)]);
 		}
 		for (int i = 0; i < below && entries.Count < 5; i++)
 			entries.Add(scoresBelow[i]);
