@@ -40,8 +40,7 @@ public class LevelInfoDisplay : MonoBehaviour
                 {
                     // The prefab is loaded from Resources only when no LevelInfoPanel singleton
                     // exists yet.
-                    GameObject prefab = Resources.Load<GameObject>("LevelInfoPanel");
-                    uiDisplay = Instantiate(prefab);
+                    uiDisplay = Instantiate(Resources.Load<GameObject>("LevelInfoPanel"));
                 }
                 uiDisplay.transform.SetParent(canvas.transform);
                 uiDisplay.transform.SetAsFirstSibling(); // Put the LevelInfoPanel behind EndScreen in the UI
@@ -126,8 +125,7 @@ public class LevelInfoDisplay : MonoBehaviour
         {
             if (endPoint.scene.IsValid)
             {
-                SceneNode.LevelData data = LevelManager.Instance.GetNode(endPoint.scene).levelData;
-                if (data.type == SceneNode.LevelType.Level)
+                if (LevelManager.Instance.GetNode(endPoint.scene).levelData.type == SceneNode.LevelType.Level)
                 {
                     return false;
                 }
