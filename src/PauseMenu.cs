@@ -418,9 +418,7 @@ public class PauseMenu : MonoBehaviour
                 SetPaused(false);
 
                 AudioPool.StopAllSounds();
-                var pip = PlayerPip.Instance;
-
-                pip.ResetSave(true);
+                PlayerPip.Instance.ResetSave(true);
             }
             else
             {
@@ -434,9 +432,7 @@ public class PauseMenu : MonoBehaviour
         SetPaused(false);
         AudioPool.StopAllSounds();
 
-        var totems = GameObject.FindObjectsOfType<Totem>();
-
-        foreach (var totem in totems)
+        foreach (var totem in GameObject.FindObjectsOfType<Totem>())
         {
             totem.Collect();
         }
