@@ -47,7 +47,7 @@ public abstract class BaseInputManager<TKey, TAxis, KeyComparer, AxisComparer> :
 			// True only for the newest entry, and only while the current tick is at most 10 ticks
 			// after that entry. Example: a press inserted at tick 100 counts as recent through
 			// tick 110.
-			return comparer.Equals(state, entry.State) && time <= entry.Time + 10;
+			return comparer.Equals(state, entry.State) && time <= entry.Time + inputBuffer;
 		}
 
 	}

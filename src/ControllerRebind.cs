@@ -29,10 +29,9 @@ public class ControllerRebind : MonoBehaviour
         {
             // Scans the twelve GPButtons values in order; when several are held, the lowest index
             // wins.
-            for (int i = 0; i < 12; i++)
+            for (int i = 0; i < (int)GPButtons.COUNT; i++)
             {
-                bool b = GamepadManager.GetBool((GPButtons)i);
-                if (b)
+                if (GamepadManager.GetBool((GPButtons)i))
                 {
                     // Remove then Add replaces the binding; Add alone would throw on the existing
                     // key.

@@ -10,8 +10,8 @@ public class GamepadManager : MonoBehaviour {
     /// <summary>
     /// Sized to the twelve GPButtons and six GPAxis values, indexed by their int value.
     /// </summary>
-    static bool[] prevButtons = new bool[12];
-    static double[] prevAxis = new double[6];
+    static bool[] prevButtons = new bool[(int)GPButtons.COUNT];
+    static double[] prevAxis = new double[(int)GPAxis.COUNT];
     public static ControllerType controllerType;
 
     /// <summary>
@@ -113,8 +113,7 @@ public class GamepadManager : MonoBehaviour {
     public static bool GetBool(GPAxis axis, bool positive)
     {
         string binding = axisBindings[controllerType][axis];
-        bool b = positive ? Input.GetAxis(binding) > deadzone : Input.GetAxis(binding) < -deadzone;
-        return b;
+        return positive ? Input.GetAxis(binding) > deadzone : Input.GetAxis(binding) < -deadzone;
     }
     public static float GetFloat(GPAxis axis)
     {
@@ -136,14 +135,14 @@ public class GamepadManager : MonoBehaviour {
     /// </summary>
     private void LateUpdate()
     {
-        for(int i = 0; i < 12; i++)
+        for(int i = 0; i < (int)GPButtons.COUNT; i++)
         {
             string binding = buttonBindings[controllerType][(GPButtons)i];
             // Uses the deadzone as GetBool does, so a lightly pressed analog trigger does not count
             // as previously held.
             prevButtons[i] = Input.GetAxis(binding) > deadzone;
         }
-        for(int i = 0; i < 6; i++)
+        for(int i = 0; i < (int)GPAxis.COUNT; i++)
         {
             string binding = axisBindings[controllerType][(GPAxis)i];
             prevAxis[i] = Input.GetAxis(binding);
