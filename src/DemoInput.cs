@@ -217,10 +217,10 @@ public class DemoInput : MonoBehaviour
         }
         else
         {
-            bool lt = GamepadManager.GetBool(GPButtons.LB);
-            bool rt = GamepadManager.GetBool(GPButtons.RB);
+            bool lb = GamepadManager.GetBool(GPButtons.LB);
+            bool rb = GamepadManager.GetBool(GPButtons.RB);
 
-            if (lt && rt)
+            if (lb && rb)
             {
                 // RB is checked twice; the combination is LB, RB and both stick clicks held
                 // together.
