@@ -11,7 +11,7 @@ public class ReplayController : MonoBehaviour
     private static ReplayController instance;
     private bool isReplay;
 
-    private ReplayData currentReplayManager;
+    private ReplayData currentReplay;
 
     public static ReplayController Instance {
         get {
@@ -26,9 +26,9 @@ public class ReplayController : MonoBehaviour
         }
     }
 
-    public static ReplayData CurrentReplayManager {
+    public static ReplayData CurrentReplay {
         get {
-            return Instance.currentReplayManager;
+            return Instance.currentReplay;
         }
     }
 
@@ -38,10 +38,10 @@ public class ReplayController : MonoBehaviour
         }
     }
 
-    public static void TriggerReplay(ReplayData replayManager) {
+    public static void TriggerReplay(ReplayData replay) {
         // Stays true until NoLongerReplay is called; loading a new scene does not reset it.
         Instance.isReplay = true;
-        Instance.currentReplayManager = replayManager;
+        Instance.currentReplay = replay;
     }
 
     public static void NoLongerReplay() {

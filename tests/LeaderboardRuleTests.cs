@@ -199,8 +199,8 @@ public class ReplayFileRuleTests
         ReplayController.LoadReplay(level.name, MasterController.GetPlayer().framesInLevel);
 
         Assert.True(ReplayController.IsReplay);
-        Assert.Equal((uint)level.buildIndex, ReplayController.CurrentReplayManager.levelID);
-        Assert.Equal(saved.BuffersToString(), ReplayController.CurrentReplayManager.BuffersToString());
+        Assert.Equal((uint)level.buildIndex, ReplayController.CurrentReplay.levelID);
+        Assert.Equal(saved.BuffersToString(), ReplayController.CurrentReplay.BuffersToString());
         ReplayController.NoLongerReplay();
         Directory.Delete("Assets", true);
     }
