@@ -618,15 +618,15 @@ public abstract class BaseInputManager<TKey, TAxis, KeyComparer, AxisComparer> :
 	public void SaveReplay() {
 		var scene = SceneManager.GetActiveScene().name;
 		Player player = MasterController.GetPlayer();
-		ReplayData rm = new ReplayData((uint)LevelDataManager.LevelData);
-		rm.startPosition = player.GetStartPos();
-		SetBuffers(ref rm.buttonBuffers, ref rm.axisBuffers);
+		ReplayData replay = new ReplayData((uint)LevelDataManager.LevelData);
+		replay.startPosition = player.GetStartPos();
+		SetBuffers(ref replay.buttonBuffers, ref replay.axisBuffers);
 		// The end time is 30 ticks past the last recorded tick, so playback runs a little beyond
 		// the final input.
-		rm.endTime = timeCount + 30;
+		replay.endTime = timeCount + 30;
 		BinaryFormatter bf = new BinaryFormatter();
 		FileStream file = File.Create(GetReplayLocation(scene, player.framesInLevel));
-		bf.Serialize(file, rm);
+		bf.Serialize(file, replay);
 		file.Close();
 	}
 
@@ -688,15 +688,15 @@ public abstract class BaseInputManager<TKey, TAxis, KeyComparer, AxisComparer> :
 		return saveDir + "/" + sceneName + " Time-" + time  + ".replay";
 	}
 
-	public void LoadReplayBuffers(ReplayData rm) {
+	public void LoadReplayBuffers(ReplayData replay) {
 		isReplay = true;
-		foreach (int buttonKey in rm.buttonBuffers.Keys) {
+		foreach (int buttonKey in replay.buttonBuffers.Keys) {
 			List<Entry<ButtonChannel.State>> replayBuffer = new List<Entry<ButtonChannel.State>>();
 			// Entries are built in the dictionary's enumeration order. Replay Update relies on
 			// ascending times.
-			foreach (uint time in rm.buttonBuffers[buttonKey].Keys) {
+			foreach (uint time in replay.buttonBuffers[buttonKey].Keys) {
 				Entry<ButtonChannel.State> entry =
-					new Entry<ButtonChannel.State>((ButtonChannel.State)rm.buttonBuffers[buttonKey][time], time);
+					new Entry<ButtonChannel.State>((ButtonChannel.State)replay.buttonBuffers[buttonKey][time], time);
 				replayBuffer.Add(entry);
 			}
 
@@ -705,11 +705,11 @@ public abstract class BaseInputManager<TKey, TAxis, KeyComparer, AxisComparer> :
 			buttons[ToKey(buttonKey)] = new ButtonReplay(replayBuffer);
 		}
 
-		foreach (int axisKey in rm.axisBuffers.Keys) {
+		foreach (int axisKey in replay.axisBuffers.Keys) {
 			List<Entry<AxisChannel.State>> replayBuffer = new List<Entry<AxisChannel.State>>();
-			foreach (uint time in rm.axisBuffers[axisKey].Keys) {
+			foreach (uint time in replay.axisBuffers[axisKey].Keys) {
 				Entry<AxisChannel.State> entry =
-					new Entry<AxisChannel.State>((AxisChannel.State)rm.axisBuffers[axisKey][time], time);
+					new Entry<AxisChannel.State>((AxisChannel.State)replay.axisBuffers[axisKey][time], time);
 				replayBuffer.Add(entry);
 			}
 

@@ -472,8 +472,7 @@ public class PlayerPip : MonoBehaviour
         if (currentNode.IsLevel && replayData.HasValue)
         {
             InputManager input = MasterController.GetInput();
-            ReplayData buffers = replayData.Value;
-            input.LoadReplayBuffers(buffers);
+            input.LoadReplayBuffers(replayData.Value);
         }
 
         if (currentNode.levelData.type == SceneNode.LevelType.Level && 
