@@ -82,27 +82,27 @@ public struct ReplayData
     }
 
     public string BuffersToString() {
-        string s = string.Empty;
-        string a = string.Empty;
+        string buttonText = string.Empty;
+        string axisText = string.Empty;
         foreach (var d in buttonBuffers) {
-            s += d.Key + ":\n";
+            buttonText += d.Key + ":\n";
             foreach (var d2 in d.Value) {
-                s += d2.Key + "," + d2.Value + "|";
+                buttonText += d2.Key + "," + d2.Value + "|";
             }
-            s += "\n";
+            buttonText += "\n";
         }
         foreach (var d in axisBuffers) {
-            a += d.Key + ":\n";
+            axisText += d.Key + ":\n";
             foreach (var d2 in d.Value) {
-                a += d2.Key + "," + d2.Value + "|";
+                axisText += d2.Key + "," + d2.Value + "|";
             }
-            a += "\n";
+            axisText += "\n";
         }
 
         // An input with no entries writes "3:\n\n", and that blank line would be taken as the
         // block separator on parsing, so it cannot round-trip. With no buttons at all, a newline
         // stands in for the button block's last one, so the separator is still a blank line.
-        return (s == string.Empty ? "\n" : s) + "\n" + a;
+        return (buttonText == string.Empty ? "\n" : buttonText) + "\n" + axisText;
     }
 
 }
