@@ -28,10 +28,10 @@ public class LevelManager : MonoBehaviour {
 	//Provides this script as an instance
 	public static LevelManager Instance { get {
 			if(instance==null) {
-				var sceneg = (Scene)ManagementScene;
-				if(!sceneg.isLoaded)
+				var scene = (Scene)ManagementScene;
+				if(!scene.isLoaded)
 					return null; //only the management scene contains the level manager
-				foreach(var go in sceneg.GetRootGameObjects()) {
+				foreach(var go in scene.GetRootGameObjects()) {
 					if(go.HasComponent<LevelManager>()) {
 						instance = go.GetComponent<LevelManager>();
 						break;
@@ -67,7 +67,7 @@ public class LevelManager : MonoBehaviour {
 		Action re = null;
 		//verify that references are up to date (if defined in the editor then this step is not needed)
 		re = () => {
-			var a = transform.childCount;
+			var childCount = transform.childCount;
 			foreach(var s in GetNodes) {
 				if(!s.scene.IsValid)
 					s.scene = SceneReference.Verify(s.scene);
@@ -75,7 +75,7 @@ public class LevelManager : MonoBehaviour {
 					foreach(var sc in (GetNode(s.scene)).EndPoints.Values)
 						GetNode(sc.scene, true);	//create new node if it exists in the scenefile
 			}
-			if(a!=transform.childCount)
+			if(childCount!=transform.childCount)
 				re();	//re-run verification if new children were added
 		};
 		re();
@@ -182,13 +182,13 @@ public class LevelManager : MonoBehaviour {
 					return node;
 				}
 			}
-			var node2 = new GameObject(scene.Name, typeof(SceneNode)).GetComponent<SceneNode>();
-			node2.scene = scene;
-			node2.transform.SetParent(transform);
-			node2.Refresh(scene.Matches(SceneManager.GetActiveScene()));
+			var newNode = new GameObject(scene.Name, typeof(SceneNode)).GetComponent<SceneNode>();
+			newNode.scene = scene;
+			newNode.transform.SetParent(transform);
+			newNode.Refresh(scene.Matches(SceneManager.GetActiveScene()));
 			RemakeDictionary();
 
-			return node2;
+			return newNode;
 		}
 		return null;
 	}
