@@ -84,13 +84,13 @@ public struct SceneReference
 	{
 		scene = Verify(scene);
 
-		var a = SceneManager.GetSceneByPath(scene.path);
-		if (a.IsValid() && a.name == scene.name)
-			return a;
+		var found = SceneManager.GetSceneByPath(scene.path);
+		if (found.IsValid() && found.name == scene.name)
+			return found;
 
-		a = SceneManager.GetSceneByName(scene.name);
-		if (a.IsValid() && a.path == scene.path)
-			return a;
+		found = SceneManager.GetSceneByName(scene.name);
+		if (found.IsValid() && found.path == scene.path)
+			return found;
 
 		return new Scene();
 	}
