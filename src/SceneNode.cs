@@ -244,14 +244,14 @@ public class SceneNode : MonoBehaviour
                     {
                         bool match = false;
 
-                        foreach(var stuff in endPoints)
+                        foreach(var stored in endPoints)
                         {
                             // Skips an entry only when both the name and the position differ. An
                             // exit that was just renamed or just moved therefore keeps its old
                             // destination. It takes the first entry that matches this way.
-                            if (stuff.Key.str != pair.str && stuff.Key.val != pair.val) continue;
+                            if (stored.Key.str != pair.str && stored.Key.val != pair.val) continue;
                             allEndPoints.Remove(pair);
-                            newData.Add(pair, stuff.Value);
+                            newData.Add(pair, stored.Value);
                             match = true;
                             break;
                         }
@@ -498,15 +498,15 @@ public class SceneNode : MonoBehaviour
                 playerPip.data.savedResume.a = SceneReference.Verify(playerPip.data.savedResume.a);
                 foreach (SceneReference sceneReference in playerPip.data.perLevelData.Keys.ToArray<SceneReference>())
                 {
-                    SceneReference sceneReference2 = SceneReference.Verify(sceneReference);
+                    SceneReference verified = SceneReference.Verify(sceneReference);
                     // An entry is moved to its verified key only if that key differs and is not
                     // already present. If the verified key already exists, the existing entry is
                     // kept and the old key stays.
-                    if (!sceneReference2.Matches(sceneReference) && !playerPip.data.perLevelData.ContainsKey(sceneReference2))
+                    if (!verified.Matches(sceneReference) && !playerPip.data.perLevelData.ContainsKey(verified))
                     {
                         PlayerPip.LevelData value = playerPip.data.perLevelData[sceneReference];
                         playerPip.data.perLevelData.Remove(sceneReference);
-                        playerPip.data.perLevelData.Add(sceneReference2, value);
+                        playerPip.data.perLevelData.Add(verified, value);
                     }
                 }
             }
@@ -516,9 +516,9 @@ public class SceneNode : MonoBehaviour
             sceneNode.scene = SceneReference.Verify(sceneNode.scene);
             foreach (StringVector2Pair stringVector2Pair in sceneNode.levelData.endPoints.Keys.ToArray<StringVector2Pair>())
             {
-                SceneReference sceneReference3 = SceneReference.Verify(sceneNode.levelData.endPoints[stringVector2Pair].scene);
+                SceneReference verified = SceneReference.Verify(sceneNode.levelData.endPoints[stringVector2Pair].scene);
                 EndPointDestination endPointDestination = sceneNode.levelData.endPoints[stringVector2Pair];
-                if (!endPointDestination.scene.Matches(sceneReference3))
+                if (!endPointDestination.scene.Matches(verified))
                 {
                     Debug.Log("Replace in: " + sceneNode.name);
                     // Keeps the arrival point and replaces only the scene, bypassing the +
@@ -526,7 +526,7 @@ public class SceneNode : MonoBehaviour
                     sceneNode.levelData.endPoints[stringVector2Pair] = new EndPointDestination
                     {
                         destination = sceneNode.levelData.endPoints[stringVector2Pair].destination,
-                        scene = sceneReference3
+                        scene = verified
                     };
                 }
             }
