@@ -30,8 +30,7 @@ public class SceneStart : PlayerModule
         }
 
 
-        ColorChangeManager cc = go.GetComponent<ColorChangeManager>();
-        cc.ActivateWithTimer(colorRamp, 100f);
+        go.GetComponent<ColorChangeManager>().ActivateWithTimer(colorRamp, 100f);
     }
 
     public override void Setup()
@@ -65,7 +64,7 @@ public class SceneStart : PlayerModule
             }
             // Higher sorting depth draws further back, so it is negated and rounded up: a depth of
             // 2.5 gives order -2.
-            int sortingOrder = Mathf.CeilToInt((float)layer.SortingDepth * -1f);
+            int sortingOrder = Mathf.CeilToInt(layer.SortingDepth * -1f);
 
             // Art is drawn above the polygons of the same layer, both above other zero-order
             // content.
