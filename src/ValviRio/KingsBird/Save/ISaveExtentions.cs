@@ -56,12 +56,12 @@ namespace ValviRio.KingsBird.Save
             }
         }
         //Loads data object from binary ("Name" is name+extension)
-        public static bool LoadWithBinaryFormatter<T>(string Name, out T exists) where T : ISave
+        public static bool LoadWithBinaryFormatter<T>(string Name, out T loaded) where T : ISave
         {
             var savePath = FileInSaveDir(Name);
             if (!File.Exists(savePath))
             {
-                exists = default(T);
+                loaded = default(T);
                 return false;
             }
             using (FileStream file = File.OpenRead(savePath))
@@ -69,29 +69,29 @@ namespace ValviRio.KingsBird.Save
                 var binaryFormatter = new BinaryFormatter();
                 try
                 {
-                    exists = (T)binaryFormatter.Deserialize(file);
+                    loaded = (T)binaryFormatter.Deserialize(file);
                 }
                 catch (Exception)
                 {
-                    exists = default(T);
+                    loaded = default(T);
                     return false;
                 }
             }
             return true;
         }
         //Same as above, but provides complete path
-        public static bool LoadWithBinaryFormatterAbsolute<T>(string Name, out T exists) where T : ISave
+        public static bool LoadWithBinaryFormatterAbsolute<T>(string Name, out T loaded) where T : ISave
         {
             var savePath = Name;
             if (!File.Exists(savePath))
             {
-                exists = default(T);
+                loaded = default(T);
                 return false;
             }
             using (FileStream file = File.OpenRead(savePath))
             {
                 var binaryFormatter = new BinaryFormatter();
-                exists = (T)binaryFormatter.Deserialize(file);
+                loaded = (T)binaryFormatter.Deserialize(file);
             }
             return true;
         }
