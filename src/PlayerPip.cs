@@ -584,10 +584,10 @@ public class PlayerPip : MonoBehaviour
 
     public static Transform FindCheckpoint(Tuple<string, Tuple<float, float>> destination)
     {
-        Checkpoint foundSP = MasterController.GetObjects().ListOutAllObjects<Checkpoint>().FirstOrDefault(
+        Checkpoint found = MasterController.GetObjects().ListOutAllObjects<Checkpoint>().FirstOrDefault(
             x => x.name == destination.Item1 && 
             (Vector2)x.transform.position == destination.Item2.ToVector2());
-        return foundSP ? foundSP.transform : null;
+        return found ? found.transform : null;
     }
 
     public void QueueReplay(string replayBufferString, string versionString)
