@@ -107,7 +107,7 @@ public class ArrowStrike : DeadlyParticle, ICollidesWith<DeathZone>, ICollisionC
 		subbeam.transform.localScale = scale;
 		if(updateTarget.GetInUpdate() != startPosition)
 		{
-			transform.rotation = Quaternion.Euler(0, 0, (float)(double)new Angle(updateTarget.GetInUpdate() - startPosition) + 90);
+			transform.rotation = Quaternion.Euler(0, 0, (float)new Angle(updateTarget.GetInUpdate() - startPosition) + 90);
 		}
 	}
 
@@ -123,7 +123,7 @@ public class ArrowStrike : DeadlyParticle, ICollidesWith<DeathZone>, ICollisionC
 		// plays at 120 / 30 = 4x.
 		beam.strength = newTimer / (float)maxTimer;
 		beam.GetComponent<Animator>().PlayInFixedTime(0, 0, 0);
-		beam.GetComponent<Animator>().speed = (float)120 / newTimer;
+		beam.GetComponent<Animator>().speed = 120f / newTimer;
 		return beam;
 	}
 

@@ -78,7 +78,7 @@ public class BeamSweep : DeadlyParticle
 		// Length is the hit fraction of the ray, less the arm length, and the beam is centred
 		// halfway along.
 		transform.localScale = new Vector3(1, (float)(length * rayLength) - armLength, 1);
-		transform.rotation = Quaternion.Euler(0, 0, (float)(double)angle + 90);
+		transform.rotation = Quaternion.Euler(0, 0, (float)angle + 90);
 		transform.position = (position + new Coord(angle, (transform.localScale.y + armLength) / 2)).V3;
 	}
 
@@ -107,6 +107,6 @@ public class BeamSweep : DeadlyParticle
 
 	public override void ApplyKnockback(Player other)
 	{
-		other.Velocity += new Coord(target + (Angle)(double)(90 * Math.Sign((double)delta)), 8);
+		other.Velocity += new Coord(target + (Angle)(90 * Math.Sign((double)delta)), 8);
 	}
 }

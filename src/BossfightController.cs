@@ -1244,7 +1244,7 @@ public class BossfightController : PhysicsObject, ICollidesWith<DeadlyParticle> 
 			if (boss.scale > 1) {
 				// Camera blending scales with the pop: at scale 2 it centres on a mix of boss and
 				// player positions, and it fades out as scale falls back toward 1.
-				offset = Coord.Lerp(offset, Coord.Lerp((Coord)(boss.Position) * 0.3 - state.Position, (Coord)(boss.player.Position) * 0.3 - state.Position, 2 - boss.scale), 0.1);
+				offset = Coord.Lerp(offset, Coord.Lerp(boss.Position * 0.3 - state.Position, boss.player.Position * 0.3 - state.Position, 2 - boss.scale), 0.1);
 				float oldFOV = state.RawFOV;
 				state.AreaZoom = Mathf.Lerp(state.AreaZoom, 0.85f, 2f - boss.scale);
 				zoom = Mathf.Lerp(zoom, Mathf.Lerp(state.RawFOV - oldFOV, 0, 2 - boss.scale), 0.1f);

@@ -86,7 +86,7 @@ public class CageDreamController : DreamController
     /// </summary>
     public void ApplyCageBehavior(Player other)
     {
-        Coord displace = (Coord)other.Position - (Coord)GridHitbox.Center;
+        Coord displace = other.Position - GridHitbox.Center;
         Coord posVel = other.Velocity.Project(displace);
         Coord backVel = other.Velocity.Project(displace.TurnRight);
         // For example, with radius 2500 and the player 2400 out, the gap is 100, so the outward
@@ -95,7 +95,7 @@ public class CageDreamController : DreamController
         posVel = displace.NormOrZero * Math.Min(posVel.Dot(displace.NormOrZero), (cageRadius - displace.Length) * 0.1 - (Math.Sqrt(displace.LengthSqr + backVel.LengthSqr) - displace.Length));
         backVel = backVel.NormOrZero * Math.Min(backVel.Length, cageRadius * 0.1);
         other.Velocity = posVel + backVel;
-        other.Position = (Coord)GridHitbox.Center + displace.NormOrZero * Math.Min(displace.Length, cageRadius);
+        other.Position = GridHitbox.Center + displace.NormOrZero * Math.Min(displace.Length, cageRadius);
     }
 
     protected override void OnFixedUpdate()
@@ -132,7 +132,7 @@ public class CageDreamController : DreamController
         {
             ApplyVerticalClamp(player);
             ApplyHorizontalClamp(player);
-            ApplyAirborneBehavior(player, 0.25, ((Coord)player.Gravity).Project(player.Contact.Nonzero));
+            ApplyAirborneBehavior(player, 0.25, player.Gravity.Project(player.Contact.Nonzero));
         }
 
         for (int i = 0; i < texts.Length; i++)

@@ -87,7 +87,7 @@ public class ForestDreamController : DreamController
 		lineCopies = new LineRenderer[copyCount];
 		for (int i = 0; i < spriteCopies.Length; i++) 
 		{
-			lineCopies [i] = Instantiate (player.Modules.fx.cloakTrail.GetComponentInChildren<LineRenderer> ()) as LineRenderer;
+			lineCopies [i] = Instantiate (player.Modules.fx.cloakTrail.GetComponentInChildren<LineRenderer> ());
 			Destroy (lineCopies [i].GetComponent<FlowTrail> ());
 			lineCopies [i].transform.SetParent (Utils.GetOrMakeAntiTransform (transform));
 			lineCopies [i].useWorldSpace = false;
@@ -325,7 +325,7 @@ public class ForestDreamController : DreamController
 
 	private void SpawnTree (Vector3 position, Sprite sprite = null)
 	{
-		var t = (Instantiate (treePrefab) as GameObject).GetComponent<SpriteRenderer> ();
+		var t = Instantiate (treePrefab).GetComponent<SpriteRenderer> ();
 		t.transform.SetParent (Utils.GetOrMakeAntiTransform (transform));
 		t.transform.position = position;
 		// Scale is random between 1 and 0.5 before overgrowth.
