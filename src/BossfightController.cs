@@ -226,7 +226,7 @@ public class BossfightController : PhysicsObject, ICollidesWith<DeadlyParticle> 
 	private FlyPoint flyTarget;
 
 	private float flyTime;
-	private const float flyMaxTime = 60;
+	private const float framesPerSecond = 60;
 
 	[HideInInspector]
 	public SlamPoint targetSlam;
@@ -247,7 +247,7 @@ public class BossfightController : PhysicsObject, ICollidesWith<DeadlyParticle> 
 			flyTime = 0;
 		}
 		// Assumes a 60 frame-per-second fixed update, so flyTime reaches 1 after 60 updates.
-		flyTime += 1f / 60f;
+		flyTime += 1f / framesPerSecond;
 		if (flyTarget != null && !Grounded) {
 			Coord goHere = (Coord)flyTarget.transform.position - Position;
 			// While any pending timer is not the plain continue delegate, the boss brakes using
@@ -1113,7 +1113,7 @@ public class BossfightController : PhysicsObject, ICollidesWith<DeadlyParticle> 
 		fx.GetComponent<Animator>().PlayInFixedTime(0, 0, 0);
 		// Animator speed is scaled so the clip, timed for 60 frames, finishes exactly at the
 		// windup's end; for example, a 30-frame windup plays at double speed.
-		fx.GetComponent<Animator>().speed = flyMaxTime / windupTime;
+		fx.GetComponent<Animator>().speed = framesPerSecond / windupTime;
 		clapFX = fx;
 	}
 
@@ -1130,7 +1130,7 @@ public class BossfightController : PhysicsObject, ICollidesWith<DeadlyParticle> 
 		QuickScaleAnimator qsa = fx.AddComponent<QuickScaleAnimator>();
 		qsa.startPos = fx.transform.localScale;
 		// Duration in seconds assumes 60 frames per second.
-		qsa.duration = windupTime / flyMaxTime;
+		qsa.duration = windupTime / framesPerSecond;
 		qsa.xCurve = new AnimationCurve(new Keyframe(0, 0), new Keyframe(1, 1));
 		qsa.yCurve = new AnimationCurve(new Keyframe(0, 0), new Keyframe(1, 1));
 		qsa.zCurve = new AnimationCurve(new Keyframe(0, 0), new Keyframe(1, 1));
