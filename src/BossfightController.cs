@@ -462,9 +462,9 @@ public class BossfightController : PhysicsObject, ICollidesWith<DeadlyParticle> 
 				spawns.Add(ChaseOrb.Spawn(player, (Coord)transform.position + dir * 64, dir));
 			}
 			double count = 0;
-			// The nearest orb gets i = 0 and each farther one 0.1 less.
+			// The nearest orb gets homingPhase 0 and each farther one 0.1 less.
 			foreach (ChaseOrb orb in spawns.OrderBy(x => (player.Position - x.Position).Length)) {
-				orb.i = count;
+				orb.homingPhase = count;
 				count -= 0.1;
 			}
 			if (continueRotation) {

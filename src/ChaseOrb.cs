@@ -7,7 +7,7 @@ public class ChaseOrb : PhysicsObject
 	private const double freq = 1.0d / 120;
 
 	private const double maxSpd = 24.0d;
-	public double i;
+	public double homingPhase;
 	
 	private Player player;
 	
@@ -41,12 +41,12 @@ public class ChaseOrb : PhysicsObject
 		}
 		else if(collisions.Count == 0)
 		{
-			i += freq;
-			// Homing strength pulses on a 120-tick cosine cycle from 0 to 1; negative i delays
+			homingPhase += freq;
+			// Homing strength pulses on a 120-tick cosine cycle from 0 to 1; a negative phase delays
 			// homing.
-			double strength = i < 0 ? 0 : 0.5 - 0.5 * Math.Cos(i * (2 * Math.PI));
+			double strength = homingPhase < 0 ? 0 : 0.5 - 0.5 * Math.Cos(homingPhase * (2 * Math.PI));
 			double velDirStrength = 0.05d + 0.95 * strength;
-			if(i > 0)
+			if(homingPhase > 0)
 			{
 				if(Velocity.IsZero)
 				{
