@@ -80,15 +80,15 @@ public class BossfightController : PhysicsObject, ICollidesWith<DeadlyParticle> 
 		// from it.
 		tutStartPos = TutorialPosition;
 
-		foreach (FightReceptacle massive in MasterController.GetObjects().GetObjects<FightReceptacle>()) {
-			massive.Count = 1;
+		foreach (FightReceptacle receptacle in MasterController.GetObjects().GetObjects<FightReceptacle>()) {
+			receptacle.Count = 1;
 		}
 
 		// On a fresh start phase is 0, so this block only matters if phase is set before OnStart
 		// runs.
 		if (phase == 2 && health > 0) {
-			foreach (FightReceptacle massive in MasterController.GetObjects().GetObjects<FightReceptacle>()) {
-				massive.UseForPhaseTwo(player);
+			foreach (FightReceptacle receptacle in MasterController.GetObjects().GetObjects<FightReceptacle>()) {
+				receptacle.UseForPhaseTwo(player);
 			}
 		}
 		MasterController.GetCamera().AddModifier(new BossModifier() {
@@ -128,11 +128,11 @@ public class BossfightController : PhysicsObject, ICollidesWith<DeadlyParticle> 
 			bool tutShown = false;
 			bool tutColor = false;
 			LobOrb orb = MasterController.GetObjects().GetAny<LobOrb>();
-			foreach (FightReceptacle massive in MasterController.GetObjects().GetObjects<FightReceptacle>()) {
-				if (massive.CollisionCondition(player)) {
+			foreach (FightReceptacle receptacle in MasterController.GetObjects().GetObjects<FightReceptacle>()) {
+				if (receptacle.CollisionCondition(player)) {
 					tutShown = true;
 					if (orb != null) {
-						if ((orb.position - massive.Position).Length < massive.Radius + 64) {
+						if ((orb.position - receptacle.Position).Length < receptacle.Radius + 64) {
 							tutColor = true;
 						}
 					}
@@ -152,27 +152,27 @@ public class BossfightController : PhysicsObject, ICollidesWith<DeadlyParticle> 
 			bool tutColor = false;
 			bool tutIn = false;
 			bool tutAll = false;
-			foreach (FightReceptacle massive in MasterController.GetObjects().GetObjects<FightReceptacle>()) {
+			foreach (FightReceptacle receptacle in MasterController.GetObjects().GetObjects<FightReceptacle>()) {
 				// tutAll is true when any receptacle is at Count 2; only then, with the player
 				// holding no cloaks, does the hint drift toward a point 128 above the boss.
-				if (massive.Count == 2) {
+				if (receptacle.Count == Receptacle.MaxCount) {
 					tutAll = true;
 				}
-				if (massive.CollisionCondition(player)) {
-					if (massive.Count == 1) {
+				if (receptacle.CollisionCondition(player)) {
+					if (receptacle.Count == 1) {
 						tutShown = true;
 					}
-					if (massive.Count == 1) {
+					if (receptacle.Count == 1) {
 						tutIn = true;
 						tutColor = false;
 					}
-					if (massive.CloakDirection(player) < 0 && targetSlam != null && targetSlam.nearest != massive) {
+					if (receptacle.CloakDirection(player) < 0 && targetSlam != null && targetSlam.nearest != receptacle) {
 						tutShown = true;
 						tutColor = true;
 						// A reversed cloak direction away from the current slam's receptacle wins
 						// outright, so later receptacles cannot clear the highlight.
 						break;
-					} else if (massive.CloakDirection(player) > 0 && massive.Count == 2 && !tutIn) {
+					} else if (receptacle.CloakDirection(player) > 0 && receptacle.Count == Receptacle.MaxCount && !tutIn) {
 						tutShown = true;
 						tutColor = true;
 					}
@@ -283,10 +283,9 @@ public class BossfightController : PhysicsObject, ICollidesWith<DeadlyParticle> 
 				Velocity = Coord.Lerp(Velocity, goHere.OfLength(target), flyLerp / (1 + Velocity.Length));
 			}
 			if (!Velocity.IsZero) {
-				Coord velocity = Velocity;
 				// Adds gravity of 0.4 only along the current heading, which changes speed but not
 				// direction.
-				Velocity = velocity.OfLength(Velocity.Length + Velocity.Norm.Dot(new Coord(0, -0.4)));
+				Velocity = Velocity.OfLength(Velocity.Length + Velocity.Norm.Dot(new Coord(0, -0.4)));
 			} else {
 				Velocity += new Coord(0, -0.4);
 			}
@@ -307,8 +306,7 @@ public class BossfightController : PhysicsObject, ICollidesWith<DeadlyParticle> 
 				// velocity component by projecting onto the tangent.
 				Position = fo.Position + (Position - fo.Position).OfLength(fo.Radius + 1);
 				if (Velocity.Dot(fo.Position - Position) > 0) {
-					Coord hold = Velocity;
-					Velocity = hold.Project((fo.Position - Position).TurnRight);
+					Velocity = Velocity.Project((fo.Position - Position).TurnRight);
 				}
 			}
 		}
@@ -635,17 +633,17 @@ public class BossfightController : PhysicsObject, ICollidesWith<DeadlyParticle> 
 	}
 
 	private void Anticipate(int time, string message, bool continueRotation = false) {
-		TextMesh temp = UnityEngine.Object.Instantiate(Resources.Load<GameObject>("AddableObjects/BasicText")).GetComponent<TextMesh>();
+		TextMesh text = UnityEngine.Object.Instantiate(Resources.Load<GameObject>("AddableObjects/BasicText")).GetComponent<TextMesh>();
 		Action action = delegate {
-			UnityEngine.Object.Destroy(temp);
+			UnityEngine.Object.Destroy(text);
 			if (continueRotation) {
 				ContinueRotation();
 			}
 		};
-		temp.gameObject.AddComponent<ClearOnLoadCheckpoint>();
-		temp.transform.localPosition = new Vector3(0, 128, 0);
-		temp.text = message;
-		temp.transform.localScale = Vector3.one * 32;
+		text.gameObject.AddComponent<ClearOnLoadCheckpoint>();
+		text.transform.localPosition = new Vector3(0, 128, 0);
+		text.text = message;
+		text.transform.localScale = Vector3.one * 32;
 		timers.Add(new Timer(time, action));
 	}
 
@@ -762,9 +760,9 @@ public class BossfightController : PhysicsObject, ICollidesWith<DeadlyParticle> 
 		AudioPool.PlayLoop(null, "LobWindup", 0f, 0f, 0f, true);
 		AudioPool.PlayLoop(null, "BurnWindup", 0f, 0f, 0f, true);
 		if (phase == 2) {
-			foreach (FightReceptacle massive in MasterController.GetObjects().GetObjects<FightReceptacle>()) {
-				massive.UseForPhaseTwo(player);
-				massive.Count = 0;
+			foreach (FightReceptacle receptacle in MasterController.GetObjects().GetObjects<FightReceptacle>()) {
+				receptacle.UseForPhaseTwo(player);
+				receptacle.Count = 0;
 			}
 			targetSlam = null;
 			flyingToSlam = false;

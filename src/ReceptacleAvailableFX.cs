@@ -73,7 +73,7 @@ public class ReceptacleAvailableFX : MonoBehaviour {
 		var on = Receptacle.Active && (Receptacle.CloakDirection(Player) != 0 || Receptacle.Count > 0);
 		// The star spins backwards once the receptacle holds anything.
 		var multiplier = Receptacle.Count > 0 ? -1 : 1;
-		Bar.gameObject.SetActive(on && Receptacle.CollisionCondition(Player) && (Receptacle.Count < 2 || !Receptacle.BossExclusion(Player)));
+		Bar.gameObject.SetActive(on && Receptacle.CollisionCondition(Player) && (Receptacle.Count < Receptacle.MaxCount || !Receptacle.BossExclusion(Player)));
 		// The glow follows the bar, so it only shows when the link bar does.
 		Glow.gameObject.SetActive(Bar.gameObject.activeSelf);
 		Bar	.transform.rotation = new Angle(Player.Position - Receptacle.Position).Quaternion;
