@@ -163,12 +163,12 @@ public class BossfightAnimator : BaseAnimator<BossfightAnimator.Anims, Bossfight
     {
         state.frame += amount;
         // max overrides the anim length as the end point.
-        int i = max == null ? (int)Frames : max ?? 1;
-        if (loop && state.frame >= i)
+        int end = max == null ? (int)Frames : max ?? 1;
+        if (loop && state.frame >= end)
         {
-            state.frame = newStart ?? (state.frame - i);
+            state.frame = newStart ?? (state.frame - end);
         }
-        if (state.frame >= i)
+        if (state.frame >= end)
         {
             if (next != null)
             {
