@@ -48,8 +48,7 @@ public class CageNode : MonoBehaviour {
 	/// radius difference makes acos return NaN, which Valid excludes.
 	/// </summary>
 	public Angle Leg(CagePath path) {
-		var angle = Math.Acos((radius - Opposite(path).radius) / Delta(path).Length) * 180 / Math.PI;
-		return (Angle)angle;
+		return (Angle)(Math.Acos((radius - Opposite(path).radius) / Delta(path).Length) * 180 / Math.PI);
 	}
 	public Coord LegA(CagePath path) => Point(PathAngle(path) - Leg(path));
 	public Coord LegB(CagePath path) => Point(PathAngle(path) + Leg(path));
@@ -73,8 +72,7 @@ public class CageNode : MonoBehaviour {
 		var ax = Calc.PointPSeg(a0, a1, b0, b1, false, false);
 		var bx = Calc.PointPSeg(b0, b1, a0, a1, false, false);
 		point = Coord.Lerp(a0, a1, ax) - Position;
-		var result = ax >= 0 && ax <= 1 && bx >= 0 && bx <= 1;
-		return result;
+		return ax >= 0 && ax <= 1 && bx >= 0 && bx <= 1;
 	}
 
 	/// <summary>
@@ -123,8 +121,7 @@ public class CageNode : MonoBehaviour {
 		// Reversal flips the winding order before triangulation.
 		points.Reverse();
 
-		var verts = points.ToArray();
-		var tris = BetterTriangulator.Triangulate(verts);
+		var tris = BetterTriangulator.Triangulate(points.ToArray());
 		Mesh mesh = new Mesh();
 		mesh.SetVertices(points.ConvertAll(x => (Vector3)x));
 		mesh.SetTriangles(tris, 0);

@@ -213,8 +213,7 @@ public class ColorChangeManager : PlayObject , ICheckpointReceiver
         this.end = end;
         changeOverTime = false;
         triggerDistance = Vector2.Distance(start.transform.position, end.transform.position);
-        int newRamp = end.newRamp;
-        Activate(newRamp, true);
+        Activate(end.newRamp, true);
     }
 
     public void ActivateFromDeath()

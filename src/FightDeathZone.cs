@@ -89,9 +89,8 @@ public class FightDeathZone : DeathZone, ICheckpointReceiver
 	public void BeginAllOn(int time)
 	{
 		// Every line is lethal until the timer runs out.
-		Func<Vector, Player, bool> func = (v, p) => true;
 		timer = time;
-		status = func;
+		status = (v, p) => true;
 	}
 
 	public void BeginParticularOn(int time, Vector vec)

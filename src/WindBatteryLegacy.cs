@@ -42,8 +42,7 @@ public class WindBatteryLegacy : MonoBehaviour
         {
             // The spin eases between two random rotations over 100 steps, then picks a new target
             // so the motion never snaps.
-            Quaternion q = Quaternion.Slerp(velocity, velocity2, tween);
-            position = q * position;
+            position = Quaternion.Slerp(velocity, velocity2, tween) * position;
             tween += 1f * 0.01f;
             if (tween >= 1f)
             {
