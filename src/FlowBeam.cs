@@ -14,16 +14,16 @@ public class FlowBeam : MonoBehaviour
 
 	public RingParticle ring;
 
-	private Transform bbeam;
-	public Transform Bbeam
+	private Transform bottomBeam;
+	public Transform BottomBeam
     {
 		get
         {
-			if (bbeam == null)
-				bbeam = transform.Find("BottomBeam");
-			return bbeam;
+			if (bottomBeam == null)
+				bottomBeam = transform.Find("BottomBeam");
+			return bottomBeam;
         }
-		set => bbeam = value;
+		set => bottomBeam = value;
 	}	
 
 	private const float endTime = 1.25f;
@@ -34,12 +34,12 @@ public class FlowBeam : MonoBehaviour
 
 	void Start()
 	{
-		var sub = Bbeam.Find("SubBeam").gameObject;
+		var sub = BottomBeam.Find("SubBeam").gameObject;
 		// Stacks 20 copies 8 units apart, starting at 16, above the template.
 		for (int i = 0; i < 20; i++)
 		{
 			var subbeam = Object.Instantiate(sub);
-			subbeam.transform.SetParent(Bbeam, false);
+			subbeam.transform.SetParent(BottomBeam, false);
 			subbeam.transform.localPosition = new Vector3(0, 8 * i + 16, 0);
 		}
 
@@ -51,7 +51,7 @@ public class FlowBeam : MonoBehaviour
 	{
 		if (time >= 0 && time <= endTime)
         {
-			foreach (var beam in Bbeam.GetComponentsInChildrenAlternate<LineRenderer>())
+			foreach (var beam in BottomBeam.GetComponentsInChildrenAlternate<LineRenderer>())
 			{
 				beam.widthMultiplier = Width;
 
@@ -107,7 +107,7 @@ public class FlowBeam : MonoBehaviour
 
 		if (time >= endTime)
 		{
-			Bbeam.gameObject.SetActive(false);
+			BottomBeam.gameObject.SetActive(false);
 		}
 	}
 
@@ -120,7 +120,7 @@ public class FlowBeam : MonoBehaviour
 		ring.time = 0;
 		ring.gameObject.SetActive(false);
 
-		Bbeam.gameObject.SetActive(true);
+		BottomBeam.gameObject.SetActive(true);
 
 		Update();
 	}
