@@ -262,11 +262,11 @@ public class FlyingDreamController : DreamController
     void MakeRubble()
     {
         SpriteRenderer rend = null;
-        foreach (var ta in this.rubble)
+        foreach (var piece in this.rubble)
         {
-            if (ta.transform.position.y < -GridHitbox.Dimensions.y)
+            if (piece.transform.position.y < -GridHitbox.Dimensions.y)
             {
-                rend = ta;
+                rend = piece;
                 break;
             }
         }

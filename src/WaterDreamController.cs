@@ -73,10 +73,10 @@ public class WaterDreamController : DreamController
 		found = 0;
 	}
 
-	private int kled;
+	private int knowledgeSound;
 	private void DoKnowledge ()
 	{
-		switch (kled) 
+		switch (knowledgeSound) 
 		{
 		case (0):
 			AudioPool.PlayOneShot (knowledge1, 0.5f);
@@ -89,7 +89,7 @@ public class WaterDreamController : DreamController
 			break;
 		}
 		// Cycles through the three knowledge sounds in order.
-		kled = (kled + 1) % 3;
+		knowledgeSound = (knowledgeSound + 1) % 3;
 	}
 
 	protected override void OnFixedUpdate ()
@@ -134,11 +134,11 @@ public class WaterDreamController : DreamController
 				// Spot i sits in column i % 4 and row i / 4, on a grid of quarter-widths starting
 				// 3/8 from the edge; e.g. i = 5 gives x = -d.x/8, y = d.y/8, each box a fifth of
 				// the grid size.
-				var ck = new Rectangle (new Coord (-d.x * 3f / 8 + i % 4 * d.x * 2 / 8,
+				var spot = new Rectangle (new Coord (-d.x * 3f / 8 + i % 4 * d.x * 2 / 8,
 				                                   d.y * 3 / 8 - Math.Floor ((float)i / 4) * d.y * 2 / 8),
 				                        GridHitbox.Dimensions.x / 5,
 				                        GridHitbox.Dimensions.y / 5);
-				if (!t.gameObject.activeSelf && Calc.PointBox (player.Position, ck.A, ck.B))
+				if (!t.gameObject.activeSelf && Calc.PointBox (player.Position, spot.A, spot.B))
 				{
 					DoKnowledge ();
 					t.gameObject.SetActive (true);
