@@ -329,7 +329,7 @@ public class ForestDreamController : DreamController
 		t.transform.SetParent (Utils.GetOrMakeAntiTransform (transform));
 		t.transform.position = position;
 		// Scale is random between 1 and 0.5 before overgrowth.
-		t.transform.localScale = Vector3.one * Calc.Lerp (UnityEngine.Random.value, 1f, overgrown > 0 ? 0.5f + (trees.Count - 9) / 7 : 0.5f);
+		t.transform.localScale = Vector3.one * Calc.Lerp (UnityEngine.Random.value, 1f, overgrown > 0 ? 0.5f + (trees.Count - overgrowCount) / 7 : 0.5f);
 		var mat = t.GetComponent<DreamTreeMaterialSerializer> ();
 		if (sprite != null)
 		{
