@@ -804,7 +804,7 @@ public abstract class BaseInputManager<TKey, TAxis, KeyComparer, AxisComparer> :
 		// its own row 100 units apart. The cube is offset by 0.5 so it starts at a instead of
 		// being centred on it.
 		Gizmos.matrix = Matrix4x4.TRS(transform.position + new Vector3(a, ypos * 100, 0), Quaternion.identity, new Vector3(b - a - 0.2f, 80, 0));
-		Gizmos.DrawCube(new Vector3(0.5f, 0, 00), new Vector3(1, 1, 1));
+		Gizmos.DrawCube(new Vector3(0.5f, 0, 0), new Vector3(1, 1, 1));
 		Gizmos.matrix = gizmos;
 	}
 

@@ -11,7 +11,7 @@ using ValviRio.KingsBird.Save;
 public class PlayerPip : MonoBehaviour
 {
     internal static string SaveFolder => Application.persistentDataPath;
-    internal string SavePath => Path.Combine(Application.persistentDataPath, $"playerInfo.dat");
+    internal string SavePath => Path.Combine(Application.persistentDataPath, "playerInfo.dat");
 
     [Serializable]
     public class PlayerDat : IPlayerSaveData, ISave
